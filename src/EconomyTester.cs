@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// This test component only subscribes to Economy.LivesChangedEvent.
+/// </summary>
+public class EconomyTester : MonoBehaviour
+{
+
+	// Use this for initialization
+	void Start ()
+	{
+		Economy.LivesChangedEvent += LivesChanged;
+
+	}
+
+	private void LivesChanged(int deltaLives)
+	{
+	}
+}

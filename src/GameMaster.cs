@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component; it holds no code.
+/// </summary>
+public class GameMaster : MonoBehaviour {
+}

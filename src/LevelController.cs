@@ -1,0 +1,1946 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class LevelController : MonoBehaviour
+{
+    [HideInInspector]
+    public bool optimized;
+
+    [HideInInspector]
+    public List<Collider> allColliders;
+
+    [HideInInspector]
+    public List<GameObject> allCombinedObjects;
+
+    [HideInInspector]
+    public List<GameObject> allModifiedObjects;
+
+    private GameObject boxCollidersParent;
+    private GameObject boxCollidersSlipperyParent;
+    private GameObject capsuleCollidersParent;
+    private GameObject sphereCollidersParent;
+
+    private int cacheObjectCount;
+
+    public delegate void LevelEventHandler(Transform levelTransform);
+
+    public static event LevelEventHandler LevelInPlaceEvent;
+
+
+    /// <summary>
+    /// Static event shared by all levels; the transform tells listeners which level fired. The null
+    /// check makes firing with no subscribers do nothing.
+    /// </summary>
+    public static void FireLevelInPlace(Transform levelTransform)
+    {
+        if (LevelController.LevelInPlaceEvent != null)
+        {
+            LevelController.LevelInPlaceEvent(levelTransform);
+        }
+    }
+
+    public static event LevelEventHandler LevelReadyEvent;
+
+
+    public static void FireLevelReady(Transform levelTransform)
+    {
+        if (LevelController.LevelReadyEvent != null)
+        {
+            LevelController.LevelReadyEvent(levelTransform);
+        }
+    }
+
+    public static event LevelEventHandler LevelFinishResetEvent;
+
+
+    public static void FireLevelFinishReset(Transform levelTransform)
+    {
+        if (LevelController.LevelFinishResetEvent != null)
+        {
+            LevelController.LevelFinishResetEvent(levelTransform);
+        }
+    }
+
+    public static event LevelEventHandler LevelFinishedBeforeEvent;
+
+
+    public static void FireLevelFinishedBefore(Transform levelTransform)
+    {
+        if (LevelController.LevelFinishedBeforeEvent != null)
+        {
+            LevelController.LevelFinishedBeforeEvent(levelTransform);
+        }
+    }
+
+    public static event LevelEventHandler LevelDestroyEvent;
+
+
+    public static void FireLevelDestroy(Transform levelTransform)
+    {
+        if (LevelController.LevelDestroyEvent != null)
+        {
+            LevelController.LevelDestroyEvent(levelTransform);
+        }
+    }
+
+    /// <summary>
+    /// The "CameraFly" child is removed as soon as the level wakes, before Start.
+    /// </summary>
+    private void Awake()
+    {
+        Transform transform = base.transform.Find("CameraFly");
+
+        if (transform != null)
+        {
+            Debug.Log("TEMPORARY: destroy cameraFly object ... de acolo vin warnigurile de missing reference");
+            UnityEngine.Object.Destroy(transform.gameObject);
+        }
+    }
+
+    private void Start()
+    {
+        // EventManager's event is static, so the subscription must be removed in OnDestroy.
+        EventManager.AfterWorldResetEvent += OnAfterWorldReset;
+    }
+
+    private void OnDestroy()
+    {
+        // Fires before unsubscribing, so listeners still see the transform of the level being
+        // destroyed.
+        LevelController.FireLevelDestroy(base.transform);
+        EventManager.AfterWorldResetEvent -= OnAfterWorldReset;
+    }
+
+    private void OnAfterWorldReset()
+    {
+        LevelController.FireLevelFinishReset(base.transform);
+    }
+
+    public void StartLevel()
+    {
+        base.StartCoroutine(this.StartRoutine());
+    }
+
+    private IEnumerator StartRoutine()
+    {
+        // Waits for the end of the current frame before announcing and optimizing the level.
+        yield return new WaitForEndOfFrame();
+
+        // Order matters: in-place fires before the merge, and ready fires only once colliders are
+        // enabled.
+        this.SetInPlace();
+
+        // A level saved already optimized skips the merge and relies on its serialized
+        // allColliders.
+        if (!this.optimized)
+        {
+            this.Optimize();
+        }
+
+        foreach (Collider item in this.allColliders)
+        {
+            item.enabled = true;
+        }
+
+        this.SetReady();
+
+        yield break;
+    }
+
+    private IEnumerator StartCounter(string message)
+    {
+        Debug.Log(message + " in 3");
+        yield return new WaitForSeconds(1f);
+        Debug.Log(message + " in 2");
+        yield return new WaitForSeconds(1f);
+        Debug.Log(message + " in 1");
+        yield return new WaitForSeconds(1f);
+        yield break;
+    }
+
+    public void SetInPlace()
+    {
+        LevelController.FireLevelInPlace(base.transform);
+    }
+
+    public void SetReady()
+    {
+        LevelController.FireLevelReady(base.transform);
+    }
+
+    public GameObject GetStartObject()
+    {
+        // Transform.Find without a path looks only at direct children. An older start name is used
+        // as a fallback.
+        Transform transform = base.transform.Find("Level Start");
+
+        if (transform == null)
+        {
+            transform = base.transform.Find("Level Start Old");
+        }
+
+        if (transform != null)
+        {
+            return transform.gameObject;
+        }
+
+        return null;
+    }
+
+    public GameObject GetFinishObject()
+    {
+        Transform transform = base.transform.Find("Level Finish");
+
+        if (transform != null)
+        {
+            return transform.gameObject;
+        }
+
+        return null;
+    }
+
+    /// <summary>
+    /// Straight-line distance from start to finish. Returns -1 when either point is missing.
+    /// </summary>
+    public float GetLength()
+    {
+        GameObject startObject = this.GetStartObject();
+        GameObject finishObject = this.GetFinishObject();
+
+        if (startObject == null || finishObject == null)
+        {
+            return -1f;
+        }
+
+        return Vector3.Distance(startObject.transform.position, finishObject.transform.position);
+    }
+
+    /// <summary>
+    /// Merges static pieces into a few meshes and collider parents. Colliders end up disabled, and
+    /// StartRoutine turns them back on. Afterwards, optimized is set, and the serialized lists let
+    /// a saved level skip this work.
+    /// </summary>
+    public void Optimize()
+    {
+        // GameObject.Find searches the whole scene, not just this level, and finds only active
+        // objects.
+        GameObject gameObject = GameObject.Find("CameraFly");
+
+        if (gameObject != null)
+        {
+            UnityEngine.Object.DestroyImmediate(gameObject);
+        }
+
+        // New lists on every run, so a second Optimize does not keep references to objects
+        // destroyed by the first.
+        this.allColliders = new List<Collider>();
+        this.allCombinedObjects = new List<GameObject>();
+        this.allModifiedObjects = new List<GameObject>();
+
+        this.CacheObjectCount();
+
+        float realtimeSinceStartup = Time.realtimeSinceStartup;
+
+        // Cleared so each run builds its own collider parents; the first combine step that needs
+        // one creates it.
+        boxCollidersParent = null;
+        boxCollidersSlipperyParent = null;
+        capsuleCollidersParent = null;
+        sphereCollidersParent = null;
+
+        // Each Combine step searches the hierarchy again, so objects destroyed by an earlier step
+        // are not found. GetComponentsInChildren skips inactive objects, so inactive pieces are
+        // never combined.
+        this.CombineWalls();
+        this.CombineFloors();
+        this.CombineFloorsSlippery();
+        this.CombineRampsFlat();
+        this.CombineRampsCurved();
+        this.CombineRampsCircular();
+        this.CombinePipes();
+        this.CombinePlatformBalanceNuts();
+        this.CombineRollerNuts();
+        this.CombineBumps();
+        this.CombinePlatformHinge();
+        this.CombineTrampoline();
+
+        // Records the named moving pieces that survived combining. Names must match exactly.
+        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+
+        foreach (Transform transform in array)
+        {
+            if (transform != null)
+            {
+                if (transform.gameObject.name == "FloorGateBack")
+                {
+                    allModifiedObjects.Add(transform.gameObject);
+                }
+                else
+                {
+                    if (transform.gameObject.name == "FloorGateForward")
+                    {
+                        allModifiedObjects.Add(transform.gameObject);
+                    }
+                    else
+                    {
+                        if (transform.gameObject.name == "Platform Balance")
+                        {
+                            allModifiedObjects.Add(transform.gameObject);
+                        }
+                        else
+                        {
+                            if (transform.gameObject.name == "Platform Hinge")
+                            {
+                                allModifiedObjects.Add(transform.gameObject);
+                            }
+                            else
+                            {
+                                if (transform.gameObject.name == "Platform Mobile")
+                                {
+                                    allModifiedObjects.Add(transform.gameObject);
+                                }
+                                else
+                                {
+                                    if (transform.gameObject.name == "Platform Mobile Slope")
+                                    {
+                                        allModifiedObjects.Add(transform.gameObject);
+                                    }
+                                    else
+                                    {
+                                        if (transform.gameObject.name == "Platform Mobile Slope Prisma 1")
+                                        {
+                                            allModifiedObjects.Add(transform.gameObject);
+                                        }
+                                        else
+                                        {
+                                            if (transform.gameObject.name == "Platform Mobile Slope Prisma 2")
+                                            {
+                                                allModifiedObjects.Add(transform.gameObject);
+                                            }
+                                            else
+                                            {
+                                                if (transform.gameObject.name == "Platform Mobile Slope Prisma 3")
+                                                {
+                                                    allModifiedObjects.Add(transform.gameObject);
+                                                }
+                                                else
+                                                {
+                                                    if (transform.gameObject.name == "Platform Mobile Slope Prisma 4")
+                                                    {
+                                                        allModifiedObjects.Add(transform.gameObject);
+                                                    }
+                                                    else
+                                                    {
+                                                        if (transform.gameObject.name == "Platform Temporary")
+                                                        {
+                                                            allModifiedObjects.Add(transform.gameObject);
+                                                        }
+                                                        else
+                                                        {
+                                                            if (transform.gameObject.name == "Crate push")
+                                                            {
+                                                                allModifiedObjects.Add(transform.gameObject);
+                                                            }
+                                                            else
+                                                            {
+                                                                if (transform.gameObject.name == "Roller")
+                                                                {
+                                                                    allModifiedObjects.Add(transform.gameObject);
+                                                                }
+                                                                else
+                                                                {
+                                                                    if (transform.gameObject.name == "Conveyor")
+                                                                    {
+                                                                        allModifiedObjects.Add(transform.gameObject);
+                                                                    }
+                                                                    else
+                                                                    {
+                                                                        if (transform.gameObject.name == "ConveyorSlope")
+                                                                        {
+                                                                            allModifiedObjects.Add(transform.gameObject);
+                                                                        }
+                                                                        else
+                                                                        {
+                                                                            if (transform.gameObject.name == "Propeller Hub Renderer")
+                                                                            {
+                                                                                allModifiedObjects.Add(transform.gameObject);
+                                                                            }
+                                                                            else
+                                                                            {
+                                                                                if (transform.gameObject.name == "Propeller Blade 0")
+                                                                                {
+                                                                                    allModifiedObjects.Add(transform.gameObject);
+                                                                                }
+                                                                            }
+                                                                        }
+                                                                    }
+                                                                }
+                                                            }
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        // The slippery parent is not marked static here.
+        if (boxCollidersParent != null)
+        {
+            boxCollidersParent.isStatic = true;
+        }
+
+        if (capsuleCollidersParent != null)
+        {
+            capsuleCollidersParent.isStatic = true;
+        }
+
+        if (sphereCollidersParent != null)
+        {
+            sphereCollidersParent.isStatic = true;
+        }
+
+        // Colliders stay off until StartRoutine re-enables them after the in-place event.
+        foreach (Collider collider in this.allColliders)
+        {
+            collider.enabled = false;
+        }
+
+        this.optimized = true;
+
+        Debug.Log("OPTIMIZED '" + base.name + "' in " + (Time.realtimeSinceStartup - realtimeSinceStartup).ToString("f5"));
+
+        // Called by name with a short delay. Renaming PrintObjectCount breaks this call without a
+        // compile error.
+        base.Invoke("PrintObjectCount", 0.1f);
+    }
+
+    private void CombineWalls()
+    {
+        List<GameObject> objToCombine = new List<GameObject>();
+
+        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+
+        foreach (Transform transform in array)
+        {
+            bool flag = false;
+
+            if (transform.name == "Wall")
+            {
+                objToCombine.Add(transform.gameObject);
+                flag = true;
+            }
+
+            if (flag)
+            {
+                transform.gameObject.isStatic = false;
+            }
+        }
+
+        if (objToCombine.Count > 0)
+        {
+            Debug.Log("Combine " + objToCombine.Count + " walls ...");
+
+            // Only the first combine step that needs the box parent creates it; later steps reuse
+            // it. Floors use the same parent.
+            if (boxCollidersParent == null)
+            {
+                boxCollidersParent = new GameObject("Box Colliders Combined");
+                boxCollidersParent.transform.parent = base.transform;
+                boxCollidersParent.layer = 11;
+            }
+
+            // Two stages: first, every wall's submesh 0 is merged into one mesh. Then that result
+            // is wrapped as a single unmerged submesh, so the final object has exactly one submesh
+            // per source slot.
+            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
+            List<GameObject> objToCombine2 = new List<GameObject>
+            {
+                gameObject
+            };
+            // The pack is unmerged so the single submesh keeps its own material.
+            GameObject gameObject2 = this.PackGameObjects(objToCombine2, 0, false);
+            gameObject2.name = "Walls Combined";
+            gameObject2.transform.parent = base.transform;
+            gameObject2.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            gameObject2.isStatic = true;
+            this.allCombinedObjects.Add(gameObject2);
+
+            foreach (GameObject item in objToCombine)
+            {
+                BoxCollider boxCollider = item.GetComponent<BoxCollider>();
+
+                if (boxCollider != null)
+                {
+                    // An unrotated wall's box can be rebuilt on the shared parent: the center goes
+                    // to world space, and the size is scaled by localScale. This matches world
+                    // size only while the wall's ancestors are unscaled and unrotated. The
+                    // original object is then destroyed.
+                    if (item.transform.eulerAngles == Vector3.zero)
+                    {
+                        BoxCollider boxCollider2 = boxCollidersParent.AddComponent<BoxCollider>();
+
+                        // A collider's center is in its owner's local space. Because every rebuilt
+                        // box lives on one parent, it is written in world coordinates. This
+                        // assumes the collider parent sits at the level root with identity local
+                        // transform.
+                        boxCollider2.center = item.transform.TransformPoint(boxCollider.center);
+                        boxCollider2.size = new Vector3(boxCollider.size.x * item.transform.localScale.x, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.z * item.transform.localScale.z);
+                        allColliders.Add(boxCollider2);
+
+                        UnityEngine.Object.DestroyImmediate(item);
+                    }
+                    else
+                    {
+                        UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshFilter>());
+                        UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshRenderer>());
+
+                        item.transform.parent = boxCollidersParent.transform;
+                        item.isStatic = true;
+                        allColliders.Add(item.GetComponent<BoxCollider>());
+                    }
+                }
+            }
+
+            // This intermediate pack was copied into the final mesh, so it can be deleted.
+            UnityEngine.Object.DestroyImmediate(gameObject);
+        }
+    }
+
+    private void CombineFloors()
+    {
+        List<GameObject> blockFloors = new List<GameObject>();
+        List<GameObject> prisms1Floors = new List<GameObject>();
+        List<GameObject> prisms2Floors = new List<GameObject>();
+        List<GameObject> prisms3Floors = new List<GameObject>();
+        List<GameObject> prisms4Floors = new List<GameObject>();
+
+        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+
+        foreach (Transform transform in array)
+        {
+            bool flag = false;
+
+            if (transform.name == "FloorBlock" || transform.name == "FloorSlope")
+            {
+                blockFloors.Add(transform.gameObject);
+                flag = true;
+            }
+            else
+            {
+                if (transform.name == "FloorSlopePrism1")
+                {
+                    prisms1Floors.Add(transform.gameObject);
+                    flag = true;
+                }
+                else
+                {
+                    if (transform.name == "FloorSlopePrism2")
+                    {
+                        prisms2Floors.Add(transform.gameObject);
+                        flag = true;
+                    }
+                    else
+                    {
+                        if (transform.name == "FloorSlopePrism3")
+                        {
+                            prisms3Floors.Add(transform.gameObject);
+                            flag = true;
+                        }
+                        else
+                        {
+                            if (transform.name == "FloorSlopePrism4")
+                            {
+                                prisms4Floors.Add(transform.gameObject);
+                                flag = true;
+                            }
+                        }
+                    }
+                }
+            }
+
+            if (flag)
+            {
+                transform.gameObject.isStatic = false;
+            }
+        }
+
+        if (blockFloors.Count > 0)
+        {
+            Debug.Log("Combine " + blockFloors.Count + " floors ...");
+
+            if (boxCollidersParent == null)
+            {
+                boxCollidersParent = new GameObject("Box Colliders Combined");
+                boxCollidersParent.transform.parent = base.transform;
+                boxCollidersParent.layer = 11;
+            }
+
+            // Floors carry four submeshes, one per material slot. Each slot is merged across all
+            // floors, and the four results are combined unmerged. Example: 30 floors give 4 packs,
+            // then one "Floors Combined" mesh with 4 submeshes and 4 materials, in slot order
+            // 0..3.
+            GameObject gameObject = this.PackGameObjects(blockFloors, 0);
+            GameObject gameObject2 = this.PackGameObjects(blockFloors, 1);
+            GameObject gameObject3 = this.PackGameObjects(blockFloors, 2);
+            GameObject gameObject4 = this.PackGameObjects(blockFloors, 3);
+            List<GameObject> objToCombine = new List<GameObject>
+            {
+                gameObject,
+                gameObject2,
+                gameObject3,
+                gameObject4
+            };
+            GameObject gameObject5 = this.PackGameObjects(objToCombine, 0, false);
+            gameObject5.name = "Floors Combined";
+            gameObject5.transform.parent = base.transform;
+            gameObject5.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+
+            gameObject5.isStatic = true;
+
+            this.allCombinedObjects.Add(gameObject5);
+
+            foreach (GameObject item in blockFloors)
+            {
+                BoxCollider boxCollider = item.GetComponent<BoxCollider>();
+
+                if (boxCollider != null)
+                {
+                    if (item.transform.eulerAngles == Vector3.zero)
+                    {
+                        BoxCollider boxCollider2 = boxCollidersParent.AddComponent<BoxCollider>();
+
+                        boxCollider2.center = item.transform.TransformPoint(boxCollider.center);
+                        boxCollider2.size = new Vector3(boxCollider.size.x * item.transform.localScale.x, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.z * item.transform.localScale.z);
+                        allColliders.Add(boxCollider2);
+
+                        UnityEngine.Object.DestroyImmediate(item);
+                    }
+                    else
+                    {
+                        // Rotation only about Y, within 1° above a multiple of 90. eulerAngles are
+                        // always in 0..360, so Mathf.Abs does not change them here. The angle
+                        // bands then decide whether the footprint keeps its axes or swaps them.
+                        if (item.transform.eulerAngles.x == 0.0f && item.transform.eulerAngles.z == 0.0f && item.transform.eulerAngles.y % 90.0f < 1.0f)
+                        {
+                            // Near 0° or 180° the box keeps its x and z. Otherwise, near 90° or
+                            // 270°, x and z trade places.
+                            if (Mathf.Abs(item.transform.eulerAngles.y) < 45 || (Mathf.Abs(item.transform.eulerAngles.y) > 135 && (Mathf.Abs(item.transform.eulerAngles.y) < 215)))
+                            {
+                                BoxCollider boxCollider2 = boxCollidersParent.AddComponent<BoxCollider>();
+
+                                boxCollider2.center = item.transform.TransformPoint(boxCollider.center);
+                                boxCollider2.size = new Vector3(boxCollider.size.x * item.transform.localScale.x, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.z * item.transform.localScale.z);
+                                allColliders.Add(boxCollider2);
+                            }
+                            else
+                            {
+                                BoxCollider boxCollider2 = boxCollidersParent.AddComponent<BoxCollider>();
+
+                                boxCollider2.center = item.transform.TransformPoint(boxCollider.center);
+                                // Quarter turn: world x extent comes from local z, and world z
+                                // extent comes from local x. Example: size (2,1,4) at scale 1
+                                // rotated 90° becomes (4,1,2).
+                                boxCollider2.size = new Vector3(boxCollider.size.z * item.transform.localScale.z, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.x * item.transform.localScale.x);
+                                allColliders.Add(boxCollider2);
+                            }
+
+                            // Both quarter-turn cases have been rebuilt on the parent, so the
+                            // original object is no longer needed.
+                            UnityEngine.Object.DestroyImmediate(item);
+                        }
+                        else
+                        {
+                            UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshFilter>());
+                            UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshRenderer>());
+
+                            item.transform.parent = boxCollidersParent.transform;
+                            item.isStatic = true;
+                            allColliders.Add(item.GetComponent<BoxCollider>());
+                        }
+                    }
+                }
+            }
+
+            UnityEngine.Object.DestroyImmediate(gameObject);
+            UnityEngine.Object.DestroyImmediate(gameObject2);
+            UnityEngine.Object.DestroyImmediate(gameObject3);
+            UnityEngine.Object.DestroyImmediate(gameObject4);
+        }
+
+        // All four prism lists must be non-empty; if any one is empty, no prism is touched and
+        // they all stay as separate renderers. The log reports only the count of type 1.
+        if (prisms1Floors.Count > 0 && prisms2Floors.Count > 0 && prisms3Floors.Count > 0 && prisms4Floors.Count > 0)
+        {
+            Debug.Log("Combine " + prisms1Floors.Count + " prisms ...");
+
+            if (boxCollidersParent == null)
+            {
+                boxCollidersParent = new GameObject("Box Colliders Combined");
+                boxCollidersParent.transform.parent = base.transform;
+                boxCollidersParent.layer = 11;
+            }
+
+            // The prism types keep the same surfaces on different submesh slots. The three packs
+            // below regroup the slots so that each pack draws with one material. Each pack's
+            // material is taken from its first entry: slot 0 of the first prism1 for the first
+            // pack, slot 1 of the first prism1 for the second, and slot 0 of the first prism3 for
+            // the third.
+            List<GameObject> objToCombine2 = new List<GameObject>();
+            List<int> indices2 = new List<int>();
+
+            objToCombine2.Clear();
+            indices2.Clear();
+
+            // Type 1 gives slots 0 and 2, type 2 and type 3 give slot 2, and type 4 gives slots 0
+            // and 2. Listing an object twice adds two CombineInstances for it.
+            foreach (GameObject item in prisms1Floors)
+            {
+                objToCombine2.Add(item);
+                indices2.Add(0);
+
+                objToCombine2.Add(item);
+                indices2.Add(2);
+            }
+
+            foreach (GameObject item in prisms2Floors)
+            {
+                objToCombine2.Add(item);
+                indices2.Add(2);
+            }
+
+            foreach (GameObject item in prisms3Floors)
+            {
+                objToCombine2.Add(item);
+                indices2.Add(2);
+            }
+
+            foreach (GameObject item in prisms4Floors)
+            {
+                objToCombine2.Add(item);
+                indices2.Add(0);
+
+                objToCombine2.Add(item);
+                indices2.Add(2);
+            }
+
+            GameObject gameObject6 = this.PackGameObjects(objToCombine2, indices2);
+
+            objToCombine2.Clear();
+            indices2.Clear();
+
+            // Type 1 gives slot 1, and type 2 gives slots 0 and 1.
+            foreach (GameObject item in prisms1Floors)
+            {
+                objToCombine2.Add(item);
+                indices2.Add(1);
+            }
+
+            foreach (GameObject item in prisms2Floors)
+            {
+                objToCombine2.Add(item);
+                indices2.Add(0);
+
+                objToCombine2.Add(item);
+                indices2.Add(1);
+            }
+
+            GameObject gameObject7 = this.PackGameObjects(objToCombine2, indices2);
+
+            objToCombine2.Clear();
+            indices2.Clear();
+
+            // Type 3 gives slots 0 and 1, and type 4 gives slot 1.
+            foreach (GameObject item in prisms3Floors)
+            {
+                objToCombine2.Add(item);
+                indices2.Add(0);
+
+                objToCombine2.Add(item);
+                indices2.Add(1);
+            }
+
+            foreach (GameObject item in prisms4Floors)
+            {
+                objToCombine2.Add(item);
+                indices2.Add(1);
+            }
+
+            GameObject gameObject8 = this.PackGameObjects(objToCombine2, indices2);
+
+            List<GameObject> objToCombine = new List<GameObject>
+            {
+                gameObject6,
+                gameObject7,
+                gameObject8
+            };
+
+            GameObject gameObject5 = this.PackGameObjects(objToCombine, 0, false);
+            gameObject5.name = "Prisms Combined";
+            gameObject5.transform.parent = base.transform;
+            gameObject5.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+
+            gameObject5.isStatic = true;
+
+            this.allCombinedObjects.Add(gameObject5);
+
+            // Prisms keep their own rotated BoxCollider. Only their renderer is removed, and the
+            // object moves under the shared collider parent.
+            foreach (GameObject item in prisms1Floors)
+            {
+                UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshFilter>());
+                UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshRenderer>());
+
+                item.transform.parent = boxCollidersParent.transform;
+                item.isStatic = true;
+
+                allColliders.Add(item.GetComponent<BoxCollider>());
+            }
+
+            foreach (GameObject item in prisms2Floors)
+            {
+                UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshFilter>());
+                UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshRenderer>());
+
+                item.transform.parent = boxCollidersParent.transform;
+                item.isStatic = true;
+
+                allColliders.Add(item.GetComponent<BoxCollider>());
+            }
+
+            foreach (GameObject item in prisms3Floors)
+            {
+                UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshFilter>());
+                UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshRenderer>());
+
+                item.transform.parent = boxCollidersParent.transform;
+                item.isStatic = true;
+
+                allColliders.Add(item.GetComponent<BoxCollider>());
+            }
+
+            foreach (GameObject item in prisms4Floors)
+            {
+                UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshFilter>());
+                UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshRenderer>());
+
+                item.transform.parent = boxCollidersParent.transform;
+                item.isStatic = true;
+                allColliders.Add(item.GetComponent<BoxCollider>());
+            }
+
+            UnityEngine.Object.DestroyImmediate(gameObject6);
+            UnityEngine.Object.DestroyImmediate(gameObject7);
+            UnityEngine.Object.DestroyImmediate(gameObject8);
+
+        }
+    }
+
+    private void CombineFloorsSlippery()
+    {
+        List<GameObject> blockFloorsSlippery = new List<GameObject>();
+        List<GameObject> prisms1Floors = new List<GameObject>();
+        List<GameObject> prisms2Floors = new List<GameObject>();
+        List<GameObject> prisms3Floors = new List<GameObject>();
+        List<GameObject> prisms4Floors = new List<GameObject>();
+
+        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+
+        foreach (Transform transform in array)
+        {
+            bool flag = false;
+
+            if (transform.name == "FloorBlockSlippery" || transform.name == "FloorSlopeSlippery")
+            {
+                blockFloorsSlippery.Add(transform.gameObject);
+                flag = true;
+            }
+            else
+            {
+                if (transform.name == "FloorSlopePrism1Slippery")
+                {
+                    prisms1Floors.Add(transform.gameObject);
+                    flag = true;
+                }
+                else
+                {
+                    if (transform.name == "FloorSlopePrism2Slippery")
+                    {
+                        prisms2Floors.Add(transform.gameObject);
+                        flag = true;
+                    }
+                    else
+                    {
+                        if (transform.name == "FloorSlopePrism3Slippery")
+                        {
+                            prisms3Floors.Add(transform.gameObject);
+                            flag = true;
+                        }
+                        else
+                        {
+                            if (transform.name == "FloorSlopePrism4Slippery")
+                            {
+                                prisms4Floors.Add(transform.gameObject);
+                                flag = true;
+                            }
+                        }
+                    }
+                }
+            }
+
+            if (flag)
+            {
+                transform.gameObject.isStatic = false;
+            }
+        }
+
+        if (blockFloorsSlippery.Count > 0)
+        {
+            Debug.Log("Combine " + blockFloorsSlippery.Count + " floorsSlippery ...");
+
+            if (boxCollidersSlipperyParent == null)
+            {
+                // Slippery floors get their own collider parent so the tag applies only to them;
+                // the normal box parent stays untagged.
+                boxCollidersSlipperyParent = new GameObject("Box Colliders Slippery Combined");
+                boxCollidersSlipperyParent.transform.parent = base.transform;
+                boxCollidersSlipperyParent.tag = "slippery";
+                boxCollidersSlipperyParent.layer = 11;
+            }
+
+            GameObject gameObject = this.PackGameObjects(blockFloorsSlippery, 0);
+            GameObject gameObject2 = this.PackGameObjects(blockFloorsSlippery, 1);
+            GameObject gameObject3 = this.PackGameObjects(blockFloorsSlippery, 2);
+            GameObject gameObject4 = this.PackGameObjects(blockFloorsSlippery, 3);
+            List<GameObject> objToCombine = new List<GameObject>
+            {
+                gameObject,
+                gameObject2,
+                gameObject3,
+                gameObject4
+            };
+            GameObject gameObject5 = this.PackGameObjects(objToCombine, 0, false);
+            gameObject5.name = "Floors Slippery Combined";
+            gameObject5.transform.parent = base.transform;
+            gameObject5.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+
+            gameObject5.isStatic = true;
+
+            this.allCombinedObjects.Add(gameObject5);
+
+            foreach (GameObject item in blockFloorsSlippery)
+            {
+                BoxCollider boxCollider = item.GetComponent<BoxCollider>();
+
+                if (boxCollider != null)
+                {
+                    if (item.transform.eulerAngles == Vector3.zero)
+                    {
+                        BoxCollider boxCollider2 = boxCollidersSlipperyParent.AddComponent<BoxCollider>();
+
+                        boxCollider2.center = item.transform.TransformPoint(boxCollider.center);
+                        boxCollider2.size = new Vector3(boxCollider.size.x * item.transform.localScale.x, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.z * item.transform.localScale.z);
+                        // The slippery parent carries the "slippery" tag. The physic material is
+                        // copied from each source box, so friction survives the merge.
+                        boxCollider2.sharedMaterial = boxCollider.sharedMaterial;
+                        allColliders.Add(boxCollider2);
+
+                        UnityEngine.Object.DestroyImmediate(item);
+                    }
+                    else
+                    {
+                        if (item.transform.eulerAngles.x == 0.0f && item.transform.eulerAngles.z == 0.0f && item.transform.eulerAngles.y % 90.0f < 1.0f)
+                        {
+                            if (Mathf.Abs(item.transform.eulerAngles.y) < 45 || (Mathf.Abs(item.transform.eulerAngles.y) > 135 && (Mathf.Abs(item.transform.eulerAngles.y) < 215)))
+                            {
+                                BoxCollider boxCollider2 = boxCollidersSlipperyParent.AddComponent<BoxCollider>();
+
+                                boxCollider2.center = item.transform.TransformPoint(boxCollider.center);
+                                boxCollider2.size = new Vector3(boxCollider.size.x * item.transform.localScale.x, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.z * item.transform.localScale.z);
+                                boxCollider2.sharedMaterial = boxCollider.sharedMaterial;
+                                allColliders.Add(boxCollider2);
+                            }
+                            else
+                            {
+                                BoxCollider boxCollider2 = boxCollidersSlipperyParent.AddComponent<BoxCollider>();
+
+                                boxCollider2.center = item.transform.TransformPoint(boxCollider.center);
+                                boxCollider2.size = new Vector3(boxCollider.size.z * item.transform.localScale.z, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.x * item.transform.localScale.x);
+                                boxCollider2.sharedMaterial = boxCollider.sharedMaterial;
+                                allColliders.Add(boxCollider2);
+                            }
+
+                            UnityEngine.Object.DestroyImmediate(item);
+                        }
+                        else
+                        {
+                            UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshFilter>());
+                            UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshRenderer>());
+
+                            item.transform.parent = boxCollidersSlipperyParent.transform;
+                            item.isStatic = true;
+                            allColliders.Add(item.GetComponent<BoxCollider>());
+                        }
+                    }
+                }
+            }
+
+            UnityEngine.Object.DestroyImmediate(gameObject);
+            UnityEngine.Object.DestroyImmediate(gameObject2);
+            UnityEngine.Object.DestroyImmediate(gameObject3);
+            UnityEngine.Object.DestroyImmediate(gameObject4);
+        }
+
+        if (prisms1Floors.Count > 0 && prisms2Floors.Count > 0 && prisms3Floors.Count > 0 && prisms4Floors.Count > 0)
+        {
+            Debug.Log("Combine " + prisms1Floors.Count + " prisms Slippery ...");
+
+            if (boxCollidersSlipperyParent == null)
+            {
+                boxCollidersSlipperyParent = new GameObject("Box Colliders Slippery Combined");
+                boxCollidersSlipperyParent.transform.parent = base.transform;
+                boxCollidersSlipperyParent.tag = "slippery";
+                boxCollidersSlipperyParent.layer = 11;
+            }
+
+            List<GameObject> objToCombine2 = new List<GameObject>();
+            List<int> indices2 = new List<int>();
+
+            objToCombine2.Clear();
+            indices2.Clear();
+
+            foreach (GameObject item in prisms1Floors)
+            {
+                objToCombine2.Add(item);
+                indices2.Add(0);
+
+                objToCombine2.Add(item);
+                indices2.Add(2);
+            }
+
+            foreach (GameObject item in prisms2Floors)
+            {
+                objToCombine2.Add(item);
+                indices2.Add(2);
+            }
+
+            foreach (GameObject item in prisms3Floors)
+            {
+                objToCombine2.Add(item);
+                indices2.Add(2);
+            }
+
+            foreach (GameObject item in prisms4Floors)
+            {
+                objToCombine2.Add(item);
+                indices2.Add(0);
+
+                objToCombine2.Add(item);
+                indices2.Add(2);
+            }
+
+            GameObject gameObject6 = this.PackGameObjects(objToCombine2, indices2);
+
+            objToCombine2.Clear();
+            indices2.Clear();
+
+            foreach (GameObject item in prisms1Floors)
+            {
+                objToCombine2.Add(item);
+                indices2.Add(1);
+            }
+
+            foreach (GameObject item in prisms2Floors)
+            {
+                objToCombine2.Add(item);
+                indices2.Add(0);
+
+                objToCombine2.Add(item);
+                indices2.Add(1);
+            }
+
+            GameObject gameObject7 = this.PackGameObjects(objToCombine2, indices2);
+
+            objToCombine2.Clear();
+            indices2.Clear();
+
+            foreach (GameObject item in prisms3Floors)
+            {
+                objToCombine2.Add(item);
+                indices2.Add(0);
+
+                objToCombine2.Add(item);
+                indices2.Add(1);
+            }
+
+            foreach (GameObject item in prisms4Floors)
+            {
+                objToCombine2.Add(item);
+                indices2.Add(1);
+            }
+
+            GameObject gameObject8 = this.PackGameObjects(objToCombine2, indices2);
+
+            List<GameObject> objToCombine = new List<GameObject>
+            {
+                gameObject6,
+                gameObject7,
+                gameObject8
+            };
+
+            GameObject gameObject5 = this.PackGameObjects(objToCombine, 0, false);
+            gameObject5.name = "Prisms Slippery Combined";
+            gameObject5.transform.parent = base.transform;
+            gameObject5.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            gameObject5.isStatic = true;
+
+            this.allCombinedObjects.Add(gameObject5);
+
+            foreach (GameObject item in prisms1Floors)
+            {
+                UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshFilter>());
+                UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshRenderer>());
+
+                item.transform.parent = boxCollidersSlipperyParent.transform;
+                item.isStatic = true;
+                allColliders.Add(item.GetComponent<BoxCollider>());
+            }
+
+            foreach (GameObject item in prisms2Floors)
+            {
+                UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshFilter>());
+                UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshRenderer>());
+
+                item.transform.parent = boxCollidersSlipperyParent.transform;
+                item.isStatic = true;
+
+                allColliders.Add(item.GetComponent<BoxCollider>());
+            }
+
+            foreach (GameObject item in prisms3Floors)
+            {
+                UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshFilter>());
+                UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshRenderer>());
+
+                item.transform.parent = boxCollidersSlipperyParent.transform;
+                item.isStatic = true;
+
+                allColliders.Add(item.GetComponent<BoxCollider>());
+            }
+
+            foreach (GameObject item in prisms4Floors)
+            {
+                UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshFilter>());
+                UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshRenderer>());
+
+                item.transform.parent = boxCollidersSlipperyParent.transform;
+                item.isStatic = true;
+
+                allColliders.Add(item.GetComponent<BoxCollider>());
+            }
+
+            UnityEngine.Object.DestroyImmediate(gameObject6);
+            UnityEngine.Object.DestroyImmediate(gameObject7);
+            UnityEngine.Object.DestroyImmediate(gameObject8);
+        }
+    }
+
+    private void CombineRampsFlat()
+    {
+        List<GameObject> objToCombine = new List<GameObject>();
+
+        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+
+        foreach (Transform transform in array)
+        {
+            bool flag = false;
+
+            if (transform.name == "RampFlat")
+            {
+                objToCombine.Add(transform.gameObject);
+                flag = true;
+            }
+
+            if (flag)
+            {
+                transform.gameObject.isStatic = false;
+            }
+        }
+
+        if (objToCombine.Count > 0)
+        {
+            Debug.Log("Combine " + objToCombine.Count + " rampsFlat ...");
+
+            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
+            GameObject gameObject2 = this.PackGameObjects(objToCombine, 1);
+            List<GameObject> objToCombine2 = new List<GameObject>
+            {
+                gameObject,
+                gameObject2
+            };
+            GameObject gameObject3 = this.PackGameObjects(objToCombine2, 0, false);
+            gameObject3.name = "Ramps Flat Combined";
+            gameObject3.transform.parent = base.transform;
+            gameObject3.layer = 11;
+            gameObject3.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            gameObject3.isStatic = true;
+            this.allCombinedObjects.Add(gameObject3);
+            // The MeshCollider is added after the combined mesh exists, so it takes that mesh from
+            // the MeshFilter. The ramp originals, including their colliders, are all destroyed.
+            allColliders.Add(gameObject3.AddComponent<MeshCollider>());
+
+            foreach (GameObject item in objToCombine)
+            {
+                UnityEngine.Object.DestroyImmediate(item);
+            }
+
+            UnityEngine.Object.DestroyImmediate(gameObject);
+            UnityEngine.Object.DestroyImmediate(gameObject2);
+        }
+    }
+
+    private void CombineRampsCurved()
+    {
+        List<GameObject> objToCombine = new List<GameObject>();
+
+        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+
+        foreach (Transform transform in array)
+        {
+            bool flag = false;
+
+            if (transform.name == "RampCurved")
+            {
+                objToCombine.Add(transform.gameObject);
+                flag = true;
+            }
+
+            if (flag)
+            {
+                transform.gameObject.isStatic = false;
+            }
+        }
+
+        if (objToCombine.Count > 0)
+        {
+            Debug.Log("Combine " + objToCombine.Count + " rampsCurved ...");
+
+            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
+            GameObject gameObject2 = this.PackGameObjects(objToCombine, 1);
+            List<GameObject> objToCombine2 = new List<GameObject>
+            {
+                gameObject,
+                gameObject2
+            };
+            GameObject gameObject3 = this.PackGameObjects(objToCombine2, 0, false);
+            gameObject3.name = "Ramps Curved Combined";
+            gameObject3.transform.parent = base.transform;
+            // Collider is added after packing, for the same reason as the flat ramps.
+            allColliders.Add(gameObject3.AddComponent<MeshCollider>());
+            gameObject3.layer = 11;
+            gameObject3.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            gameObject3.isStatic = true;
+            this.allCombinedObjects.Add(gameObject3);
+
+            foreach (GameObject item in objToCombine)
+            {
+                UnityEngine.Object.DestroyImmediate(item);
+            }
+
+            UnityEngine.Object.DestroyImmediate(gameObject);
+            UnityEngine.Object.DestroyImmediate(gameObject2);
+        }
+    }
+
+    private void CombineRampsCircular()
+    {
+        List<GameObject> objToCombine = new List<GameObject>();
+
+        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+
+        foreach (Transform transform in array)
+        {
+            bool flag = false;
+
+            if (transform.name == "RampCircular")
+            {
+                objToCombine.Add(transform.gameObject);
+                flag = true;
+            }
+
+            if (flag)
+            {
+                transform.gameObject.isStatic = false;
+            }
+        }
+
+        if (objToCombine.Count > 0)
+        {
+            Debug.Log("Combine " + objToCombine.Count + " rampsCircular ...");
+
+            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
+            GameObject gameObject2 = this.PackGameObjects(objToCombine, 1);
+            List<GameObject> objToCombine2 = new List<GameObject>
+            {
+                gameObject,
+                gameObject2
+            };
+            GameObject gameObject3 = this.PackGameObjects(objToCombine2, 0, false);
+            gameObject3.name = "Ramps Circular Combined";
+            gameObject3.transform.parent = base.transform;
+            allColliders.Add(gameObject3.AddComponent<MeshCollider>());
+            gameObject3.layer = 11;
+            gameObject3.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            gameObject3.isStatic = true;
+            this.allCombinedObjects.Add(gameObject3);
+
+            foreach (GameObject item in objToCombine)
+            {
+                UnityEngine.Object.DestroyImmediate(item);
+            }
+
+            UnityEngine.Object.DestroyImmediate(gameObject);
+            UnityEngine.Object.DestroyImmediate(gameObject2);
+        }
+    }
+
+    private void CombinePipes()
+    {
+        List<GameObject> objToCombine = new List<GameObject>();
+
+        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+
+        foreach (Transform transform in array)
+        {
+            bool flag = false;
+
+            // Any name starting with "Pipe" is taken, including names that merely share the
+            // prefix. Pipes keep their own colliders, which are only reparented; the capsule
+            // parent uses layer 13.
+            if (transform.name.StartsWith("Pipe"))
+            {
+                objToCombine.Add(transform.gameObject);
+                flag = true;
+            }
+
+            if (flag)
+            {
+                transform.gameObject.isStatic = false;
+            }
+        }
+
+        if (objToCombine.Count > 0)
+        {
+            Debug.Log("Combine " + objToCombine.Count + " pipes ...");
+
+            if (capsuleCollidersParent == null)
+            {
+                capsuleCollidersParent = new GameObject("Capsule Colliders Combined");
+                capsuleCollidersParent.transform.parent = base.transform;
+                capsuleCollidersParent.layer = 13;
+            }
+
+            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
+
+            gameObject.name = "Pipes Combined";
+            gameObject.transform.parent = base.transform;
+            gameObject.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            gameObject.isStatic = true;
+            this.allCombinedObjects.Add(gameObject);
+
+            foreach (GameObject item in objToCombine)
+            {
+                UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshFilter>());
+                UnityEngine.Object.DestroyImmediate(item.GetComponent<MeshRenderer>());
+
+                item.transform.parent = capsuleCollidersParent.transform;
+                item.isStatic = true;
+                allColliders.Add(item.GetComponent<Collider>());
+            }
+        }
+    }
+    private void CombineBumps()
+    {
+        List<GameObject> objToCombine = new List<GameObject>();
+
+        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+
+        foreach (Transform transform in array)
+        {
+            bool flag = false;
+
+            if (transform.name == "bump")
+            {
+                objToCombine.Add(transform.gameObject);
+                flag = true;
+            }
+
+            if (flag)
+            {
+                transform.gameObject.isStatic = false;
+            }
+        }
+
+        if (objToCombine.Count > 0)
+        {
+            Debug.Log("Combine " + objToCombine.Count + " bumps ...");
+
+            if (sphereCollidersParent == null)
+            {
+                sphereCollidersParent = new GameObject("Sphere Colliders Combined");
+                sphereCollidersParent.transform.parent = base.transform;
+                sphereCollidersParent.layer = 11;
+            }
+
+            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
+            gameObject.name = "Bumps Combined";
+            gameObject.transform.parent = base.transform;
+            gameObject.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            gameObject.isStatic = true;
+            this.allCombinedObjects.Add(gameObject);
+
+            foreach (GameObject item in objToCombine)
+            {
+                // Every "bump" must have a SphereCollider, which is read before the object is
+                // destroyed. Radius scales by localScale.x only, so it assumes uniform scale.
+                SphereCollider sphereCollider = item.GetComponent<SphereCollider>();
+
+                SphereCollider sphereCollider2 = sphereCollidersParent.AddComponent<SphereCollider>();
+
+                sphereCollider2.center = item.transform.TransformPoint(sphereCollider.center);
+                sphereCollider2.radius = sphereCollider.radius * item.transform.localScale.x;
+
+                UnityEngine.Object.DestroyImmediate(item);
+
+                allColliders.Add(sphereCollider2);
+            }
+        }
+    }
+
+    private void CombinePlatformHinge()
+    {
+        List<GameObject> objToCombine = new List<GameObject>();
+
+        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+
+        foreach (Transform transform in array)
+        {
+            bool flag = false;
+
+            if (transform.name == "Platform Hinge Base")
+            {
+                objToCombine.Add(transform.gameObject);
+                flag = true;
+            }
+
+            if (flag)
+            {
+                transform.gameObject.isStatic = false;
+            }
+        }
+
+        if (objToCombine.Count > 0)
+        {
+            Debug.Log("Combine " + objToCombine.Count + " Platform Hinge Bases ...");
+
+            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
+            gameObject.name = "Platform Hinge Base Combined";
+            gameObject.transform.parent = base.transform;
+            gameObject.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            gameObject.isStatic = true;
+            this.allCombinedObjects.Add(gameObject);
+
+            // Hinge bases are merged for drawing only. Destroying the originals removes any
+            // collider they had, and none is rebuilt.
+            foreach (GameObject item in objToCombine)
+            {
+                UnityEngine.Object.DestroyImmediate(item);
+            }
+        }
+    }
+
+    private void CombineTrampoline()
+    {
+        List<GameObject> objToCombine = new List<GameObject>();
+
+        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+
+        foreach (Transform transform in array)
+        {
+            bool flag = false;
+
+            if (transform.name == "TrampolineOutside")
+            {
+                objToCombine.Add(transform.gameObject);
+                flag = true;
+            }
+
+            if (flag)
+            {
+                transform.gameObject.isStatic = false;
+            }
+        }
+
+        if (objToCombine.Count > 0)
+        {
+            Debug.Log("Combine " + objToCombine.Count + " TrampolineOutside ...");
+
+            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
+            gameObject.name = "TrampolineOutside Combined";
+            gameObject.transform.parent = base.transform;
+            gameObject.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            gameObject.isStatic = true;
+            this.allCombinedObjects.Add(gameObject);
+
+            // Trampoline outsides are merged for drawing only. The originals' colliders go with
+            // them.
+            foreach (GameObject item in objToCombine)
+            {
+                UnityEngine.Object.DestroyImmediate(item);
+            }
+        }
+    }
+
+    private void CombinePlatformBalanceNuts()
+    {
+        List<GameObject> objToCombine = new List<GameObject>();
+
+        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+
+        foreach (Transform transform in array)
+        {
+            bool flag = false;
+
+            if (transform.name.StartsWith("Platform Balance Nut"))
+            {
+                objToCombine.Add(transform.gameObject);
+                flag = true;
+            }
+
+            if (flag)
+            {
+                transform.gameObject.isStatic = false;
+            }
+        }
+
+        if (objToCombine.Count > 0)
+        {
+            Debug.Log("Combine " + objToCombine.Count + " Balance Nuts ...");
+
+            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
+            GameObject gameObject2 = this.PackGameObjects(objToCombine, 1);
+            List<GameObject> objToCombine2 = new List<GameObject>
+            {
+                gameObject,
+                gameObject2
+            };
+            GameObject gameObject3 = this.PackGameObjects(objToCombine2, 0, false);
+            gameObject3.name = "Balance Nuts Combined";
+            gameObject3.transform.parent = base.transform;
+            gameObject3.layer = 11;
+            gameObject3.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            gameObject3.isStatic = true;
+            this.allCombinedObjects.Add(gameObject3);
+
+            // Balance nuts are merged with two slots each. No collider is rebuilt for them.
+            foreach (GameObject item in objToCombine)
+            {
+                UnityEngine.Object.DestroyImmediate(item);
+            }
+
+            UnityEngine.Object.DestroyImmediate(gameObject);
+            UnityEngine.Object.DestroyImmediate(gameObject2);
+        }
+    }
+
+    private void CombineRollerNuts()
+    {
+        List<GameObject> objToCombine = new List<GameObject>();
+
+        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+
+        foreach (Transform transform in array)
+        {
+            bool flag = false;
+
+            if (transform.name.StartsWith("Roller Nut"))
+            {
+                objToCombine.Add(transform.gameObject);
+                flag = true;
+            }
+
+            if (flag)
+            {
+                transform.gameObject.isStatic = false;
+            }
+        }
+
+        if (objToCombine.Count > 0)
+        {
+            Debug.Log("Combine " + objToCombine.Count + " Roller Nuts ...");
+
+            if (sphereCollidersParent == null)
+            {
+                sphereCollidersParent = new GameObject("Sphere Colliders Combined");
+                sphereCollidersParent.transform.parent = base.transform;
+                sphereCollidersParent.layer = 11;
+            }
+
+            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
+            gameObject.name = "Roller Nuts Combined";
+            gameObject.transform.parent = base.transform;
+            gameObject.layer = 11;
+            gameObject.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            gameObject.isStatic = true;
+            this.allCombinedObjects.Add(gameObject);
+
+            foreach (GameObject item in objToCombine)
+            {
+                SphereCollider sphereCollider = item.GetComponent<SphereCollider>();
+
+                SphereCollider sphereCollider2 = sphereCollidersParent.AddComponent<SphereCollider>();
+
+                sphereCollider2.center = item.transform.TransformPoint(sphereCollider.center);
+                // Roller nuts scale the radius by localScale.y, not x.
+                sphereCollider2.radius = sphereCollider.radius * item.transform.localScale.y;
+
+                UnityEngine.Object.DestroyImmediate(item);
+
+                allColliders.Add(sphereCollider2);
+            }
+        }
+    }
+
+    private void PrintObjectCount()
+    {
+        int objectCount = this.GetObjectCount();
+        Debug.Log(string.Concat(new object[]
+        {
+            "GameObjects in level '",
+            base.name,
+            "' = ",
+            objectCount,
+            " (before optimization = ",
+            this.cacheObjectCount,
+            ")"
+        }));
+    }
+
+    private void CacheObjectCount()
+    {
+        this.cacheObjectCount = this.GetObjectCount();
+    }
+
+    /// <summary>
+    /// Counts the level root and its active descendants. Taken before and after optimizing, so the
+    /// log shows the reduction.
+    /// </summary>
+    private int GetObjectCount()
+    {
+        return base.gameObject.GetComponentsInChildren<Transform>().Length;
+    }
+
+    /// <summary>
+    /// Same as the overload below, but each entry picks its own submesh slot. This lets one object
+    /// be listed twice to contribute two slots. In merged mode, the material still comes from the
+    /// first entry's slot, so every entry in the list must share that material for the result to
+    /// look right.
+    /// </summary>
+    public GameObject PackGameObjects(List<GameObject> gameObjects, List<int> subMeshIndexes, bool mergeSubMeshes = true)
+    {
+        GameObject gameObject = new GameObject("Packed Multiple");
+        CombineInstance[] array = new CombineInstance[gameObjects.Count];
+        MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>();
+        MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
+
+        Material[] materials = new Material[gameObjects.Count];
+
+        for (int i = 0; i < gameObjects.Count; i++)
+        {
+            MeshFilter component = gameObjects[i].GetComponent<MeshFilter>();
+
+            array[i].mesh = component.mesh;
+            array[i].subMeshIndex = subMeshIndexes[i];
+            // The world matrix bakes each piece's position, rotation and scale into the vertices.
+            // The result is only correct while the packed object sits at identity, which holds at
+            // the moment of combining because it is new and unparented.
+            array[i].transform = component.transform.localToWorldMatrix;
+
+            materials[i] = gameObjects[i].GetComponent<MeshRenderer>().sharedMaterial;
+        }
+
+        // Reading meshFilter.mesh on the new filter gives it a fresh mesh to combine into. The
+        // source meshes are read, not referenced, so the temporary pack objects can be destroyed
+        // afterwards.
+        meshFilter.mesh.CombineMeshes(array, mergeSubMeshes);
+
+        if (mergeSubMeshes)
+        {
+            meshRenderer.sharedMaterial = gameObjects[0].GetComponent<MeshRenderer>().sharedMaterials[subMeshIndexes[0]];
+        }
+        else
+        {
+            meshRenderer.sharedMaterials = materials;
+        }
+
+        return gameObject;
+    }
+
+    /// <summary>
+    /// Combines one submesh slot of every object into a single mesh on a new "Packed N" object.
+    /// With mergeSubMeshes true, everything ends up in one submesh and uses the material from slot
+    /// subMeshIndex of the first object. With false, each input becomes its own submesh, and
+    /// materials[i] lines up with submesh i. The list must not be empty, because gameObjects[0] is
+    /// read; every caller checks Count first.
+    /// </summary>
+    public GameObject PackGameObjects(List<GameObject> gameObjects, int subMeshIndex = 0, bool mergeSubMeshes = true)
+    {
+        GameObject gameObject = new GameObject("Packed " + subMeshIndex);
+        CombineInstance[] array = new CombineInstance[gameObjects.Count];
+        MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>();
+        MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
+
+        Material[] materials = new Material[gameObjects.Count];
+
+        for (int i = 0; i < gameObjects.Count; i++)
+        {
+            MeshFilter component = gameObjects[i].GetComponent<MeshFilter>();
+
+            if (component.mesh == null)
+            {
+                GameObject gameObjectTemp = Instantiate(gameObjects[i]);
+
+                gameObjectTemp.transform.parent = null;
+            }
+
+            // Reading MeshFilter.mesh rather than sharedMesh gives this object its own mesh
+            // instance, so the shared asset is never changed.
+            array[i].mesh = component.mesh;
+            array[i].subMeshIndex = subMeshIndex;
+            array[i].transform = component.transform.localToWorldMatrix;
+
+            materials[i] = gameObjects[i].GetComponent<MeshRenderer>().sharedMaterial;
+        }
+
+        meshFilter.mesh.CombineMeshes(array, mergeSubMeshes);
+
+        if (mergeSubMeshes)
+        {
+            // In merged mode, only the first object's material is kept. That is why callers pack
+            // one submesh index at a time: every object in the list then contributes the same
+            // slot.
+            meshRenderer.sharedMaterial = gameObjects[0].GetComponent<MeshRenderer>().sharedMaterials[subMeshIndex];
+        }
+        else
+        {
+            meshRenderer.sharedMaterials = materials;
+        }
+
+        return gameObject;
+    }
+
+    /// <summary>
+    /// Numbers the level's checkpoints 1..n. Checkpoints are ordered by placement depth first;
+    /// within the same depth, they are ordered by distance from the start, or from the last
+    /// checkpoint of the previous depth group.
+    /// </summary>
+    public void OrderCheckpoints()
+    {
+        ControllerCheckpointInstant[] checkPoints = gameObject.GetComponentsInChildren<ControllerCheckpointInstant>();
+
+        if (checkPoints == null || checkPoints.Length == 0)
+        {
+            Debug.Log("No checkpoints found!");
+
+            return;
+        }
+
+        Debug.Log("Found " + checkPoints.Length + " checkpoints");
+
+        List<ControllerCheckpointInstant> checkPointsList = new List<ControllerCheckpointInstant>();
+        List<int> checkPointSpaceList = new List<int>();
+
+        ControllerLevelStart levelStart = gameObject.GetComponentInChildren<ControllerLevelStart>();
+
+        // If the level has no ControllerLevelStart, distances for the first run are measured from
+        // the world origin.
+        Vector3 startPos = Vector3.zero;
+
+        if (levelStart != null)
+        {
+            startPos = levelStart.transform.position;
+        }
+
+        foreach (ControllerCheckpointInstant checkPoint in checkPoints)
+        {
+            RemoteControl remote = checkPoint.remoteControl;
+
+            // Checkpoints without a remote are left out of both lists, so they keep whatever
+            // checkpointNumber they already had.
+            if (remote == null)
+            {
+                Debug.Log("Did not find remote for " + checkPoint);
+
+                continue;
+            }
+
+            // Depth is the number of placementParent links above this checkpoint's remote. A
+            // remote with no placement parent has depth 0.
+            int distance = 0;
+
+            RemoteControl parent = remote.placementParent;
+
+            while (parent != null)
+            {
+                distance++;
+
+                parent = parent.placementParent;
+            }
+
+            checkPointsList.Add(checkPoint);
+            checkPointSpaceList.Add(distance);
+        }
+
+        // First pass: a bubble sort by placement depth that moves the depth list and the
+        // checkpoint list in step. It swaps only when strictly less, so equal depths keep the
+        // order GetComponentsInChildren returned. That order is the hierarchy order, and the
+        // distance pass later refines it.
+        for (int i = 0; i < checkPointsList.Count; i++)
+        {
+            for (int j = 1; j < checkPointsList.Count; j++)
+            {
+                if (checkPointSpaceList[j] < checkPointSpaceList[j - 1])
+                {
+                    int temp = checkPointSpaceList[j - 1];
+
+                    checkPointSpaceList[j - 1] = checkPointSpaceList[j];
+                    checkPointSpaceList[j] = temp;
+
+                    ControllerCheckpointInstant tempChk = checkPointsList[j - 1];
+
+                    checkPointsList[j - 1] = checkPointsList[j];
+                    checkPointsList[j] = tempChk;
+                }
+            }
+        }
+
+        // Second pass: walks runs of equal depth and orders each run by straight-line distance
+        // from startPos. After a run is handled, i jumps to the run's last index, and the loop's
+        // i++ lands on the first checkpoint of the next run. A run of one is left as it is and
+        // does not move startPos.
+        for (int i = 0; i < checkPointsList.Count - 1; i++)
+        {
+            // Scans forward while depth equals depth[i]. Example: depths [0,1,1,1,2] with i = 1
+            // stops the scan at 4.
+            int firstIndex = i + 1;
+
+            while (firstIndex < checkPointsList.Count && checkPointSpaceList[firstIndex] == checkPointSpaceList[i])
+            {
+                firstIndex++;
+            }
+
+            // Steps back onto the last index of the run. In the example, firstIndex becomes 3, so
+            // the run covers indices 1..3.
+            firstIndex--;
+
+            if (firstIndex != i)
+            {
+                // Repeated bubble passes over indices i..firstIndex only, so checkpoints of other
+                // depths never move. One pass per element is enough to fully order the run.
+                for (int j = i; j <= firstIndex; j++)
+                {
+                    for (int k = i + 1; k <= firstIndex; k++)
+                    {
+                        // Distances are measured again on every comparison instead of being
+                        // cached, so they always follow the swapped list.
+                        float prevDistance = Vector3.Distance(checkPointsList[k - 1].transform.position, startPos);
+
+                        float currentDistance = Vector3.Distance(checkPointsList[k].transform.position, startPos);
+
+                        if (currentDistance < prevDistance)
+                        {
+                            int temp = checkPointSpaceList[k - 1];
+
+                            checkPointSpaceList[k - 1] = checkPointSpaceList[k];
+                            checkPointSpaceList[k] = temp;
+
+                            ControllerCheckpointInstant tempChk = checkPointsList[k - 1];
+
+                            checkPointsList[k - 1] = checkPointsList[k];
+                            checkPointsList[k] = tempChk;
+                        }
+                        else if (currentDistance == prevDistance)
+                        {
+                            Vector3 pos1 = checkPointsList[k - 1].transform.position;
+                            Vector3 pos2 = checkPointsList[k].transform.position;
+
+                            if (pos2.x < pos1.x)
+                            {
+                                int temp = checkPointSpaceList[k - 1];
+
+                                checkPointSpaceList[k - 1] = checkPointSpaceList[k];
+                                checkPointSpaceList[k] = temp;
+
+                                ControllerCheckpointInstant tempChk = checkPointsList[k - 1];
+
+                                checkPointsList[k - 1] = checkPointsList[k];
+                                checkPointsList[k] = tempChk;
+                            }
+                            else
+                            {
+                                if (pos2.y < pos1.y)
+                                {
+                                    int temp = checkPointSpaceList[k - 1];
+
+                                    checkPointSpaceList[k - 1] = checkPointSpaceList[k];
+                                    checkPointSpaceList[k] = temp;
+
+                                    ControllerCheckpointInstant tempChk = checkPointsList[k - 1];
+
+                                    checkPointsList[k - 1] = checkPointsList[k];
+                                    checkPointsList[k] = tempChk;
+                                }
+                                else
+                                {
+                                    if (pos2.z < pos1.z)
+                                    {
+                                        int temp = checkPointSpaceList[k - 1];
+
+                                        checkPointSpaceList[k - 1] = checkPointSpaceList[k];
+                                        checkPointSpaceList[k] = temp;
+
+                                        ControllerCheckpointInstant tempChk = checkPointsList[k - 1];
+
+                                        checkPointsList[k - 1] = checkPointsList[k];
+                                        checkPointsList[k] = tempChk;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+
+                // The next run is ordered by distance from the farthest checkpoint of this run,
+                // not from the level start. This chains the numbering along the path.
+                startPos = checkPointsList[firstIndex].transform.position;
+                i = firstIndex;
+            }
+        }
+
+        // Numbering is 1-based and follows the final list order.
+        for (int i = 0; i < checkPointsList.Count; i++)
+        {
+            checkPointsList[i].checkPointNumber = i + 1;
+
+            Debug.Log("setting " + checkPointsList[i] + " to " + (i + 1));
+        }
+    }
+}
