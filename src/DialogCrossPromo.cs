@@ -116,7 +116,7 @@ public class DialogCrossPromo : GenericDialog
 
 
 
-		AppsFlyer.trackAndOpenStore("RemoteVariables.crossPromoURL_android", crossPromoCampaignID, customParams);
+		AppsFlyer.trackAndOpenStore(appsFlyerEvoAppId, crossPromoCampaignID, customParams);
 
 		Application.OpenURL(RemoteVariables.crossPromoURL_android);
 

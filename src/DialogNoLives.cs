@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using DG.Tweening;
-using Teltavex.AdManager;
+using static Teltavex.AdManager;
 
 /// <summary>
 /// Dialog shown when the player has no lives left; offers buying a pack, a rewarded video, the
@@ -238,7 +238,7 @@ public class DialogNoLives : GenericDialog
 		}
 
 		// isBusy stays true until the ad closes, blocking other buttons while the video runs.
-		UserInterface.GetInstance().ShowLoading(delay:0.8f);
+		UserInterface.GetInstance().ShowLoading(fadeDuration:0.8f);
 		adAlreadyClosed = false;
 		rewardAlreadyReceived = false;
 		isBusy = true;

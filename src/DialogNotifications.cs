@@ -255,7 +255,7 @@ public class DialogNotifications : GenericDialog
 				UserInterface.GetInstance().OpenModalDialog(dialogNotificationsError);
                 return;
             }
-			UserInterface.GetInstance().ShowLoading(delay:0.8f);
+			UserInterface.GetInstance().ShowLoading(fadeDuration:0.8f);
 			// isBusy stays true until the share callback or the list refresh after the reward.
 			isBusy = true;
 			sharePlatform = SocialManager.SharePlatform.Facebook;        
@@ -271,7 +271,7 @@ public class DialogNotifications : GenericDialog
 				UserInterface.GetInstance().OpenModalDialog(dialogNotificationsError);
                 return;
             }
-			UserInterface.GetInstance().ShowLoading(delay:0.8f);
+			UserInterface.GetInstance().ShowLoading(fadeDuration:0.8f);
 			isBusy = true;
 			sharePlatform = SocialManager.SharePlatform.Twitter;        
 			Economy.Share(SocialManager.SharePlatform.Twitter, true);
@@ -286,7 +286,7 @@ public class DialogNotifications : GenericDialog
 				UserInterface.GetInstance().OpenModalDialog(dialogNotificationsError);
                 return;
             }
-			UserInterface.GetInstance().ShowLoading(delay:0.8f);
+			UserInterface.GetInstance().ShowLoading(fadeDuration:0.8f);
 			isBusy = true;
 			adAlreadyClosed = false;
 			rewardAlreadyReceived = false;

@@ -2140,6 +2140,10 @@ public class Economy : MonoBehaviour
 			playTimeTimer.PlayTimeTriggerEvent += PlayTimeChanged;
 			playTimeTimer.StartTimer();
 		}
+		else
+		{
+			StartPlayTimeTimer();
+		}
 	}
 
 	private void StartPlayTimeTimer()

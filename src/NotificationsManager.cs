@@ -372,7 +372,8 @@ public class NotificationsManager {
         public bool IsReady()
         {
             // Example: with the rewarded ad's limit of 10, a dailyCount of 10 keeps it not ready
-            // whatever the cooldown.
+            // whatever the cooldown, until a new UTC date resets the count.
+            CheckForDailyLimitReset();
             if (dailyLimit > 0 && dailyCount >= dailyLimit)
             {
                 return false;

@@ -37,5 +37,8 @@ public class PresetsCheckPoint : MonoBehaviour
 
     public void SetupControllerSpawn(Object prefab)
     {
+        controllerSpawn = ((GameObject)Instantiate(prefab)).GetComponent<ControllerCheckPointSpawn>();
+        controllerSpawn.platformRC = gameObject.GetComponent<RemoteControl>();
+        controllerSpawn.SetupRemoteControl();
     }
 }

@@ -14,6 +14,10 @@ public enum ABTestSegments
 public enum AppState
 {
     unknown = -1,
+    none = -2,
+    startup = -3,
+    boot = -4,
+    indexTest = -5,
     init = 0,
     loading = 1,
     menu = 11,
@@ -64,6 +68,8 @@ public enum LevelLoadStates
 public enum AppBackgroundReason 
 {
     Unknown = 0,
+    NONE = Unknown,
+    Other = 7,
     Ad = 1,
     RewardedAd = 2,
     Twitter = 3,
@@ -88,7 +94,8 @@ public enum MusicMode
 public enum OffsetUnits
 {
     ScreenUnits,
-    SpriteUnits
+    SpriteUnits,
+    ScreenSize
 }
 
 public enum RollingMode
@@ -131,6 +138,8 @@ public enum BoxAlignment
     RightOut
 }
 
+namespace Teltavex
+{
 public enum TrackingNetwork
 {
     Kochava = 0,
@@ -138,8 +147,6 @@ public enum TrackingNetwork
     Undefined
 }
 
-namespace Teltavex
-{
     public enum AdType
     {
         Unknown = 0,
@@ -268,7 +275,8 @@ namespace GDPR
     public enum ConsentStatus
     {
         success,
-        fail
+        fail,
+        Accepted
     }
 
     public enum App
