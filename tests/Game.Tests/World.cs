@@ -90,6 +90,7 @@ public static class World
 			}
 		}
 		Application.persistentDataPath = folder;
+		GameAnalyticsSDK.GameAnalytics.RegisterSettingsPrefab();
 	}
 
 	public static T Private<T>(object target, string name)
