@@ -14,11 +14,11 @@ public enum ABTestSegments
 public enum AppState
 {
     unknown = -1,
-    none = -2,
-    startup = -3,
-    boot = -4,
-    indexTest = -5,
     init = 0,
+    none = init,
+    startup = init,
+    boot = init,
+    indexTest = init,
     loading = 1,
     menu = 11,
     game = 21

@@ -24,6 +24,7 @@ namespace DG.Tweening
 
 		internal Tween()
 		{
+			unscaled = DOTween.defaultTimeScaleIndependent;
 			DOTween.Add(this);
 		}
 
@@ -134,6 +135,9 @@ namespace DG.Tweening
 	{
 		internal static readonly List<Tween> tweens = new List<Tween>();
 		static DOTweenComponent host;
+		// As the game's DOTween settings have it: tweens run on unscaled time, so dialogs fade in and
+		// out while the game is paused (Time.timeScale 0).
+		public static bool defaultTimeScaleIndependent = true;
 
 		public static void Init(bool recycleAllByDefault, bool useSafeMode, LogBehaviour logBehaviour) { }
 		public static void SetTweensCapacity(int tweenersCapacity, int sequencesCapacity) { }
