@@ -33,6 +33,7 @@ namespace Play
 					case "swipe": Touches(V(a, 1), V(a, 3), 6); return "";
 					case "click": return Click(Find(a[1]), a[2], a.Length > 3 ? a[3] : null);
 					case "contact": return Contact(Find(a[1]));
+					case "leave": return Contact(Find(a[1]), "Exit");
 					case "key":
 						if (a[1] != "escape") return "unknown key " + a[1];
 						Input.SetKey(KeyCode.Escape, true); Host.Frame(); Input.SetKey(KeyCode.Escape, false); Host.Frame();
@@ -85,17 +86,19 @@ namespace Play
 			return t.gameObject;
 		}
 
-		// What a button's wiring does: METHOD on the component of OBJECT that has it, with ARG (or the
-		// object's own component for a parameter such as a Button).
+		// What a button's wiring does: METHOD on the component of OBJECT (or else of its nearest
+		// ancestor) that has it, with ARG (or the parameter's default, or the object's own component for
+		// a parameter such as a Button).
 		public static string Click(GameObject g, string method, string arg)
 		{
-			foreach (Component c in g.GetComponents<MonoBehaviour>())
+			for (Transform o = g.transform; o != null; o = o.parent)
+			foreach (Component c in o.GetComponents<MonoBehaviour>())
 				foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(x => x.Name == method))
 				{
 					ParameterInfo[] p = m.GetParameters();
 					if (p.Length > 1 && !p.Skip(1).All(x => x.HasDefaultValue) || p.Length == 0 && arg != null) continue;
 					object[] v = p.Select(x => x.HasDefaultValue ? x.DefaultValue : null).ToArray();
-					if (p.Length > 0) v[0] = Arg(p[0].ParameterType, arg, g);
+					if (p.Length > 0 && !(arg == null && p[0].HasDefaultValue)) v[0] = Arg(p[0].ParameterType, arg, g);
 					object r = m.Invoke(c, v);
 					if (r is IEnumerator e) ((MonoBehaviour)c).StartCoroutine(e);
 					return "";
@@ -111,21 +114,21 @@ namespace Play
 			return Convert.ChangeType(s, t, ci);
 		}
 
-		// The ball touches g: a trigger hears OnTriggerEnter(ball's collider), a solid part
-		// OnCollisionEnter; the ball hears the same from its side.
-		public static string Contact(GameObject g)
+		// The ball touches g (or leaves it, with phase "Exit"): a trigger hears OnTriggerEnter(ball's
+		// collider), a solid part OnCollisionEnter; the ball hears the same from its side.
+		public static string Contact(GameObject g, string phase = "Enter")
 		{
 			GameObject ball = BallBehaviour.GetInstance().gameObject;
 			Collider c = g.GetComponent<Collider>();
 			if (c != null && c.isTrigger)
 			{
-				g.SendMessage("OnTriggerEnter", ball.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
-				ball.SendMessage("OnTriggerEnter", c, SendMessageOptions.DontRequireReceiver);
+				g.SendMessage("OnTrigger" + phase, ball.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
+				ball.SendMessage("OnTrigger" + phase, c, SendMessageOptions.DontRequireReceiver);
 			}
 			else
 			{
-				g.SendMessage("OnCollisionEnter", new Collision(ball), SendMessageOptions.DontRequireReceiver);
-				ball.SendMessage("OnCollisionEnter", new Collision(g), SendMessageOptions.DontRequireReceiver);
+				g.SendMessage("OnCollision" + phase, new Collision(ball), SendMessageOptions.DontRequireReceiver);
+				ball.SendMessage("OnCollision" + phase, new Collision(g), SendMessageOptions.DontRequireReceiver);
 			}
 			Host.Frame();
 			return "";
@@ -148,7 +151,7 @@ namespace Play
 			s.Append("app " + Globals.appState + ", game " + Game.gameState + ", level " + Game.currentLevelNumber + ", time " + Game.levelTime.ToString("0.00", ci));
 			s.Append(", lives " + Economy.lives + ", points " + Economy.totalPoints + ", wildcards " + Economy.wildcards);
 			if (Globals.appState == AppState.game && BallBehaviour.GetInstance() is BallBehaviour b) s.Append(", ball at " + P(b.transform.position));
-			foreach (GenericDialog d in Object.FindObjectsOfType<GenericDialog>().Where(d => d.GetType().Name.StartsWith("Dialog") || d.GetType() == typeof(GenericDialog) || d.name.StartsWith("bubble")))
+			foreach (GenericDialog d in Object.FindObjectsOfType<GenericDialog>().Where(d => d.GetType().Name.StartsWith("Dialog") || d.GetType() == typeof(GenericDialog) || d.name.StartsWith("bubble") || d is ButtonNotifications && d.alpha > 0))
 			{
 				s.Append("\ndialog " + d.GetType().Name + " (" + d.name + ")");
 				if (d.GetType().GetField("titlePoints")?.GetValue(d) is Image[] stars) s.Append(" stars " + stars.Count(x => x.color == Color.white));

@@ -156,8 +156,10 @@ namespace Play
 				if (depth >= MaxDepth) return null;
 				GameObject g = Child(parent, name);
 				Component c = t == typeof(Transform) ? g.transform : Add(g, t);
-				// Dialogs and bubbles are saved at alpha 0, so their Start hides them.
-				if (c is GenericDialog) g.GetComponent<CanvasGroup>().alpha = 0;
+				// Dialogs and bubbles are saved at alpha 0, so their Start hides them; the notifications
+				// button and the notification rows are saved shown, each row with its notification.
+				if (c is GenericDialog && !(c is ButtonNotifications || c is NotificationItem)) g.GetComponent<CanvasGroup>().alpha = 0;
+				if (c is NotificationItem n) n.notificationName = name == "notificationLives" ? NotificationsManager.NotificationName.DailyReward : Enum.Parse<NotificationsManager.NotificationName>(name.Substring(12));
 				Fill(root, c, depth + 1);
 				return c;
 			}
@@ -185,12 +187,22 @@ namespace Play
 			var sl = map.GetComponent<ScrollLevels>();
 			sl.canvasGroup = map.GetComponent<CanvasGroup>();
 			sl.scrollController = Child(map.transform, "Scroll", typeof(ScrollRect), typeof(ScrollRectController)).GetComponent<ScrollRectController>();
+			// A screen-wide viewport over a content row that holds the arenas side by side, a screen wide each.
+			var sr = sl.scrollController.scrollRect = sl.scrollController.GetComponent<ScrollRect>();
+			sr.viewport = (RectTransform)sr.transform;
+			sr.viewport.pivot = new Vector2(0, 0.5f);
+			sr.viewport.sizeDelta = new Vector2(Screen.width, Screen.height);
 			int count = Globals.levelsCount / 6;
+			sr.content = (RectTransform)Child(sr.viewport, "Content").transform;
+			sr.content.pivot = sr.viewport.pivot;
+			sr.content.sizeDelta = new Vector2((count + 2) * Screen.width, Screen.height);
 			sl.arenas = new Arena[count + 2];
 			for (int a = 0; a <= count + 1; a++)
 			{
 				Type t = a == 0 ? typeof(ArenaTutorial) : a <= count ? typeof(ArenaLevel) : typeof(ArenaSoon);
-				var arena = sl.arenas[a] = (Arena)Child(sl.scrollController.transform, "Arena", t).GetComponent(t);
+				var arena = sl.arenas[a] = (Arena)Child(sr.content, "Arena", t).GetComponent(t);
+				((RectTransform)arena.transform).sizeDelta = sr.viewport.sizeDelta;
+				((RectTransform)arena.transform).anchoredPosition = new Vector2((a + 0.5f) * Screen.width, 0);
 				arena.arenaNumber = a;
 				int slots = a == 0 ? 0 : 6;
 				arena.levelsBg = new Image[slots]; arena.levelsPoints = new Image[slots]; arena.levelsWildcards = new Image[slots];
@@ -246,6 +258,7 @@ namespace Play
 			GameObject box = Child(cp.transform, "Trigger", typeof(BoxCollider), typeof(CheckPointOnContact));
 			box.GetComponent<BoxCollider>().isTrigger = true;
 			cc.triggerBox = box;
+			cc.spawnPoint = Child(cp.transform, "Spawn", typeof(ControllerCheckPointSpawn));
 			GameObject sp = Root("CheckPoint Spawn", typeof(ControllerCheckPointSpawn));
 			Resources.Register("Editor/" + sp.name, cc.controllerSpawnPrefab = sp);
 			GameObject tr = Child(t, "Trampoline", typeof(ControllerTrampoline));

@@ -39,13 +39,13 @@ public class ControllerGeneric : MonoBehaviour
 	{
 	}
 
-	// The handle: a scene object with a MeshRenderer (its placement bounds) and a RemoteControl
-	// that points back at this part. The renderer comes first, since RemoteControl reads it in
-	// OnEnable.
+	// The handle: a unit cube, whose renderer's bounds (the handle's scale) are its placement
+	// bounds, and a RemoteControl that points back at this part. The renderer comes first, since
+	// RemoteControl reads it in OnEnable.
 	public void InitRemoteControl()
 	{
-		GameObject handle = new GameObject("RC ");
-		handle.AddComponent<MeshRenderer>();
+		GameObject handle = GameObject.CreatePrimitive(PrimitiveType.Cube);
+		handle.name = "RC ";
 		remoteControl = handle.AddComponent<RemoteControl>();
 		remoteControl.controller = gameObject;
 	}

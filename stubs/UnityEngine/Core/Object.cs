@@ -8,6 +8,7 @@ namespace UnityEngine
 {
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 	[Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
 	public class Object
 	{
@@ -99,6 +100,17 @@ namespace UnityEngine
 		public T GetComponentInParent<T>() { for (Transform t = transform; !(t is null); t = t.hP) { T r = t.hGo.GetComponent<T>(); if (r != null) return r; } return default; }
 
 		public static GameObject Find(string name) => Host.objs.FirstOrDefault(g => !g.hDead && g.name == name && g.activeInHierarchy);
+
+		// A unit cube (every type gives the cube) with its renderer and box collider, as Unity makes it.
+		public static GameObject CreatePrimitive(PrimitiveType type)
+		{
+			var g = new GameObject(type.ToString(), typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider));
+			var m = new Mesh { name = type.ToString() };
+			m.vertices = Enumerable.Range(0, 8).Select(i => new Vector3((i & 1) - 0.5f, (i >> 1 & 1) - 0.5f, (i >> 2) - 0.5f)).ToArray();
+			m.triangles = new[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
+			g.GetComponent<MeshFilter>().sharedMesh = m;
+			return g;
+		}
 
 		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);

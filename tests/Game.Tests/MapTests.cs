@@ -1,0 +1,158 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The menu's map of arenas and levels, and a second start on the same device.</summary>
+public class MapTests
+{
+	static UserInterface UI => UserInterface.GetInstance();
+	static ScrollLevels Map => UI.scrollLevels;
+	static SpriteManager Sprites => SpriteManager.GetInstance();
+	static float ScrollPosition => Map.scrollController.scrollRect.horizontalNormalizedPosition;
+
+	// From the menu through level n, on the Gate after the given seconds, back to the menu's first frame.
+	static void Finish(int level, float seconds, params string[] play)
+	{
+		Player.Do(new[] { "click \"button level " + level + "\" OnButton", "wait 0.3" }.Concat(play.Length > 0 ? play : new[] { "click dialogPlayPoints OnButtonPlay" })
+			.Concat(new[] { "wait 1.5", "swipe 540 400 540 1400", "wait " + seconds, "contact Gate", "wait 2", "click UI OnButtonDialogsOutsideCloser", "click dialogFinish OnButtonMenu" }).ToArray());
+	}
+
+	// A device whose saved progress holds levels 1, 2, ... finished with these records (and their points), started again.
+	static void Saved(params float[] records)
+	{
+		string folder = Player.NewDevice();
+		for (int i = 0; i < records.Length; i++)
+		{
+			Economy.LevelData data = Economy.GetLevelData(i + 1);
+			data.record = records[i];
+			data.currentPoints = Economy.GetNumberOfPointsForTime(i + 1, records[i]);
+		}
+		Economy.Save();
+		Player.Restart(folder);
+	}
+
+	// What the menu shows after tapping level n; the dialog is closed again.
+	static string Tap(int level)
+	{
+		string shown = Player.Do("click \"button level " + level + "\" OnButton", "wait 0.3", "show");
+		Player.Do("click UI OnButtonDialogsOutsideCloser", "wait 0.3");
+		return shown;
+	}
+
+	static Sprite Icon(Button button) => button.transform.GetChild(0).GetComponent<Image>().sprite;
+
+	// Frames until the map's animations end: each sprite that the level's points marker steps through.
+	static List<Sprite> PointsSteps(int level)
+	{
+		Image marker = Map.arenas[(level - 1) / 6 + 1].levelsPoints[(level - 1) % 6];
+		var steps = new List<Sprite>();
+		for (int i = 0; i < 600 && (steps.Count == 0 || Map.isAnimating); i++)
+		{
+			Player.Do("frame");
+			if (Map.isAnimating && (steps.Count == 0 || steps.Last() != marker.sprite))
+				steps.Add(marker.sprite);
+		}
+		return steps;
+	}
+
+	[Fact]
+	public void ASecondStartContinuesWhereTheFirstLeft()
+	{
+		string folder = Player.NewDevice();
+		Finish(1, 2);
+		Finish(2, 2, "click dialogPlayPoints OnButtonPlayWildcard", "wait 0.3", "click dialogPlayWildcardActivate OnButtonYes");
+		Player.Do("wait 2", "click buttonSound OnButtonSound", "click buttonMusic OnButtonMusic");
+
+		Player.Restart(folder);
+		string menu = Player.Do("show");
+		Assert.StartsWith("app menu, game NoGame, level -1, time 0.00, lives 99, points 10, wildcards 4\n", menu);
+		Assert.DoesNotContain("dialog Dialog", menu);
+		Assert.Contains("dialog DialogPlayRecord (dialogPlayRecord) | titleLabel: 关卡 1 | currentTimeMinSec: 00:02.", Tap(1));
+		Assert.Equal(Sprites.spriteSoundOff, Icon(UI.buttonSound));
+		Assert.Equal(Sprites.spriteMusicOff, Icon(UI.buttonMusic));
+	}
+
+	[Fact]
+	public void TappingALevelOpensWhatItsProgressAllows()
+	{
+		Saved(2);
+		Assert.Contains("dialog DialogLockedLevel", Tap(3));
+		Assert.Contains("dialog DialogPlayPoints (dialogPlayPoints) stars 0 | titleLabel: 关卡 2", Tap(2));
+		Assert.Contains("dialog DialogPlayRecord (dialogPlayRecord) | titleLabel: 关卡 1", Tap(1));
+		// Arena 2 wants 15 points: its levels and its own button do nothing.
+		Assert.DoesNotContain("dialog Dialog", Tap(7));
+		Assert.DoesNotContain("dialog Dialog", Player.Do("click \"Arena 2\" OnButtonArena", "wait 0.3", "show"));
+	}
+
+	[Fact]
+	public void TheMapShowsEachArenaWithItsLevelsPointsAndLockFromTheSavedProgress()
+	{
+		Saved(2, 30);
+		ArenaLevel first = (ArenaLevel)Map.arenas[1], second = (ArenaLevel)Map.arenas[2];
+		Assert.Equal("8", first.centerUnlockedLabel.text);
+		Assert.False(first.centerLockedLock.gameObject.activeSelf);
+		Assert.Equal(Sprites.spriteLevelFreePlay, first.levelsBg[0].sprite);
+		Assert.True(first.levelsWildcards[0].gameObject.activeSelf);
+		Assert.Equal(Sprites.spritePoints[3], first.levelsPoints[1].sprite);
+		Assert.True(first.levelsPoints[1].gameObject.activeSelf);
+		Assert.Equal(Sprites.spriteLevelPlayed, first.levelsBg[2].sprite);
+		Assert.Equal(Sprites.spriteLevelUnplayable, first.levelsBg[3].sprite);
+
+		Assert.Equal("15", second.centerLockedLabel.text);
+		Assert.True(second.centerLockedLock.gameObject.activeSelf);
+		Assert.Equal(Sprites.spriteLevelLocked, second.levelsBg[0].sprite);
+		Assert.False(second.levelsPoints[0].gameObject.activeSelf);
+
+		// Centered on arena 1 (of 11 screens), where level 3, the next to play, pulses.
+		Assert.Equal(0.1f, ScrollPosition, 3);
+		Assert.False(Map.arenas[3].isVisible);
+		Assert.True(first.isVisible);
+		Assert.Same(first.levelsBg[2].rectTransform, World.Private<RectTransform>(UI, "highlightRect"));
+	}
+
+	[Fact]
+	public void AnArenaOpensAtItsPointsOrWithTheUnlockPurchase()
+	{
+		Saved(2, 2, 2);
+		Assert.False(Map.arenas[2].lockedAspect);
+		Assert.True(Map.arenas[3].lockedAspect);
+		Assert.Contains("dialog DialogLockedLevel", Tap(7));
+		Assert.DoesNotContain("dialog Dialog", Tap(13));
+
+		UnityEngine.Purchasing.StoreStandIn.CompletePurchase("Unlock");
+		Player.Do("wait 5");
+		Assert.All(Map.arenas.Skip(1).Take(Globals.arenaCount), a => Assert.False(a.lockedAspect));
+		Assert.Contains("dialog DialogPlayPoints (dialogPlayPoints) stars 0 | titleLabel: 关卡 19", Tap(19));
+	}
+
+	[Fact]
+	public void BackFromALevelTheMapScrollsToItAndStepsUpItsPoints()
+	{
+		Saved(15, 2, 2, 2, 2, 2);
+		Assert.Equal(0.2f, ScrollPosition, 3);
+
+		Finish(1, 10);
+		Assert.Equal(new[] { Sprites.spritePoints[3], Sprites.spritePoints[4] }, PointsSteps(1));
+		Assert.Equal(0.1f, ScrollPosition, 3);
+		string menu = Player.Do("wait 1", "show");
+		Assert.StartsWith("app menu, game NoGame, level -1, time 0.00, lives 99, points 29, wildcards 5\n", menu);
+		Assert.DoesNotContain("dialog Dialog", menu);
+	}
+
+	[Fact]
+	public void PointsThatCrossAnArenasThresholdUnlockItAndAwardItsWildcard()
+	{
+		Saved(15, 2, 2, 2, 2, 2);
+		Assert.True(Map.arenas[3].lockedAspect);
+
+		Finish(1, 2);
+		Assert.Equal(new[] { Sprites.spritePoints[3], Sprites.spritePoints[4], Sprites.spritePoints[5] }, PointsSteps(1));
+		string shown = Player.Do("wait 2", "show");
+		Assert.False(Map.arenas[3].lockedAspect);
+		Assert.Equal(0.3f, ScrollPosition, 3);
+		Assert.Contains("wildcards 6\n", shown);
+		Assert.Contains("dialog DialogWildcardAwarded (dialogWildcardAwarded) | textQuantity: 1 | infoLine2: free play card.", shown);
+	}
+}
