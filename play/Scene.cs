@@ -175,7 +175,8 @@ namespace Play
 		}
 
 		// "UI": the canvas with UserInterface, its dialogs and displays, and the map of arenas (the
-		// tutorial arena, one per six levels, and the one still to come), each arena with six level slots.
+		// tutorial arena, one per six levels, the cross-promotion banner and the one still to come),
+		// each level arena with six level slots.
 		static GameObject UI()
 		{
 			GameObject ui = new GameObject("UI");
@@ -195,16 +196,16 @@ namespace Play
 			int count = Globals.levelsCount / 6;
 			sr.content = (RectTransform)Child(sr.viewport, "Content").transform;
 			sr.content.pivot = sr.viewport.pivot;
-			sr.content.sizeDelta = new Vector2((count + 2) * Screen.width, Screen.height);
-			sl.arenas = new Arena[count + 2];
-			for (int a = 0; a <= count + 1; a++)
+			sr.content.sizeDelta = new Vector2((count + 3) * Screen.width, Screen.height);
+			sl.arenas = new Arena[count + 3];
+			for (int a = 0; a <= count + 2; a++)
 			{
-				Type t = a == 0 ? typeof(ArenaTutorial) : a <= count ? typeof(ArenaLevel) : typeof(ArenaSoon);
+				Type t = a == 0 ? typeof(ArenaTutorial) : a <= count ? typeof(ArenaLevel) : a == count + 1 ? typeof(ArenaCrossPromo) : typeof(ArenaSoon);
 				var arena = sl.arenas[a] = (Arena)Child(sr.content, "Arena", t).GetComponent(t);
 				((RectTransform)arena.transform).sizeDelta = sr.viewport.sizeDelta;
 				((RectTransform)arena.transform).anchoredPosition = new Vector2((a + 0.5f) * Screen.width, 0);
 				arena.arenaNumber = a;
-				int slots = a == 0 ? 0 : 6;
+				int slots = a == 0 || a == count + 1 ? 0 : 6;
 				arena.levelsBg = new Image[slots]; arena.levelsPoints = new Image[slots]; arena.levelsWildcards = new Image[slots];
 				arena.levelsTitle = new Text[slots]; arena.levelsButton = new ButtonLevel[slots];
 				for (int i = 0; i < slots; i++)

@@ -41,6 +41,27 @@ public class ScrollLevels : MonoBehaviour
 			arenas[i].UpdateVisibility();
 		}
 		UpdateSpecialOffer();
+		ScrollRectController.ScrollArrivedEvent += OnScrollingFinish;
+		ScrollRectController.ScrollDragEndEvent += OnScrollingFinish;
+	}
+
+	void OnDestroy()
+	{
+		ScrollRectController.ScrollArrivedEvent -= OnScrollingFinish;
+		ScrollRectController.ScrollDragEndEvent -= OnScrollingFinish;
+	}
+
+	// Where the map comes to rest with the cross-promotion banner in full view, the banner records
+	// its impression.
+	void OnScrollingFinish()
+	{
+		for (int i = 0; i < arenas.Length; i++)
+		{
+			if (arenas[i] is ArenaCrossPromo)
+			{
+				((ArenaCrossPromo)arenas[i]).IsFullyVisible();
+			}
+		}
 	}
 
 	public RectTransform GetLayer(int layer)

@@ -10,7 +10,8 @@ public class MapTests
 	static UserInterface UI => UserInterface.GetInstance();
 	static ScrollLevels Map => UI.scrollLevels;
 	static SpriteManager Sprites => SpriteManager.GetInstance();
-	static float ScrollPosition => Map.scrollController.scrollRect.horizontalNormalizedPosition;
+	// In arenas: 1 when the map is centred on arena 1.
+	static float ScrollPosition => Map.scrollController.scrollRect.horizontalNormalizedPosition * (Map.arenas.Length - 1);
 
 	// From the menu through level n, on the Gate after the given seconds, back to the menu's first frame.
 	static void Finish(int level, float seconds, params string[] play)
@@ -106,7 +107,7 @@ public class MapTests
 		Assert.False(second.levelsPoints[0].gameObject.activeSelf);
 
 		// Centered on arena 1 (of 11 screens), where level 3, the next to play, pulses.
-		Assert.Equal(0.1f, ScrollPosition, 3);
+		Assert.Equal(1f, ScrollPosition, 3);
 		Assert.False(Map.arenas[3].isVisible);
 		Assert.True(first.isVisible);
 		Assert.Same(first.levelsBg[2].rectTransform, World.Private<RectTransform>(UI, "highlightRect"));
@@ -131,11 +132,11 @@ public class MapTests
 	public void BackFromALevelTheMapScrollsToItAndStepsUpItsPoints()
 	{
 		Saved(15, 2, 2, 2, 2, 2);
-		Assert.Equal(0.2f, ScrollPosition, 3);
+		Assert.Equal(2f, ScrollPosition, 3);
 
 		Finish(1, 10);
 		Assert.Equal(new[] { Sprites.spritePoints[3], Sprites.spritePoints[4] }, PointsSteps(1));
-		Assert.Equal(0.1f, ScrollPosition, 3);
+		Assert.Equal(1f, ScrollPosition, 3);
 		string menu = Player.Do("wait 1", "show");
 		Assert.StartsWith("app menu, game NoGame, level -1, time 0.00, lives 99, points 29, wildcards 5\n", menu);
 		Assert.DoesNotContain("dialog Dialog", menu);
@@ -151,7 +152,7 @@ public class MapTests
 		Assert.Equal(new[] { Sprites.spritePoints[3], Sprites.spritePoints[4], Sprites.spritePoints[5] }, PointsSteps(1));
 		string shown = Player.Do("wait 2", "show");
 		Assert.False(Map.arenas[3].lockedAspect);
-		Assert.Equal(0.3f, ScrollPosition, 3);
+		Assert.Equal(3f, ScrollPosition, 3);
 		Assert.Contains("wildcards 6\n", shown);
 		Assert.Contains("dialog DialogWildcardAwarded (dialogWildcardAwarded) | textQuantity: 1 | infoLine2: free play card.", shown);
 	}

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -126,23 +127,25 @@ public class PauseTests
 		Assert.Equal(3, asked);
 	}
 
-	// Nothing in the game opens the cross-promotion (neither a caller of DialogCrossPromo.WillShow nor
-	// an ArenaCrossPromo on the map): the menu opens the dialog here as it opens its other dialogs.
 	[Fact]
-	public void TheCrossPromotionReportsItsImpressionAndItsClickOpensTheStore()
+	public void TheCrossPromotionBannerReportsItsImpressionWhereTheMapRestsAndItsClickOpensTheStore()
 	{
 		Player.NewDevice();
 		RemoteSettings.SetValues(new Dictionary<string, object> { { "crossPromoButtonLabel", "Play Evo" }, { "crossPromoURL_android", "https://store.example/evo" } });
-		UserInterface ui = UserInterface.GetInstance();
-		Assert.True(DialogCrossPromo.WillShow());
-		ui.OpenModalDialog(ui.dialogCrossPromo);
-		Assert.Contains("dialog DialogCrossPromo (dialogCrossPromo) | buttonGoLabel: Play Evo", Player.Do("wait 1", "show"));
-		Assert.Equal(new[] { "trackCrossPromoteImpression YOUR_PROMOTED_APP_ID Trials To Evo" }, AppsFlyer.sent);
-		Assert.False(DialogCrossPromo.WillShow());
+		ScrollRectController map = UserInterface.GetInstance().scrollLevels.scrollController;
+		AppsFlyer.sent.Clear();
+		map.OnEndDrag(null);
+		Assert.Empty(AppsFlyer.sent);
 
-		Assert.DoesNotContain("DialogCrossPromo", Player.Do("click dialogCrossPromo OnButtonGo", "wait 1", "show"));
+		// The player drags the map to the banner and lets go.
+		map.ScrollHorizontalToChild(Object.FindObjectOfType<ArenaCrossPromo>().fullyVisibleMarker.rectTransform);
+		Player.Do("wait 1");
+		map.OnEndDrag(null);
+		Assert.Equal(new[] { "trackCrossPromoteImpression YOUR_PROMOTED_APP_ID Trials To Evo" }, AppsFlyer.sent.Distinct());
+
+		Player.Do("click \"Arena Cross Promo\" OnButtonGo");
 		Assert.Equal("https://store.example/evo", Application.lastOpenedURL);
-		Assert.StartsWith("trackAndOpenStore YOUR_PROMOTED_APP_ID Trials To Evo", AppsFlyer.sent[1]);
+		Assert.StartsWith("trackAndOpenStore YOUR_PROMOTED_APP_ID Trials To Evo", AppsFlyer.sent.Last());
 		Assert.True(DialogCrossPromo.WasActionTaken());
 	}
 }
