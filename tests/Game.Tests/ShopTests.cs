@@ -9,8 +9,6 @@ using Xunit;
 // the scene that play/ builds.
 public class ShopTests
 {
-	const string Url = "https://settings.example/gyrospheretrialssettingsupdate";
-
 	static DialogShopWithTabs Shop => UserInterface.GetInstance().dialogShopWithTabs;
 
 	// The next start of a device after its first one, with saved lives and wildcards set under
@@ -32,7 +30,8 @@ public class ShopTests
 		if (json != null)
 		{
 			File.WriteAllText(Path.Combine(folder, "settings.json"), json);
-			Player.Do("serve " + Url + " " + Path.Combine(folder, "settings.json"));
+			string url = World.Private<string>(Resources.Load<GameObject>("Economy").GetComponent<Economy>(), "newLevelTimesURL");
+			Player.Do("serve " + url + " " + Path.Combine(folder, "settings.json"));
 		}
 		Player.Do("wait 3");
 		return folder;
