@@ -240,7 +240,7 @@ namespace Play
 			return g;
 		}
 
-		// Placeholder level n: start and finish pads, a checkpoint, a trampoline and a wall, along the z axis.
+		// Placeholder level n: start and finish pads, a checkpoint, a trampoline, a wall and a propeller, along the z axis.
 		public static GameObject Level(int n)
 		{
 			GameObject lv = new GameObject("Level." + n.ToString("00"));
@@ -266,6 +266,9 @@ namespace Play
 			tr.transform.localPosition = new Vector3(2, 0, 5);
 			tr.GetComponent<ControllerTrampoline>().trampoline = Child(tr.transform, "Trampoline Trigger", typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer), typeof(AudioSource), typeof(Trampoline)).GetComponent<Trampoline>();
 			Child(t, "Wall", typeof(ControllerWall)).transform.localPosition = new Vector3(-3, 0, 8);
+			GameObject pr = Child(t, "Propeller", typeof(ControllerPropeller));
+			pr.transform.localPosition = new Vector3(0, 1.5f, 15);
+			pr.GetComponent<ControllerPropeller>().propellerHub = Child(pr.transform, "Hub", typeof(Rigidbody));
 			foreach (Component c in lv.GetComponentsInChildren<Component>(true)) Fill(lv, c, 0);
 			return lv;
 		}

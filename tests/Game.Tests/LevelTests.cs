@@ -26,7 +26,7 @@ public class LevelTests
 		Assert.Contains("LEVEL Level.01/Walls Combined", level);
 		Assert.DoesNotContain("CP  1", level);
 		Assert.Equal(1, Commands.Find("Checkpoint  1").GetComponent<CheckPointOnContact>().checkPointNumber);
-		Assert.Equal(6, parts);
+		Assert.Equal(7, parts);
 		Assert.Equal(parts, Object.FindObjectsOfType<ControllerGeneric>().Length);
 		Assert.True(Commands.Find("LEVEL Level.01").GetComponent<LevelController>().allColliders.All(c => c.enabled));
 	}
@@ -85,7 +85,7 @@ public class LevelTests
 	{
 		Scene.Build(World.Fresh(), 1);
 		string handles = Player.Do("wait 0.1", "show");
-		Assert.Contains("handles: 6", handles);
+		Assert.Contains("handles: 7", handles);
 		Assert.Contains("handle \"RC CheckPoint Spawn(Clone)\" at 0 0 10 scale 1 1 1 -> CheckPoint Spawn(Clone) at 0 0 10", handles);
 
 		string moved = Player.Do("move \"RC Wall\" -3 0 2", "scale \"RC Wall\" 1 2 5", "scale \"RC CheckPoint\" 2 3 4", "move \"RC CheckPoint\" 1 2 12", "frame", "show");
@@ -99,5 +99,29 @@ public class LevelTests
 
 		Player.Do("click \"CP  1\" PrepareForGame");
 		Assert.Equal(new Vector3(-0.5f, 1, 12), Commands.Find("generated temporary spawn point").transform.position);
+	}
+
+	[Fact]
+	public void APropellerTurnsFromLevelReadyHoldsStillWhilePausedAndIsBackAtItsStartAfterARestart()
+	{
+		const string Where = "where \"Propeller Hub\"";
+		const string AtStart = "Propeller Hub at 0 1.5 4.5 turned 0 0 0";
+		Player.NewDevice();
+		var atReady = new List<string>();
+		var atReset = new List<string>();
+		LevelController.LevelReadyEvent += l => atReady.Add(Player.Do(Where));
+		EventManager.AfterWorldResetEvent += () => atReset.Add(Player.Do(Where));
+		Player.Enter(1);
+		Assert.Equal(new[] { AtStart }, atReady);
+		Assert.NotEqual(AtStart, Player.Do(Where));
+
+		string paused = Player.Do("click UI OnButtonPause", Where, "wait 2", Where);
+		Assert.Equal(paused.Split('\n')[0], paused.Split('\n')[1]);
+
+		// Entering spawns at the level start, which resets the world as well.
+		atReset.Clear();
+		Player.Do("click dialogPause OnButtonRestart", "wait 3");
+		Assert.Equal(new[] { AtStart }, atReset);
+		Assert.NotEqual(AtStart, Player.Do(Where));
 	}
 }

@@ -69,7 +69,8 @@ namespace UnityEngine
 			set { this = Euler(value); }
 		}
 
-		static float Deg(float r) { float d = r * Mathf.Rad2Deg % 360f; if (d < 0) d += 360f; return d >= 360f ? 0 : d; }
+		// Degrees in [0, 360), as the engine gives them; a -0 (from Asin(-0)) comes back as 0.
+		static float Deg(float r) { float d = r * Mathf.Rad2Deg % 360f; if (d < 0) d += 360f; return d >= 360f || d == 0 ? 0 : d; }
 
 		public static float Angle(Quaternion a, Quaternion b)
 		{
