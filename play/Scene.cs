@@ -230,10 +230,10 @@ namespace Play
 			GameObject g = new GameObject("_GAME_");
 			g.SetActive(false);
 			g.AddComponent<Game>();
-			Child(g.transform, "Ball", typeof(Rigidbody), typeof(SphereCollider), typeof(MeshFilter), typeof(MeshRenderer), typeof(BallBehaviour));
+			GameObject ball = Child(g.transform, "Ball", typeof(Rigidbody), typeof(SphereCollider), typeof(MeshFilter), typeof(MeshRenderer), typeof(BallBehaviour));
 			Child(g.transform, "BallGiro", typeof(BallGiro));
 			Child(g.transform, "GameTimeKeeper", typeof(GameTimeKeeper));
-			Child(g.transform, "Z Camera", typeof(Camera), typeof(OrbitCamera));
+			Child(g.transform, "Z Camera", typeof(Camera), typeof(OrbitCamera)).GetComponent<OrbitCamera>().target = ball;
 			Child(g.transform, "GameRecorder", typeof(GameRecorder));
 			Child(g.transform, "GameRecorderPlayer", typeof(GameRecorderPlayer));
 			foreach (Component c in g.GetComponentsInChildren<Component>(true)) Fill(g, c, 0);
