@@ -220,6 +220,8 @@ namespace Play
 			}
 			u.scrollLevels = sl;
 			foreach (Component c in ui.GetComponentsInChildren<Component>(true)) Fill(ui, c, 0);
+			// The map's layers move with the content.
+			foreach (RectTransform l in sl.layers) l.SetParent(sr.content, false);
 			return ui;
 		}
 
