@@ -119,7 +119,7 @@ namespace Play
 		static int Len(Component c, string field, Array a)
 		{
 			if (a != null && (a.Length > 0 || c is Arena)) return a.Length;
-			if (c is DialogHelp) return 5;
+			if (c is DialogHelp) return 4;
 			if (field == "titlePoints" || field == "points") return 5;
 			if (c is ScrollLevels) return 4;
 			return 1;

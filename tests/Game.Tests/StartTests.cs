@@ -19,4 +19,13 @@ public class StartTests
 
 		Assert.Contains("app menu, game NoGame, level -1, time 0.00, lives 99, points 5", Player.Do("click UI OnButtonDialogsOutsideCloser", "click dialogFinish OnButtonMenu", "wait 3", "show"));
 	}
+
+	[Fact]
+	public void ReadingTheHelpToItsEndFinishesIt()
+	{
+		Play.Scene.Build(World.Fresh());
+		Player.Do("wait 3", "click dialogConsent OnAgeToggle", "click UI OnButtonConsent", "wait 1");
+		Assert.DoesNotContain("DialogHelp", Player.Do("click dialogHelp OnButtonNext", "click dialogHelp OnButtonNext", "click dialogHelp OnButtonNext", "click dialogHelp OnButtonNext", "wait 1", "show"));
+		Assert.Contains(UnityEngine.Analytics.Analytics.sent, e => e.Value != null && e.Value.Values.Contains("Close - Next"));
+	}
 }
