@@ -205,6 +205,7 @@ namespace Play
 				((RectTransform)arena.transform).sizeDelta = sr.viewport.sizeDelta;
 				((RectTransform)arena.transform).anchoredPosition = new Vector2((a + 0.5f) * Screen.width, 0);
 				arena.arenaNumber = a;
+				if (arena is ArenaLevel al) al.CanShowSpecialOffer = true;
 				int slots = a == 0 || a == count + 1 ? 0 : 6;
 				arena.levelsBg = new Image[slots]; arena.levelsPoints = new Image[slots]; arena.levelsWildcards = new Image[slots];
 				arena.levelsTitle = new Text[slots]; arena.levelsButton = new ButtonLevel[slots];
