@@ -53,10 +53,20 @@ namespace Play
 			Fill(loader, loader.GetComponent<ResoucesLoader>(), 0);
 			new GameObject("MainManager", typeof(TouchHandler));
 			new GameObject("EventSystem", typeof(EventSystem));
+			EventSystem.raycast = Under;
 			loader.SetActive(true);
 		}
 
 		static void Register(GameObject g) => Resources.Register(g.name, g);
+
+		// What a finger drags, in place of the raycasters: the map's scroll area while the map takes
+		// touches and no dialog is open.
+		static GameObject Under(Vector2 p)
+		{
+			ScrollLevels sl = Object.FindObjectOfType<ScrollLevels>();
+			if (sl == null || !sl.canvasGroup.blocksRaycasts || Object.FindObjectsOfType<GenericDialog>().Any(d => d.GetType().Name.StartsWith("Dialog") || d.GetType() == typeof(GenericDialog))) return null;
+			return sl.scrollController.gameObject;
+		}
 
 		static GameObject Root(string name, params Type[] types)
 		{

@@ -193,7 +193,8 @@ namespace UnityEngine.UI
 			Vector2 d = eventData.delta;
 			if (!horizontal) d.x = 0f;
 			if (!vertical) d.y = 0f;
-			SetContent(content.anchoredPosition + d);
+			Vector2 p = content.anchoredPosition + d, r = Range();
+			SetContent(new Vector2(Mathf.Clamp(p.x, -Mathf.Max(r.x, 0f), 0f), Mathf.Clamp(p.y, 0f, Mathf.Max(r.y, 0f))));
 			if (Time.unscaledDeltaTime > 0f) velocity = d / Time.unscaledDeltaTime;
 		}
 		public virtual void OnEndDrag(PointerEventData eventData) => dragging = false;

@@ -156,4 +156,20 @@ public class MapTests
 		Assert.Contains("wildcards 6\n", shown);
 		Assert.Contains("dialog DialogWildcardAwarded (dialogWildcardAwarded) | textQuantity: 1 | infoLine2: free play card.", shown);
 	}
+
+	[Fact]
+	public void ASwipeDragsTheMapWithItsLevelsWhileNoDialogIsOpen()
+	{
+		Player.NewDevice();
+		Player.Do("click UI OnButtonHelp", "wait 0.5", "swipe 1000 1000 -80 1000", "key escape", "wait 0.5");
+		Assert.Equal(1f, ScrollPosition, 3);
+		Player.Do("click UI FadeOutTopMenu", "wait 0.5", "swipe 1000 1000 -80 1000", "swipe 1000 1000 -80 1000");
+		Assert.Equal(3f, ScrollPosition, 3);
+		Assert.True(Map.arenas[3].isVisible);
+		Assert.False(Map.arenas[1].isVisible);
+		Assert.Equal("button level 13 at 540 0 0 turned 0 0 0", Player.Do("where \"button level 13\""));
+		Assert.Contains("dialog ButtonNotifications", Player.Do("wait 0.5", "show"));
+		Player.Do("swipe 0 1000 9000 1000");
+		Assert.Equal(0f, ScrollPosition, 3);
+	}
 }
