@@ -1996,7 +1996,7 @@ public class Economy : MonoBehaviour
 
 	public static bool CanShowAd(Teltavex.AdManager.AdLocationName adLocation)
 	{
-		return true;
+		return !adsDisabled && instance.adManager.CanShowAd(adLocation);
 	}
 
 	public static void ShowAd(Teltavex.AdManager.AdLocationName adLocation)
@@ -2009,7 +2009,7 @@ public class Economy : MonoBehaviour
 
 	public static bool isRewardedAdAvailable(Teltavex.AdManager.AdLocationName adLocation)
 	{
-		return true;
+		return instance != null && instance.adManager != null && instance.adManager.IsRewardedAdLoaded();
 	}
 
 	public static void ShowRewardedAd(Teltavex.AdManager.AdLocationName adLocation)

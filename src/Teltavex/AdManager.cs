@@ -91,15 +91,25 @@ namespace Teltavex
 			}
 		}
 
-		// Shows an interstitial if the location is enabled, its cooldown since the last one shown there
-		// and the delay since the app got focus have passed, and the network has one loaded.
-		public void ShowAd(AdLocationName locationName)
+		// Whether the location is enabled, its cooldown since the last one shown there and the delay
+		// since the app got focus have passed, and the network has an interstitial loaded.
+		public bool CanShowAd(AdLocationName locationName)
 		{
 			AdLocation location;
-			bool allowed = adLocations != null && adLocations.TryGetValue(locationName, out location) && location.enabled
+			return adLocations != null && adLocations.TryGetValue(locationName, out location) && location.enabled
 				&& (DateTime.UtcNow - location.lastDateShown).TotalSeconds >= location.cooldown
-				&& Time.realtimeSinceStartup - focusTime >= location.appFocusDelay;
-			Show(false, allowed ? adLocations[locationName] : null);
+				&& Time.realtimeSinceStartup - focusTime >= location.appFocusDelay && AdNetwork.IsLoaded(false);
+		}
+
+		// Shows an interstitial if CanShowAd allows it.
+		public void ShowAd(AdLocationName locationName)
+		{
+			Show(false, CanShowAd(locationName) ? adLocations[locationName] : null);
+		}
+
+		public bool IsRewardedAdLoaded()
+		{
+			return AdNetwork.IsLoaded(true);
 		}
 
 		// Shows a rewarded video if the network has one loaded; it pays only when watched to the end.

@@ -20,25 +20,25 @@ public class AdTests
 	}
 
 	[Fact]
-	public void AnInterstitialWaitsForTheFocusDelayAndTheCooldownAndEveryRequestFinishes()
+	public void AnInterstitialWaitsForTheFocusDelayAndTheCooldown()
 	{
 		StartEconomy();
 		AdNetwork.SetAdAvailable(false, true);
 
 		Economy.ShowAd(AdManager.AdLocationName.PlayerDeath);
 		Assert.True(AdNetwork.IsLoaded(false));
-		Assert.Equal(1, finished);
+		Assert.Equal(0, finished);
 
 		Host.Run(61f);
 		Economy.ShowAd(AdManager.AdLocationName.PlayerDeath);
 		Assert.False(AdNetwork.IsLoaded(false));
-		Assert.Equal(2, finished);
+		Assert.Equal(1, finished);
 
 		AdNetwork.SetAdAvailable(false, true);
 		Economy.ShowAd(AdManager.AdLocationName.PlayerDeath);
 		Economy.ShowAd(AdManager.AdLocationName.Notifications);
 		Assert.True(AdNetwork.IsLoaded(false));
-		Assert.Equal(4, finished);
+		Assert.Equal(1, finished);
 	}
 
 	[Fact]
@@ -53,6 +53,24 @@ public class AdTests
 		AdNetwork.SetAdAvailable(true, true, watchToEnd: true);
 		Economy.ShowRewardedAd(AdManager.AdLocationName.LowLives);
 		Assert.Equal(1, completed);
-		Assert.Equal(3, finished);
+		Assert.Equal(2, finished);
+	}
+
+	[Fact]
+	public void PastTheFocusDelayADeathAsksForNoAdWhenNoneIsLoadedOrAdsAreRemoved()
+	{
+		Player.NewDevice();
+		Economy.FinishedWatchingAdEvent += () => finished++;
+		Time.captureDeltaTime = 1;
+		Player.Do("wait 60");
+		Time.captureDeltaTime = 0;
+		Player.Enter(1);
+		Assert.Contains("game ReadyToStart", Player.Do("swipe 540 400 540 1400", "wait 1", "leave Floor", "wait 3", "show"));
+		Assert.Equal(0, finished);
+
+		UnityEngine.Purchasing.StoreStandIn.CompletePurchase("RemoveAds");
+		AdNetwork.SetAdAvailable(false, true);
+		Assert.Contains("game ReadyToStart", Player.Do("swipe 540 400 540 1400", "wait 1", "leave Floor", "wait 3", "show"));
+		Assert.True(AdNetwork.IsLoaded(false));
 	}
 }

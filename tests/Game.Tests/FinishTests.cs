@@ -76,9 +76,14 @@ public class FinishTests
 	{
 		var arenas1to2 = Enumerable.Range(2, 11).Select(n => (n, 10f, 5)).ToArray();
 
-		// 61 points, no arena to cross: the back-to-menu ad is asked for instead.
+		// 61 points, no arena to cross: the back-to-menu ad, loaded and past its half minute of focus
+		// delay (idled in one-second frames), is shown instead.
 		string folder = Player.NewDevice();
 		StartWithProgress(folder, arenas1to2.Append((1, 20f, 2)).Append((13, 60f, 4)).ToArray());
+		Time.captureDeltaTime = 1;
+		Player.Do("wait 30");
+		Time.captureDeltaTime = 0;
+		AdNetwork.SetAdAvailable(false, true);
 		Assert.DoesNotContain("DialogRateOurApp", Run(1, 2).menu);
 
 		// 58 points: the finish crosses arena 4's 60.

@@ -47,6 +47,7 @@ public class LivesTests
 		string stays = Player.Do("click outsideCloserInGame Press", "click dialogNoLivesNew OnButtonLives1", "click dialogNoLivesNew OnWatchAd", "wait 2", "show");
 		Assert.Contains("game CanceledSpawn, level 1, time 0.00, lives 0", stays);
 		Assert.Contains("dialog DialogNoLives", stays);
+		Assert.Contains("cannot load video!", stays);
 
 		Assert.Contains("app menu, game NoGame, level -1, time 0.00, lives 0", Player.Do("click dialogNoLivesNew OnBackToMenu", "wait 4", "show"));
 		string menu = Player.Do("click \"button level 1\" OnButton", "wait 1", "click dialogPlayPoints OnButtonPlay", "wait 3", "show");

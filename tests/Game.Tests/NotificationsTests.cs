@@ -19,12 +19,13 @@ public class NotificationsTests
 		PlayerPrefs.SetString(key, string.Join(";", saved));
 	}
 
-	// The next start of the device, with edit run on its saved data.
+	// The next start of the device, with edit run on its saved data and a video loaded.
 	static void Restart(string folder, Action edit)
 	{
 		Player.Do("quit");
 		edit();
 		World.Restart(folder);
+		AdNetwork.SetAdAvailable(true, true);
 		Play.Scene.Build(folder);
 		Player.Do("wait 3");
 	}
@@ -66,12 +67,13 @@ public class NotificationsTests
 		Assert.Equal("1", Badge);
 		Assert.EndsWith("labelQuantity: +25 | labelQuantity: +10", Player.Do(Open, "wait 1", "show"));
 
+		AdNetwork.SetAdAvailable(true, false);
 		string noAd = Player.Do("click notificationRewardedAd OnNotification", "wait 3", "show");
 		Assert.Contains("lives 100", noAd);
-		Assert.EndsWith("labelQuantity: +10", noAd);
+		Assert.Contains("cannot load video!", noAd);
 
 		AdNetwork.SetAdAvailable(true, true);
-		string watched = Player.Do("click notificationRewardedAd OnNotification", "wait 3", "show");
+		string watched = Player.Do("key escape", "click notificationRewardedAd OnNotification", "wait 3", "show");
 		Assert.Contains("lives 110", watched);
 		Assert.EndsWith("labelQuantity: +25", watched);
 		Assert.Equal("none", Badge);

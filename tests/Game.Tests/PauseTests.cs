@@ -115,10 +115,12 @@ public class PauseTests
 		Assert.Equal(1, asked);
 
 		Play();
+		AdNetwork.SetAdAvailable(false, true);
 		Assert.Contains("game ReadyToStart", Player.Do("key escape", "wait 1", "click dialogPause OnButtonRestart", "wait 2", "show"));
 		Assert.Equal(2, asked);
 
 		// Back in the menu an ad is asked for only above 5 points.
+		AdNetwork.SetAdAvailable(false, true);
 		Play();
 		Assert.Contains("app menu, game NoGame", Player.Do("contact Gate", "wait 3", "click UI OnButtonDialogsOutsideCloser", "click dialogFinish OnButtonMenu", "wait 4", "show"));
 		Assert.Equal(5, Economy.totalPoints);
