@@ -42,6 +42,7 @@ public class ResoucesLoader : MonoBehaviour {
 
     loadingTimes = new Dictionary<string, float>();
 
+    UserPrefs.Init();
     GyroGDPR.Init();
     RemoteVariables.Init();
 
