@@ -84,7 +84,13 @@ public class TrackingManager : MonoBehaviour
 
     public static void initTracking()
     {
-        
+        if (trackingInitiated)
+        {
+            return;
+        }
+        trackingInitiated = true;
+        persistentData = new TrackingData();
+        persistentData.Load();
     }
 
     private static string networkToEventName(Teltavex.TrackingNetwork network)
@@ -137,31 +143,38 @@ public class TrackingManager : MonoBehaviour
 
     public static void SendPurchaseStarted(string name, string contentId, decimal price, string currency)
     {
+        SendPurchaseStartedAppsFlyer(name, contentId, price, currency);
     }
 
     public static void SendPurchaseCompleted(string name, string contentId, decimal price, string currency)
     {
+        SendPurchaseCompleteAppsFlyer(name, contentId, price, currency);
     }
 
     public static void sendAdView(AdViewInfo adViewInfo)
     {
+        sendAdViewAppsFlyer(adViewInfo);
     }
 
     public static void sendAdClick(AdViewInfo adViewInfo)
     {
+        sendAdClickAppsFlyer(adViewInfo);
     }
 
 
     public static void sendLevelComplete(string name, int duration)
     {
+        sendLevelCompleteAppsFlyer(name, duration);
     }
 
     public static void sendTutorialComplete()
     {
+        sendTutorialCompleteAppsFlyer();
     }
 
     public static void sendRating()
     {
+        sendRatingAppsFlyer();
     }
 
     static TrackingManager(){
