@@ -420,10 +420,7 @@ public class EconomyVariableSettings
                     timeStringList =  timesEncoded[1].Split(',');
                     for(int t = 0; t < timeStringList.Length; t++)
                     {                        
-                        // Each time is parsed as an integer, so a saved value like "10.5" throws a
-                        // FormatException here. SaveLevelTimes_CustomEncoding writes floats with
-                        // float.ToString, so only whole-number times load back.
-                        levelTimeList.Add((float)(Int32.Parse(timeStringList[t])));
+                        levelTimeList.Add(float.Parse(timeStringList[t], System.Globalization.CultureInfo.InvariantCulture));
                     }
 
                     levelTimes.Add(levelNumber, levelTimeList);
@@ -695,7 +692,7 @@ public class EconomyVariableSettings
             timesList = kvp.Value;
             for (int t = 0; t < timesList.Count; t++)
             {
-                sb.Append(timesList[t].ToString());
+                sb.Append(timesList[t].ToString(System.Globalization.CultureInfo.InvariantCulture));
                 sb.Append(',');
             }
 

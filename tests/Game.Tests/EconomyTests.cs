@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -45,5 +46,19 @@ public class EconomyTests
 		string appId = AppsFlyer.sent[0].Split(' ')[1];
 		Assert.StartsWith("trackAndOpenStore " + appId + " ", AppsFlyer.sent[1]);
 
+	}
+
+	[Fact]
+	public void AServedStarTimeThatIsNotWholeLoadsOnTheNextStart()
+	{
+		string folder = Player.NewDevice(), file = Path.Combine(folder, "settings.json");
+		File.WriteAllText(file, "{\"date_\":\"2030-01-01 00:00:00\",\"levelTimes_\":{\"1\":[9.5,8,7,6,5]},\"adLocations_\":[],\"notifications_\":[],\"livesForRecord\":5}");
+		Player.Do("quit");
+		World.Restart(folder);
+		Play.Scene.Build(folder);
+		Player.Do("serve " + World.Private<string>(Resources.Load<GameObject>("Economy").GetComponent<Economy>(), "newLevelTimesURL") + " " + file, "wait 3");
+
+		Player.Restart(folder);
+		Assert.Contains("nextTimeMinSec: 00:09. | nextTimeHundreds: 50", Player.Do("click \"button level 1\" OnButton", "wait 1", "show"));
 	}
 }
