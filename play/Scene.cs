@@ -278,6 +278,7 @@ namespace Play
 			GameObject tr = Child(t, "Trampoline", typeof(ControllerTrampoline));
 			tr.transform.localPosition = new Vector3(2, 0, 5);
 			tr.GetComponent<ControllerTrampoline>().trampoline = Child(tr.transform, "Trampoline Trigger", typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer), typeof(AudioSource), typeof(Trampoline)).GetComponent<Trampoline>();
+			tr.GetComponent<ControllerTrampoline>().trampoline.GetComponent<BoxCollider>().isTrigger = true;
 			Child(t, "Wall", typeof(ControllerWall)).transform.localPosition = new Vector3(-3, 0, 8);
 			GameObject pr = Child(t, "Propeller", typeof(ControllerPropeller));
 			pr.transform.localPosition = new Vector3(0, 1.5f, 15);
