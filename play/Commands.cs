@@ -115,9 +115,21 @@ namespace Play
 			return Convert.ChangeType(s, t, ci);
 		}
 
+		static readonly HashSet<GameObject> staying = new HashSet<GameObject>();
+
 		// The ball touches g (or leaves it, with phase "Exit"): a trigger hears OnTriggerEnter(ball's
-		// collider), a solid part OnCollisionEnter; the ball hears the same from its side.
+		// collider), a solid part OnCollisionEnter; the ball hears the same from its side. Until it
+		// leaves, both hear Stay on each physics step.
 		public static string Contact(GameObject g, string phase = "Enter")
+		{
+			if (phase == "Enter") staying.Add(g); else staying.Remove(g);
+			Host.fixedStep = () => { staying.RemoveWhere(x => !x); foreach (GameObject s in staying.ToArray()) Send(s, "Stay"); };
+			Send(g, phase);
+			Host.Frame();
+			return "";
+		}
+
+		static void Send(GameObject g, string phase)
 		{
 			GameObject ball = BallBehaviour.GetInstance().gameObject;
 			Collider c = g.GetComponent<Collider>();
@@ -131,8 +143,6 @@ namespace Play
 				g.SendMessage("OnCollision" + phase, new Collision(ball), SendMessageOptions.DontRequireReceiver);
 				ball.SendMessage("OnCollision" + phase, new Collision(g), SendMessageOptions.DontRequireReceiver);
 			}
-			Host.Frame();
-			return "";
 		}
 
 		static RemoteControl Handle(string name) =>

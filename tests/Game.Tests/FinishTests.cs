@@ -45,12 +45,12 @@ public class FinishTests
 		Assert.Contains("lives 99, points 5", five);
 		Assert.Contains("dialog DialogFinish5Points (dialogFinish5Points) | textQuantityRecordReward: +5", five);
 
-		string record = Player.Do("click UI OnButtonDialogsOutsideCloser", "click dialogFinish OnButtonReplay", "wait 1",
+		string record = Player.Do("leave Gate", "click UI OnButtonDialogsOutsideCloser", "click dialogFinish OnButtonReplay", "wait 1",
 			"swipe 540 400 540 1400", "wait 1", "contact Gate", "wait 2", "show");
 		Assert.Contains("game Finished, level 1, time 1.02, lives 104, points 5", record);
 		Assert.Contains("rightTimeLabel: 最佳 | rightTimeMinSec: 00:01.", record);
 
-		string slower = Player.Do("click dialogFinish OnButtonReplay", "wait 1",
+		string slower = Player.Do("leave Gate", "click dialogFinish OnButtonReplay", "wait 1",
 			"swipe 540 400 540 1400", "wait 2", "contact Gate", "wait 2", "show");
 		Assert.Contains("game Finished, level 1, time 2.02, lives 104, points 5", slower);
 		Assert.Contains("rightTimeMinSecDif: -00:01.", slower);

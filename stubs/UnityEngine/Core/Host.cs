@@ -109,6 +109,8 @@ namespace UnityEngine
 		internal static List<(Object o, double t)> doomed = new List<(Object, double)>();
 		internal class Inv { internal MonoBehaviour m; internal string n; internal double t; internal float r; }
 		static double fixAcc;
+		// Runs on each physics step after the bodies move, where the engine sends the Stay messages of lasting contacts.
+		public static Action fixedStep;
 		static readonly Dictionary<(Type, string, Type), (MethodInfo, bool)> methods = new Dictionary<(Type, string, Type), (MethodInfo, bool)>();
 		static readonly Dictionary<Type, bool> editTypes = new Dictionary<Type, bool>();
 		static readonly Dictionary<Type, FieldInfo[]> fields = new Dictionary<Type, FieldInfo[]>();
@@ -140,6 +142,7 @@ namespace UnityEngine
 				Time.inFixed = true;
 				Each("FixedUpdate");
 				Physics.Simulate(Time.fixedDeltaTime);
+				fixedStep?.Invoke();
 				Time.inFixed = false;
 				Resume(2);
 			}
