@@ -3,6 +3,7 @@ using UnityEngine;
 // Base of every Controller* level part. At run time it hands LevelController's in-place and ready
 // events on to the virtuals, where each part bakes itself into its runtime pieces. In edit mode it
 // gives the part its handle (a RemoteControl) and keeps the part inside its placement parent.
+[ExecuteInEditMode]
 public class ControllerGeneric : MonoBehaviour
 {
 	// Thickness of a floor tile; the conveyor belt mesh is 0.25 high at scale 1.
