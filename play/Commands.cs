@@ -42,7 +42,7 @@ namespace Play
 					case "foreground": Host.SetPaused(false); return "";
 					case "serve": WWW.Serve(a[1], File.ReadAllBytes(a[2])); return "";
 					case "show": return Show();
-					case "where": { Transform w = Find(a[1]).transform; return w.name + " at " + P(w.position) + " turned " + P(w.eulerAngles); }
+					case "where": { Transform w = Find(a[1]).transform; return w.name + " at " + P(w.position) + " turned " + P(w.eulerAngles) + (w.GetComponent<Renderer>()?.enabled == false ? ", hidden" : "") + (w.GetComponent<Collider>()?.enabled == false ? ", no collider" : ""); }
 					case "list": return string.Join("\n", All().Where(t => a.Length < 2 ? t.parent == null : t.IsChildOf(Find(a[1]).transform)).Select(Path));
 					case "move": Handle(a[1]).transform.position = new Vector3(F(a[2]), F(a[3]), F(a[4])); Host.Frame(); return "";
 					case "scale": Handle(a[1]).transform.localScale = new Vector3(F(a[2]), F(a[3]), F(a[4])); Host.Frame(); return "";

@@ -253,7 +253,8 @@ namespace Play
 			return g;
 		}
 
-		// Placeholder level n: start and finish pads, a checkpoint, a trampoline, a wall and a propeller, along the z axis.
+		// Placeholder level n: start and finish pads, a checkpoint, a trampoline, a wall and a propeller, along
+		// the z axis; levels 2 to 6 hold besides four of the other level parts each, with the pieces that they read.
 		public static GameObject Level(int n)
 		{
 			GameObject lv = new GameObject("Level." + n.ToString("00"));
@@ -283,8 +284,95 @@ namespace Play
 			GameObject pr = Child(t, "Propeller", typeof(ControllerPropeller));
 			pr.transform.localPosition = new Vector3(0, 1.5f, 15);
 			pr.GetComponent<ControllerPropeller>().propellerHub = Child(pr.transform, "Hub", typeof(Rigidbody));
+			switch (n)
+			{
+				case 2:
+					GameObject ro = Part(t, "Roller", -1.5f, 3, typeof(ControllerRoller));
+					Piece(ro, "roller", false, typeof(Rigidbody));
+					Piece(ro, "nutFront", false, typeof(SphereCollider));
+					Piece(ro, "nutBack", false, typeof(SphereCollider));
+					// The ramp's model has two material slots, which the level's merge packs one by one.
+					GameObject rp = Piece(Part(t, "Ramp", 1.5f, 12, typeof(ControllerRamp)), "ramp");
+					rp.GetComponent<MeshFilter>().sharedMesh = new Mesh { subMeshCount = 2 };
+					rp.GetComponent<MeshRenderer>().sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null) };
+					Piece(Part(t, "Conveyor", 0, 7, typeof(ControllerConveyor)), "conveyor");
+					Piece(Part(t, "Conveyor Slope", 0, 18, typeof(ControllerConveyorSlope)), "conveyor");
+					break;
+				case 3:
+					Piece(Part(t, "Pipe", -1.5f, 3, typeof(ControllerPipe)), "pipe");
+					foreach (GameObject pc in new[] { Part(t, "Pipe Corner", 1.5f, 12, typeof(ControllerPipeCorner)), Part(t, "Pipe Slope", -1.5f, 12, typeof(ControllerPipeSlope)) })
+						foreach (string f in new[] { "cub", "prisma1", "prisma2", "prisma3", "prisma4" }) Piece(pc, f);
+					Piece(Part(t, "Platform Temporary", 0, 7, typeof(ControllerPlatformTemporary)), "cub", false, typeof(PlatformTemporary));
+					break;
+				case 4:
+					Piece(Part(t, "Push Box", -1.5f, 3, typeof(ControllerPushBox)), "box", false, typeof(Rigidbody));
+					GameObject ball = Root("Bullet Ball", Solid(typeof(SphereCollider), typeof(BulletBall)));
+					Resources.Register("Editor/" + ball.name, ball);
+					Part(t, "Bullet Ball Spawner", 2.5f, 12, typeof(ControllerBulletBallSpawner)).GetComponent<ControllerBulletBallSpawner>().bulletBall = ball;
+					GameObject b2 = Part(t, "Bullet Ball Spawner 2", -2.5f, 12, typeof(ControllerBulletBallSpawner2));
+					b2.GetComponent<ControllerBulletBallSpawner2>().bulletBall = ball;
+					// Its portals sit at the ends of its 10 units' range, where the editor places them.
+					Piece(b2, "spawner").transform.localPosition = new Vector3(0, 0, -4.5f);
+					Piece(b2, "receiver").transform.localPosition = new Vector3(0, 0, 4.5f);
+					GameObject rb = Root("Rolling Ball", Solid(typeof(SphereCollider), typeof(Rigidbody), typeof(RollingBall)));
+					Resources.Register("Editor/" + rb.name, rb);
+					Part(t, "Rolling Ball Spawner", 0, 18, typeof(ControllerRollingBallSpawner)).GetComponent<ControllerRollingBallSpawner>().rollingBall = rb;
+					break;
+				case 5:
+					GameObject cv = Part(t, "Camera View", 0, 3, typeof(ControllerCameraView));
+					cv.transform.localEulerAngles = new Vector3(0, 90, 0);
+					cv.GetComponent<ControllerCameraView>().viewType = CameraHorizontalFollowMode.fix;
+					Piece(cv, "cube", true);
+					GameObject ci = Part(t, "Checkpoint Instant", 0, 7, typeof(ControllerCheckpointInstant));
+					ci.GetComponent<ControllerCheckpointInstant>().checkPointNumber = 2;
+					Piece(ci, "checkpointTrigger", true, typeof(CheckpointInstant));
+					GameObject fa = Part(t, "Level Finish Activator", -1.5f, 12, typeof(ControllerLevelFinishActivator));
+					// Its button hears the ball, whose layer is Default.
+					var a = Piece(fa, "activator", true, typeof(LevelFinishActivator)).GetComponent<LevelFinishActivator>();
+					a.interactionLayer = 1;
+					a.buttonBody = Piece(fa, "buttonBody");
+					Part(t, "Ball Spawn Point", 1.5f, 12, typeof(ControllerBallSpawnPoint));
+					break;
+				case 6:
+					Part(t, "Platform Mobile", -1.5f, 3, Solid(typeof(Rigidbody), typeof(PlatformMobile))).GetComponent<PlatformMobile>().finishPositionOffset = new Vector3(3, 0, 0);
+					Part(t, "Platform Hinge", 0, 7, Solid(typeof(PlatformHinge)));
+					Part(t, "Platform Balance", 1.5f, 12, Solid(typeof(Rigidbody), typeof(PlatformBalance))).GetComponent<PlatformBalance>().autoMovement = true;
+					Part(t, "Obstacle", -1.5f, 12, Solid(typeof(Rigidbody), typeof(Obstacle)));
+					break;
+			}
 			foreach (Component c in lv.GetComponentsInChildren<Component>(true)) Fill(lv, c, 0);
+			// The spawners' bake clears the link of the handle that the editor saves beside them.
+			foreach (ControllerGeneric c in lv.GetComponentsInChildren<ControllerGeneric>(true).Where(c => c is ControllerRollingBallSpawner || c is ControllerBulletBallSpawner2))
+			{
+				GameObject h = GameObject.CreatePrimitive(PrimitiveType.Cube);
+				h.name = "RC " + c.name;
+				h.transform.SetParent(t, false);
+				h.transform.localPosition = c.transform.localPosition;
+				(c.remoteControl = h.AddComponent<RemoteControl>()).controller = c.gameObject;
+			}
 			return lv;
+		}
+
+		// A blank mesh with the given components, and a box collider unless they hold a collider.
+		static Type[] Solid(params Type[] types) => new[] { typeof(MeshFilter), typeof(MeshRenderer) }.Concat(types.Any(typeof(Collider).IsAssignableFrom) ? types : types.Prepend(typeof(BoxCollider))).ToArray();
+
+		// A level part at (x, 0, z).
+		static GameObject Part(Transform t, string name, float x, float z, params Type[] types)
+		{
+			GameObject g = Child(t, name, types);
+			g.transform.localPosition = new Vector3(x, 0, z);
+			return g;
+		}
+
+		// The piece that a part's field names: a blank box (a trigger box if trigger) set on the field.
+		static GameObject Piece(GameObject part, string field, bool trigger = false, params Type[] types)
+		{
+			GameObject g = Child(part.transform, field, Solid(types));
+			g.GetComponent<Collider>().isTrigger = trigger;
+			Component c = part.GetComponent<ControllerGeneric>();
+			FieldInfo f = c.GetType().GetField(field);
+			f.SetValue(c, f.FieldType == typeof(GameObject) ? g : g.GetComponent(f.FieldType));
+			return g;
 		}
 	}
 }

@@ -16,7 +16,7 @@ public class FinishTests
 
 	// The saved progress of the device in folder set to the given (level, record, points), under the
 	// key and in the encoding that Economy saves, before the next start.
-	static void StartWithProgress(string folder, params (int level, float record, int points)[] done)
+	internal static void StartWithProgress(string folder, params (int level, float record, int points)[] done)
 	{
 		Player.Do("quit");
 		Economy.LevelData[] data = Enumerable.Range(0, Globals.levelsCount).Select(i => new Economy.LevelData(i, 0f, 0, new[] { -1, -1, -1, -1, -1, -1 })).ToArray();

@@ -26,9 +26,20 @@ public class LevelTests
 		Assert.Contains("LEVEL Level.01/Walls Combined", level);
 		Assert.DoesNotContain("CP  1", level);
 		Assert.Equal(1, Commands.Find("Checkpoint  1").GetComponent<CheckPointOnContact>().checkPointNumber);
-		Assert.Equal(7, parts);
+		Assert.Equal(11, parts);
 		Assert.Equal(parts, Object.FindObjectsOfType<ControllerGeneric>().Length);
 		Assert.True(Commands.Find("LEVEL Level.01").GetComponent<LevelController>().allColliders.All(c => c.enabled));
+	}
+
+	[Fact]
+	public void InLevelFiveACameraViewTurnsTheCameraAnInstantCheckpointTakesTheRespawnAndTheButtonOpensTheFinishToTheWaitingBall()
+	{
+		FinishTests.StartWithProgress(Player.NewDevice(), (1, 9f, 5), (2, 9f, 5), (3, 9f, 5), (4, 9f, 5));
+		Player.Enter(5);
+		Assert.EndsWith("turned 25 270 0", Player.Do(Swipe, "wait 0.5", "contact CameraViewSwitch", "wait 2", "where \"Z Camera\""));
+		Assert.Equal("SpawnPoint at 0 0.54 -3 turned 0 0 0", Player.Do("contact \"Checkpoint Trigger  2\"", "where SpawnPoint"));
+		Assert.Contains("game Playing", Player.Do("contact Gate", "wait 1", "show"));
+		Assert.Contains("game Finished", Player.Do("contact ButtonActivator", "wait 1", "show"));
 	}
 
 	[Fact]
