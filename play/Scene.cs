@@ -233,6 +233,8 @@ namespace Play
 			foreach (Component c in ui.GetComponentsInChildren<Component>(true)) Fill(ui, c, 0);
 			// The map's layers move with the content.
 			foreach (RectTransform l in sl.layers) l.SetParent(sr.content, false);
+			// The plain locked-arena dialog has none of the special discount's parts, by which DialogLockedArena tells its variants apart.
+			u.dialogLockedArena.textPercentOffSpecial = u.dialogLockedArena.textPriceUnlockArenasSpecial = u.dialogLockedArena.textOfferCountdown = null;
 			return ui;
 		}
 

@@ -743,6 +743,9 @@ public class UserInterface : MonoBehaviour
       if(Economy.arenasPurchased){ lockedArena = false; }
       if(lockedArena)
       {
+        DialogLockedArena dialogArena = CurrentDialogLockedArena();
+        dialogArena.arenaNumber = arenaNehind;
+        OpenModalDialog(dialogArena);
         return;
       }
       bool lockedLevel = false;

@@ -61,7 +61,7 @@ public class FinishTests
 	{
 		// 13 points in arena 1; arena 2 opens at 15.
 		StartWithProgress(Player.NewDevice(), (1, 20f, 2), (2, 10f, 5), (3, 10f, 5), (4, 100f, 1), (5, 200f, 0), (6, 250f, 0));
-		Assert.DoesNotContain("dialog Dialog", Player.Do("click \"button level 7\" OnButton", "wait 1", "show"));
+		Assert.Contains("dialog DialogLockedArena", Player.Do("click \"button level 7\" OnButton", "wait 1", "show", "click UI OnButtonDialogsOutsideCloser", "wait 1"));
 
 		var (_, menu) = Run(1, 2);
 		Assert.Contains("app menu, game NoGame, level -1, time 0.00, lives 99, points 16, wildcards 6", menu);

@@ -82,9 +82,18 @@ public class MapTests
 		Assert.Contains("dialog DialogLockedLevel", Tap(3));
 		Assert.Contains("dialog DialogPlayPoints (dialogPlayPoints) stars 0 | titleLabel: 关卡 2", Tap(2));
 		Assert.Contains("dialog DialogPlayRecord (dialogPlayRecord) | titleLabel: 关卡 1", Tap(1));
-		// Arena 2 wants 15 points: its levels and its own button do nothing.
-		Assert.DoesNotContain("dialog Dialog", Tap(7));
-		Assert.DoesNotContain("dialog Dialog", Player.Do("click \"Arena 2\" OnButtonArena", "wait 0.3", "show"));
+	}
+
+	[Fact]
+	public void ALockedArenaShowsThePointsItNeedsAndItsUnlockAsksTheStoreUnpaid()
+	{
+		Player.NewDevice();
+		Assert.Contains("dialog DialogLockedArena (dialogLockedArena) | textPointsNeeded: 15 | textBonusLivesUnlockArenas: 300", Tap(7));
+		Assert.Contains("dialog DialogLockedArena (dialogLockedArena) | textPointsNeeded: 30", Player.Do("click \"Arena 3\" OnButtonArena", "wait 0.3", "show"));
+		// A finished unlock purchase closes the dialog, paid or not; the arenas stay locked.
+		Assert.DoesNotContain("DialogLockedArena", Player.Do("click dialogLockedArena OnButtonUnlock", "wait 1", "show"));
+		Assert.False(Economy.arenasPurchased);
+		Assert.True(Map.arenas[2].lockedAspect);
 	}
 
 	[Fact]
@@ -120,7 +129,7 @@ public class MapTests
 		Assert.False(Map.arenas[2].lockedAspect);
 		Assert.True(Map.arenas[3].lockedAspect);
 		Assert.Contains("dialog DialogLockedLevel", Tap(7));
-		Assert.DoesNotContain("dialog Dialog", Tap(13));
+		Assert.Contains("dialog DialogLockedArena", Tap(13));
 
 		UnityEngine.Purchasing.StoreStandIn.CompletePurchase("Unlock");
 		Player.Do("wait 5");
