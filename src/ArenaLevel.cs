@@ -115,7 +115,7 @@ public class ArenaLevel : Arena
         }
         this.centerUnlockedLabel.text = this.currentPoints.ToString();
         // The bubble is always hidden here and only brought back by ShowSpecialOffer.
-        this.specialOfferBubble.gameObject.SetActive(false);
+        HideSpecialOffer();
 
         if (IsLocked())
         {
@@ -143,6 +143,13 @@ public class ArenaLevel : Arena
 
     public void ShowSpecialOffer()
     {
+        if (Economy.CanShowSpecialOfferUnlockAll() && !isShowingSpecialOffer)
+        {
+            isShowingSpecialOffer = true;
+            specialOfferBubble.gameObject.SetActive(true);
+            assignCountdownText();
+            StartCoroutine(countdown);
+        }
     }
 
     public void HideSpecialOffer()

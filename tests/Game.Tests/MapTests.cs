@@ -42,6 +42,8 @@ public class MapTests
 		return shown;
 	}
 
+	const string OfferStart = "kSpecialOfferUnlockAllShowCanStartTime";
+
 	static Sprite Icon(Button button) => button.transform.GetChild(0).GetComponent<Image>().sprite;
 
 	// Frames until the map's animations end: each sprite that the level's points marker steps through.
@@ -94,6 +96,28 @@ public class MapTests
 		Assert.DoesNotContain("DialogLockedArena", Player.Do("click dialogLockedArena OnButtonUnlock", "wait 1", "show"));
 		Assert.False(Economy.arenasPurchased);
 		Assert.True(Map.arenas[2].lockedAspect);
+	}
+
+	[Fact]
+	public void WhileTheUnlockAllOfferRunsTheFirstLockedArenaCarriesItsBubbleAndOpensTheDiscount()
+	{
+		string folder = Player.NewDevice();
+		UserPrefs.setDate(OfferStart, System.DateTime.Now.AddHours(-1));
+		Player.Restart(folder);
+		ArenaLevel second = (ArenaLevel)Map.arenas[2];
+		Assert.StartsWith("剩余时间 23:59:", second.specialOfferCountdown.text);
+		Assert.False(((ArenaLevel)Map.arenas[3]).specialOfferBubble.activeSelf);
+		Assert.Contains("dialog DialogLockedArena (dialogLockedArenaNew) | textPointsNeeded: 15", Player.Do("click \"Arena 2\" OnButtonArena", "wait 0.3", "show"));
+		Assert.False(second.specialOfferBubble.activeSelf);
+
+		// Back from a level the bubble is there again, until its countdown finds the offer over.
+		Player.Do("click UI OnButtonDialogsOutsideCloser");
+		Finish(1, 2);
+		Player.Do("wait 3");
+		Assert.True(second.specialOfferBubble.activeSelf);
+		UserPrefs.setDate(OfferStart, System.DateTime.Now.AddHours(1));
+		Player.Do("wait 1.1");
+		Assert.False(second.specialOfferBubble.activeSelf);
 	}
 
 	[Fact]
