@@ -33,6 +33,10 @@ public class BubblePoints : GenericDialog
 
 
 
+		UpdateControls();
+
+
+
 		CustomAnalytics.LogUIEvent("Menu", "Points");
 
 
@@ -45,10 +49,6 @@ public class BubblePoints : GenericDialog
 
 
 
-	/// <summary>
-	/// Nothing in this class calls UpdateControls, so the price and bonus labels keep whatever
-	/// values the prefab has.
-	/// </summary>
 	void UpdateControls()
 
 	{

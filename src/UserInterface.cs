@@ -717,10 +717,14 @@ public class UserInterface : MonoBehaviour
   
   public void OnDisplayWildcards()
   {
+    Audio.PlaySoundButton();
+    OpenModalDialog(bubbleWildcards);
   }
 
   public void OnDisplayLives()
   {
+    Audio.PlaySoundButton();
+    OpenModalDialog(bubbleLives);
   }
 
   public void OnDisplayPoints()

@@ -121,6 +121,18 @@ public class MapTests
 	}
 
 	[Fact]
+	public void EachTopBarDisplayOpensItsBubbleWithItsOffers()
+	{
+		Player.NewDevice();
+		string[] shown = new[] { "displayAllLives OnDisplayLives", "displayAllWildcards OnDisplayWildcards", "displayAllPoints OnDisplayPoints" }
+			.Select(d => Player.Do("click " + d, "wait 0.3", "show", "click UI OnButtonDialogsOutsideCloser", "wait 0.3")).ToArray();
+		Assert.Contains("dialog BubbleLives (bubbleLives) | textQuantityBuy1: 100 | textQuantityBuy2: 335", shown[0]);
+		Assert.Contains("dialog BubbleWildcards (bubbleWildcards) | textQuantityBuy1: 5 | textQuantityBuy2: 17", shown[1]);
+		// The unlock's bonus lives and wildcards (the store stand-in gives no prices).
+		Assert.Contains("dialog BubblePoints (bubblePoints) | textBonusLivesUnlockArenas: 300 | textBonusWildcardsUnlockArenas: 0", shown[2]);
+	}
+
+	[Fact]
 	public void TheMapShowsEachArenaWithItsLevelsPointsAndLockFromTheSavedProgress()
 	{
 		Saved(2, 30);
