@@ -64,7 +64,9 @@ public class DialogConsent : GenericDialog
 
 	{
 
-		
+		UpdateAgeToggle();
+
+		UpdateOkButton();
 
 	}
 
