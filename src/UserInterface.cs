@@ -1613,6 +1613,12 @@ public class UserInterface : MonoBehaviour
         OpenModalDialog(dialogRateOurApp,false);
       }
     }
+    // The cross-promotion opens on its schedule only when no dialog opened here, from the
+    // threshold level on.
+    if(currentModalDialogs.Count == 0 && Economy.GetHighestFinishedLevel(false) >= RemoteVariables.crossPromoThresholdLevel && DialogCrossPromo.WillShow())
+    {
+      OpenModalDialog(dialogCrossPromo);
+    }
   }
   #endregion
 }

@@ -150,4 +150,19 @@ public class PauseTests
 		Assert.StartsWith("trackAndOpenStore YOUR_PROMOTED_APP_ID Trials To Evo", AppsFlyer.sent.Last());
 		Assert.True(DialogCrossPromo.WasActionTaken());
 	}
+
+	[Fact]
+	public void BackInTheMenuFromTheThresholdLevelOnTheCrossPromotionDialogOpensOnItsSchedule()
+	{
+		Player.NewDevice();
+		RemoteSettings.SetValues(new Dictionary<string, object> { { "crossPromoThresholdLevel", 2 } });
+		Assert.DoesNotContain("DialogCrossPromo", Finish(1));
+		AppsFlyer.sent.Clear();
+		Assert.Contains("dialog DialogCrossPromo (dialogCrossPromo)", Finish(2));
+		Assert.Equal(new[] { "trackCrossPromoteImpression YOUR_PROMOTED_APP_ID Trials To Evo" }, AppsFlyer.sent);
+		// Shown today, it waits a day.
+		Player.Do("click UI OnButtonDialogsOutsideCloser", "wait 1");
+		Player.Enter(3);
+		Assert.DoesNotContain("DialogCrossPromo", Player.Do("key escape", "wait 1", "click dialogPause OnButtonQuit", "wait 4", "show"));
+	}
 }
