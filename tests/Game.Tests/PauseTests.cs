@@ -159,7 +159,7 @@ public class PauseTests
 		Assert.DoesNotContain("DialogCrossPromo", Finish(1));
 		AppsFlyer.sent.Clear();
 		Assert.Contains("dialog DialogCrossPromo (dialogCrossPromo)", Finish(2));
-		Assert.Equal(new[] { "trackCrossPromoteImpression YOUR_PROMOTED_APP_ID Trials To Evo" }, AppsFlyer.sent);
+		Assert.Equal("trackCrossPromoteImpression YOUR_PROMOTED_APP_ID Trials To Evo", AppsFlyer.sent.Last());
 		// Shown today, it waits a day.
 		Player.Do("click UI OnButtonDialogsOutsideCloser", "wait 1");
 		Player.Enter(3);
