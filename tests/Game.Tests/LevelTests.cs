@@ -43,6 +43,16 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void TheTrampolineThrowsTheBallUpAndTheCameraFollowsItIntoTheAir()
+	{
+		Player.NewDevice();
+		Player.Enter(1);
+		Player.Do(Swipe, "wait 0.5", "contact \"TrampolineTrampoline Trigger\"", "wait 0.3");
+		Assert.True(BallBehaviour.GetInstance().transform.position.y > 3f);
+		Assert.True(World.Private<bool>(Object.FindObjectOfType<OrbitCamera>(), "inAirView"));
+	}
+
+	[Fact]
 	public void ACheckpointTakesTheRespawnPointOnceUntilTheLevelRestarts()
 	{
 		Player.NewDevice();
