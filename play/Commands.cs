@@ -123,10 +123,16 @@ namespace Play
 		public static string Contact(GameObject g, string phase = "Enter")
 		{
 			if (phase == "Enter") staying.Add(g); else staying.Remove(g);
-			Host.fixedStep = () => { staying.RemoveWhere(x => !x); foreach (GameObject s in staying.ToArray()) Send(s, "Stay"); };
 			Send(g, phase);
 			Host.Frame();
 			return "";
+		}
+
+		// The host's physics-step hook: Stay to each object that the ball touches and has not left.
+		public static void Stay()
+		{
+			staying.RemoveWhere(x => !x);
+			foreach (GameObject s in staying.ToArray()) Send(s, "Stay");
 		}
 
 		static void Send(GameObject g, string phase)

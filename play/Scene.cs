@@ -21,6 +21,7 @@ namespace Play
 		public static void Build(string dataPath, int editLevel = 0)
 		{
 			Host.Reset();
+			Host.fixedStep = Commands.Stay;
 			Application.persistentDataPath = dataPath;
 			Application.isEditor = editLevel > 0;
 			Application.isPlaying = editLevel == 0;
