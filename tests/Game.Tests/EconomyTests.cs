@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -51,12 +50,9 @@ public class EconomyTests
 	[Fact]
 	public void AServedStarTimeThatIsNotWholeLoadsOnTheNextStart()
 	{
-		string folder = Player.NewDevice(), file = Path.Combine(folder, "settings.json");
-		File.WriteAllText(file, "{\"date_\":\"2030-01-01 00:00:00\",\"levelTimes_\":{\"1\":[9.5,8,7,6,5]},\"adLocations_\":[],\"notifications_\":[],\"livesForRecord\":5}");
+		string folder = Player.NewDevice();
 		Player.Do("quit");
-		World.Restart(folder);
-		Play.Scene.Build(folder);
-		Player.Do("serve " + World.Private<string>(Resources.Load<GameObject>("Economy").GetComponent<Economy>(), "newLevelTimesURL") + " " + file, "wait 3");
+		ShopTests.Start(folder, "{\"date_\":\"2030-01-01 00:00:00\",\"levelTimes_\":{\"1\":[9.5,8,7,6,5]},\"adLocations_\":[],\"notifications_\":[],\"livesForRecord\":5}");
 
 		Player.Restart(folder);
 		Assert.Contains("nextTimeMinSec: 00:09. | nextTimeHundreds: 50", Player.Do("click \"button level 1\" OnButton", "wait 1", "show"));

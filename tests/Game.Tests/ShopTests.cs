@@ -23,7 +23,7 @@ public class ShopTests
 		return Start(folder, json);
 	}
 
-	static string Start(string folder, string json = null)
+	internal static string Start(string folder, string json = null)
 	{
 		World.Restart(folder);
 		Play.Scene.Build(folder);
