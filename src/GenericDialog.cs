@@ -137,7 +137,7 @@ public class GenericDialog : MonoBehaviour
 	{
 		this.gameObject.SetActive (true);
 
-		// The previous alpha tween is not killed, so overlapping fades race each other.
+		KillTweenAlpha ();
 		tweenAlpha = DOTween
 			.To (x => SetAlpha (x), alpha, targetAlpha, duration)
 			.SetEase (Ease.InSine)
@@ -179,12 +179,14 @@ public class GenericDialog : MonoBehaviour
 
 	public virtual void Show ()
 	{
+		KillTweenAlpha ();
 		SetAlpha (1f);
 		UpdateActiveState ();
 	}
 
 	public virtual void Hide ()
 	{
+		KillTweenAlpha ();
 		SetAlpha (0f);
 		UpdateActiveState ();
 	}

@@ -36,6 +36,17 @@ public class PauseTests
 	}
 
 	[Fact]
+	public void GoingToTheBackgroundWhileTheResumeFadeRunsLeavesThePauseDialogOpenAndItsResumeLetsTheLevelFinish()
+	{
+		Player.NewDevice();
+		Player.Enter(1);
+		Play();
+		Player.Do("click UI OnButtonPause", "wait 1", "click dialogPause OnButtonPlay", "frame", "frame");
+		Assert.Contains(Paused, Player.Do("background", "foreground", "wait 1", "show"));
+		Assert.Contains("game Finished", Player.Do("click dialogPause OnButtonPlay", "wait 1", "contact Gate", "wait 3", "show"));
+	}
+
+	[Fact]
 	public void ThePauseOpensOnlyInALevelAndNotWhileTheBallDies()
 	{
 		Player.NewDevice();
