@@ -388,7 +388,7 @@ public class Economy : MonoBehaviour
 
 			sBuilder.Append(id.ToString());
 			sBuilder.Append(valueSeperator);
-			sBuilder.Append(record.ToString());
+			sBuilder.Append(record.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			sBuilder.Append(valueSeperator);
 			sBuilder.Append(currentPoints.ToString());
 			sBuilder.Append(valueSeperator);
@@ -425,7 +425,7 @@ public class Economy : MonoBehaviour
 			if (vals.Length < 2)
 				return;
 
-			record = float.Parse(vals[1]);
+			record = float.Parse(vals[1], System.Globalization.CultureInfo.InvariantCulture);
 
 			if (vals.Length < 3)
 				return;

@@ -130,7 +130,7 @@ public class NotificationsManager {
             sb.Append(valueSeparator);
             sb.Append(dailyCount.ToString());
             sb.Append(valueSeparator);
-            sb.Append(lastCompleted.ToString());
+            sb.Append(lastCompleted.ToString(System.Globalization.CultureInfo.InvariantCulture));
             sb.Append(valueSeparator);
             sb.Append(everAvailable.ToString());
             sb.Append(valueSeparator);
@@ -262,7 +262,7 @@ public class NotificationsManager {
             valueCounter++;
             if (valueCounter < values.Length)
             {
-                if (!System.DateTime.TryParse(values[valueCounter], out lastCompleted))
+                if (!System.DateTime.TryParse(values[valueCounter], System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out lastCompleted))
                 {
                     Debug.Log("Notification->Decode : could not decode lastCompleted");
                     return false;

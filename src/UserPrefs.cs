@@ -116,14 +116,12 @@ public class UserPrefs : MonoBehaviour
 
     public static void setDate(string key, DateTime date)
     {
-        // Stored in the current culture's default format, and getDate parses it in the current
-        // culture, so both must run under the same culture.
-        PlayerPrefs.SetString(key, date.ToString());
+        PlayerPrefs.SetString(key, date.ToString(System.Globalization.CultureInfo.InvariantCulture));
     }
     public static DateTime getDate(string key, DateTime defaultDate = new DateTime())
     {
         if (PlayerPrefs.HasKey(key))
-            return System.DateTime.Parse(PlayerPrefs.GetString(key));
+            return System.DateTime.Parse(PlayerPrefs.GetString(key), System.Globalization.CultureInfo.InvariantCulture);
         return defaultDate;
     }
 

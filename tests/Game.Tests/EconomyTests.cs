@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -56,5 +57,27 @@ public class EconomyTests
 
 		Player.Restart(folder);
 		Assert.Contains("nextTimeMinSec: 00:09. | nextTimeHundreds: 50", Player.Do("click \"button level 1\" OnButton", "wait 1", "show"));
+	}
+
+	[Fact]
+	public void ALevelFinishedUnderOneLanguageKeepsItsPointsAndRecordWhenTheNextStartRunsUnderAnother()
+	{
+		CultureInfo language = CultureInfo.CurrentCulture;
+		try
+		{
+			CultureInfo.CurrentCulture = new CultureInfo("en-US");
+			string folder = Player.NewDevice();
+			Player.Enter(1);
+			Player.Do("swipe 540 400 540 1400", "wait 2", "contact Gate", "wait 3", "click UI OnButtonDialogsOutsideCloser", "click dialogFinish OnButtonMenu", "wait 3", "quit");
+
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			ShopTests.Start(folder);
+			Assert.Contains("app menu, game NoGame, level -1, time 0.00, lives 99, points 5", Player.Show());
+			Assert.Contains("currentTimeMinSec: 00:02.", Player.Do("click \"button level 1\" OnButton", "wait 1", "show"));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = language;
+		}
 	}
 }

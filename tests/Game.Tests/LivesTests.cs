@@ -18,7 +18,7 @@ public class LivesTests
 		if (giftReady)
 		{
 			string[] gift = PlayerPrefs.GetString("kEcSettings_notifications_DailyReward").Split(';');
-			gift[7] = DateTime.UtcNow.AddMinutes(-20).ToString();
+			gift[7] = DateTime.UtcNow.AddMinutes(-20).ToString(System.Globalization.CultureInfo.InvariantCulture);
 			PlayerPrefs.SetString("kEcSettings_notifications_DailyReward", string.Join(";", gift));
 		}
 		World.Restart(folder);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -8,13 +9,13 @@ public class NotificationsTests
 	const string Open = "click UI OnButtonNotifications";
 
 	// Moves a saved notification's last completion back by the given minutes, in the game's own
-	// save format (field 8 of its encoded string, a DateTime written by ToString); collected marks
+	// save format (field 8 of its encoded string, an invariant-culture DateTime); collected marks
 	// the daily reward as collected before.
 	static void Completed(string name, double minutesAgo, bool collected = false)
 	{
 		string key = "kEcSettings_notifications_" + name;
 		string[] saved = PlayerPrefs.GetString(key).Split(';');
-		saved[7] = DateTime.UtcNow.AddMinutes(-minutesAgo).ToString();
+		saved[7] = DateTime.UtcNow.AddMinutes(-minutesAgo).ToString(CultureInfo.InvariantCulture);
 		if (collected) saved[9] = "True";
 		PlayerPrefs.SetString(key, string.Join(";", saved));
 	}
