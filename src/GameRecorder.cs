@@ -32,8 +32,7 @@ public class GameRecorder : MonoBehaviour {
     void Init () {
         isRecording = false;
         filePath = Application.persistentDataPath + "/";
-        // The file name is fixed when the component is enabled, so a level loaded later still uses
-        // the old name until re-enabled. Dots are removed: "Level.03" gives
+        // The file is named after the level being played. Dots are removed: "Level.03" gives
         // "GameRecording_Level03.xml".
         fileName = "GameRecording_" + Game.currentLevelName;
         fileName = fileName.Replace(".", "");
@@ -108,6 +107,7 @@ public class GameRecorder : MonoBehaviour {
     }
 
     public void StartRecording () {
+        Init();
         isRecording = true;
         recordFrameCount = 0;
         tempFlickBegan = false;

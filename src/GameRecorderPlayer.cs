@@ -119,6 +119,7 @@ public class GameRecorderPlayer : MonoBehaviour {
     }
 
     public void RefreshRecord () {
+        Init();
         isAvailable = false;
         recordPosition = new List<Vector3>();
         recordRotation = new List<Quaternion>();

@@ -77,7 +77,7 @@ public class LevelTests
 	{
 		string folder = Player.NewDevice();
 		Player.Enter(1);
-		string file = Path.Combine(folder, "GameRecording_.xml");
+		string file = Path.Combine(folder, "GameRecording_Level01.xml");
 		var player = Commands.Find("GameRecorderPlayer").GetComponent<GameRecorderPlayer>();
 		Player.Do("click GameRecorderPlayer Play");
 		Assert.False(player.isAvailable || player.isPlaying);
