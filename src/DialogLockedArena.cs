@@ -86,9 +86,9 @@ public class DialogLockedArena : GenericDialog
 		{
 			textOfferCountdown.text = "Available " + Economy.SpecialOfferTimeLeft();
 			textPriceUnlockArenasSpecial.text = Economy.GetFormattedPriceForProduct(IAPManager.ProductIdsInternal.UnlockSpecialDiscount);
-			// This is the special price as a percentage of the normal price, rounded up. Example:
-			// 1.99 / 4.99 gives 39.9, shown as 40.
-			int percentOff = Mathf.CeilToInt(Economy.GetPriceForProduct(IAPManager.ProductIdsInternal.UnlockSpecialDiscount) / Economy.GetPriceForProduct(IAPManager.ProductIdsInternal.Unlock) * 100f);
+			// The special price as a percentage of the normal price, rounded up, taken from 100.
+			// Example: 1.99 / 4.99 gives 39.9, rounded to 40, shown as 60% OFF.
+			int percentOff = 100 - Mathf.CeilToInt(Economy.GetPriceForProduct(IAPManager.ProductIdsInternal.UnlockSpecialDiscount) / Economy.GetPriceForProduct(IAPManager.ProductIdsInternal.Unlock) * 100f);
 			textPercentOffSpecial.text = percentOff + "% OFF";
 		}
 		else
