@@ -168,7 +168,7 @@ namespace Play
 			s.Append("app " + Globals.appState + ", game " + Game.gameState + ", level " + Game.currentLevelNumber + ", time " + Game.levelTime.ToString("0.00", ci));
 			s.Append(", lives " + Economy.lives + ", points " + Economy.totalPoints + ", wildcards " + Economy.wildcards);
 			if (Globals.appState == AppState.game && BallBehaviour.GetInstance() is BallBehaviour b) s.Append(", ball at " + P(b.transform.position));
-			foreach (GenericDialog d in Object.FindObjectsOfType<GenericDialog>().Where(d => d.GetType().Name.StartsWith("Dialog") || d.GetType() == typeof(GenericDialog) || d.name.StartsWith("bubble") || d is ButtonNotifications && d.alpha > 0))
+			foreach (GenericDialog d in Object.FindObjectsOfType<GenericDialog>().Where(d => d.GetType().Name.StartsWith("Dialog") || d.GetType() == typeof(GenericDialog) || d.name.StartsWith("bubble") || (d is ButtonNotifications || d is DisplayAllLives) && d.alpha > 0).OrderBy(d => !(d is DisplayAllLives)))
 			{
 				s.Append("\ndialog " + d.GetType().Name + " (" + d.name + ")");
 				if (d.GetType().GetField("titlePoints")?.GetValue(d) is Image[] stars) s.Append(" stars " + stars.Count(x => x.color == Color.white));

@@ -211,13 +211,14 @@ public class DialogNoLives : GenericDialog
 		Economy.CompleteNotification(NotificationsManager.NotificationName.DailyReward);
 		// Display sync is turned off first so the animated add, not an instant refresh, shows the
 		// new lives.
-		UserInterface.GetInstance().displayAllLives.AddAnimated(Economy.GetNotificationReward(NotificationsManager.NotificationName.DailyReward), quantityCollect.rectTransform, 80);
+		UserInterface.GetInstance().displayAllLives.AddAnimated(Economy.GetNotificationReward(NotificationsManager.NotificationName.DailyReward), quantityCollect.rectTransform, 80, true);
 		isBusy = true;
 
 		// The 2-second delay lets the lives animation play before the UI refreshes and the dialog
 		// closes.
 		DOVirtual.DelayedCall(2f, ()=>{
 			UpdateUI();
+			UserInterface.GetInstance().buttonNotifications.RefreshBadge();
 			isBusy = false;
 			closePanelModal(true);
 		});
@@ -300,7 +301,7 @@ public class DialogNoLives : GenericDialog
 				// missed.
 				DialogFinishedUpdatingEvent += OnRewardedAdAnimationsFinished;
 				Economy.CompleteNotification(NotificationsManager.NotificationName.RewardedAd);
-				UserInterface.GetInstance().displayAllLives.AddAnimated(Economy.GetNotificationReward(NotificationsManager.NotificationName.RewardedAd), quantityWatch.rectTransform, 80);
+				UserInterface.GetInstance().displayAllLives.AddAnimated(Economy.GetNotificationReward(NotificationsManager.NotificationName.RewardedAd), quantityWatch.rectTransform, 80, true);
 				stillWayting = false;
 			}
 		}

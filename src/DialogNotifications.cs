@@ -222,7 +222,7 @@ public class DialogNotifications : GenericDialog
 			{
 				DialogFinishedUpdatingEvent += AfterRewardNotificationVideo;
 				Economy.CompleteNotification(NotificationsManager.NotificationName.RewardedAd);
-				UserInterface.GetInstance().displayAllLives.AddAnimated(Economy.GetNotificationReward(NotificationsManager.NotificationName.RewardedAd), notificationRewardedAd.iconQuantity.rectTransform, 80);
+				UserInterface.GetInstance().displayAllLives.AddAnimated(Economy.GetNotificationReward(NotificationsManager.NotificationName.RewardedAd), notificationRewardedAd.iconQuantity.rectTransform, 80, true);
 				stillWayting = false;
 			}
 		}
@@ -243,7 +243,7 @@ public class DialogNotifications : GenericDialog
 			notificationLives.labelDescription.color = notificationLives.labelDescription.color.SetAlpha(0);
 			UserInterface.GetInstance().SyncDisplays(false);	
 			Economy.CompleteNotification(NotificationsManager.NotificationName.DailyReward);
-			UserInterface.GetInstance().displayAllLives.AddAnimated(Economy.GetNotificationReward(NotificationsManager.NotificationName.DailyReward), notificationLives.iconQuantity.rectTransform, 80);
+			UserInterface.GetInstance().displayAllLives.AddAnimated(Economy.GetNotificationReward(NotificationsManager.NotificationName.DailyReward), notificationLives.iconQuantity.rectTransform, 80, true);
 		}
 
 		else if(notificationItem.notificationName == NotificationsManager.NotificationName.Facebook)

@@ -72,6 +72,7 @@ public class LivesTests
 		Assert.Contains("game ReadyToStart, level 1, time 0.00, lives 25", collected);
 		Assert.DoesNotContain("DialogNoLives", collected);
 		Assert.False(Economy.IsNotificationReadyAndAvailable(NotificationsManager.NotificationName.DailyReward));
+		Assert.False(UI.buttonNotifications.badgeLabel.gameObject.activeSelf);
 		Assert.Contains("lives 24", Player.Do(Swipe, "wait 1", "show"));
 	}
 

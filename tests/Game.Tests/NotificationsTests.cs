@@ -51,6 +51,11 @@ public class NotificationsTests
 		Assert.Contains("lives 125", collected);
 		Assert.Contains("labelDescription: 23:59:", collected);
 		Assert.Equal("none", Badge);
+		// Once the count ends the top counter follows the economy again: a life spent shows.
+		Player.Do("key escape", "wait 1");
+		Player.Enter(1);
+		Assert.Contains("lives 124", Player.Do("swipe 540 400 540 1400", "wait 1", "show"));
+		Assert.Contains("(displayAllLives) | label: 124", Player.Show());
 
 		Restart(folder, () => Completed("DailyReward", 24 * 60 - 1));
 		Assert.Equal("none", Badge);
