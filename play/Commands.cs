@@ -156,6 +156,9 @@ namespace Play
 
 		static string P(Vector3 v) => v.x.ToString("0.##", ci) + " " + v.y.ToString("0.##", ci) + " " + v.z.ToString("0.##", ci);
 
+		// A dialog as show lists it: a Dialog* class or a plain GenericDialog.
+		public static bool IsDialog(GenericDialog d) => d.GetType().Name.StartsWith("Dialog") || d.GetType() == typeof(GenericDialog);
+
 		public static string Show()
 		{
 			var s = new StringBuilder();
@@ -168,7 +171,7 @@ namespace Play
 			s.Append("app " + Globals.appState + ", game " + Game.gameState + ", level " + Game.currentLevelNumber + ", time " + Game.levelTime.ToString("0.00", ci));
 			s.Append(", lives " + Economy.lives + ", points " + Economy.totalPoints + ", wildcards " + Economy.wildcards);
 			if (Globals.appState == AppState.game && BallBehaviour.GetInstance() is BallBehaviour b) s.Append(", ball at " + P(b.transform.position));
-			foreach (GenericDialog d in Object.FindObjectsOfType<GenericDialog>().Where(d => d.GetType().Name.StartsWith("Dialog") || d.GetType() == typeof(GenericDialog) || d.name.StartsWith("bubble") || (d is ButtonNotifications || d is DisplayAllLives) && d.alpha > 0).OrderBy(d => !(d is DisplayAllLives)))
+			foreach (GenericDialog d in Object.FindObjectsOfType<GenericDialog>().Where(d => IsDialog(d) || d.name.StartsWith("bubble") || (d is ButtonNotifications || d is DisplayAllLives) && d.alpha > 0).OrderBy(d => !(d is DisplayAllLives)))
 			{
 				s.Append("\ndialog " + d.GetType().Name + " (" + d.name + ")");
 				if (d.GetType().GetField("titlePoints")?.GetValue(d) is Image[] stars) s.Append(" stars " + stars.Count(x => x.color == Color.white));

@@ -65,7 +65,7 @@ namespace Play
 		static GameObject Under(Vector2 p)
 		{
 			ScrollLevels sl = Object.FindObjectOfType<ScrollLevels>();
-			if (sl == null || !sl.canvasGroup.blocksRaycasts || Object.FindObjectsOfType<GenericDialog>().Any(d => d.GetType().Name.StartsWith("Dialog") || d.GetType() == typeof(GenericDialog))) return null;
+			if (sl == null || !sl.canvasGroup.blocksRaycasts || Object.FindObjectsOfType<GenericDialog>().Any(Commands.IsDialog)) return null;
 			return sl.scrollController.gameObject;
 		}
 
