@@ -61,9 +61,7 @@ public class AdTests
 	{
 		Player.NewDevice();
 		Economy.FinishedWatchingAdEvent += () => finished++;
-		Time.captureDeltaTime = 1;
-		Player.Do("wait 60");
-		Time.captureDeltaTime = 0;
+		Player.Idle(60);
 		Player.Enter(1);
 		Assert.Contains("game ReadyToStart", Player.Do("swipe 540 400 540 1400", "wait 1", "leave Floor", "wait 3", "show"));
 		Assert.Equal(0, finished);

@@ -67,8 +67,8 @@ public class EconomyTests
 		{
 			CultureInfo.CurrentCulture = new CultureInfo("en-US");
 			string folder = Player.NewDevice();
-			Player.Enter(1);
-			Player.Do("swipe 540 400 540 1400", "wait 2", "contact Gate", "wait 3", "click UI OnButtonDialogsOutsideCloser", "click dialogFinish OnButtonMenu", "wait 3", "quit");
+			FinishTests.Run(1, 2);
+			Player.Do("quit");
 
 			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 			ShopTests.Start(folder);

@@ -6,7 +6,7 @@ public class FinishTests
 {
 	// From the menu: level n in Normal mode, the ball runs for the given seconds to the gate; then the
 	// finish is shown and the player goes back to the menu. Returns the finish and the menu after it.
-	static (string finish, string menu) Run(int level, int seconds, int menuWait = 6)
+	internal static (string finish, string menu) Run(int level, int seconds, int menuWait = 6)
 	{
 		Player.Enter(level);
 		string finish = Player.Do("swipe 540 400 540 1400", "wait " + seconds, "contact Gate", "wait 3", "show");
@@ -80,9 +80,7 @@ public class FinishTests
 		// delay (idled in one-second frames), is shown instead.
 		string folder = Player.NewDevice();
 		StartWithProgress(folder, arenas1to2.Append((1, 20f, 2)).Append((13, 60f, 4)).ToArray());
-		Time.captureDeltaTime = 1;
-		Player.Do("wait 30");
-		Time.captureDeltaTime = 0;
+		Player.Idle(30);
 		AdNetwork.SetAdAvailable(false, true);
 		Assert.DoesNotContain("DialogRateOurApp", Run(1, 2).menu);
 

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using Xunit;
 
@@ -15,12 +14,7 @@ public class LivesTests
 		Player.Do("quit");
 		PlayerPrefs.SetInt("kLives", lives);
 		PlayerPrefs.SetInt("kWildcards", wildcards);
-		if (giftReady)
-		{
-			string[] gift = PlayerPrefs.GetString("kEcSettings_notifications_DailyReward").Split(';');
-			gift[7] = DateTime.UtcNow.AddMinutes(-20).ToString(System.Globalization.CultureInfo.InvariantCulture);
-			PlayerPrefs.SetString("kEcSettings_notifications_DailyReward", string.Join(";", gift));
-		}
+		if (giftReady) NotificationsTests.Completed("DailyReward", 20);
 		World.Restart(folder);
 		Play.Scene.Build(folder);
 		Player.Do("wait 3");

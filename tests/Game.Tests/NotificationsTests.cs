@@ -11,7 +11,7 @@ public class NotificationsTests
 	// Moves a saved notification's last completion back by the given minutes, in the game's own
 	// save format (field 8 of its encoded string, an invariant-culture DateTime); collected marks
 	// the daily reward as collected before.
-	static void Completed(string name, double minutesAgo, bool collected = false)
+	internal static void Completed(string name, double minutesAgo, bool collected = false)
 	{
 		string key = "kEcSettings_notifications_" + name;
 		string[] saved = PlayerPrefs.GetString(key).Split(';');

@@ -115,9 +115,7 @@ public class PauseTests
 		Economy.FinishedWatchingAdEvent += () => asked++;
 		// The default locations wait a minute after the app got focus (idled here in one-second
 		// frames); then the network has one ad.
-		Time.captureDeltaTime = 1;
-		Player.Do("wait 60");
-		Time.captureDeltaTime = 0;
+		Player.Idle(60);
 		AdNetwork.SetAdAvailable(false, true);
 		Player.Enter(1);
 		Play();

@@ -34,6 +34,14 @@ public static class Player
 		Do("click \"button level " + level + "\" OnButton", "wait 1", "click dialogPlayPoints OnButtonPlay", "wait 3");
 	}
 
+	/// <summary>The device left on for the given seconds, run in one-second frames.</summary>
+	public static void Idle(int seconds)
+	{
+		UnityEngine.Time.captureDeltaTime = 1;
+		Do("wait " + seconds);
+		UnityEngine.Time.captureDeltaTime = 0;
+	}
+
 	public static string Show()
 	{
 		return Do("show");
