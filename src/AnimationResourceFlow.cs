@@ -43,7 +43,7 @@ public class AnimationResourceFlow : MonoBehaviour
             Image animationImage = animationImages[i];
             animationImage.sprite = sprite;
             animationImage.rectTransform.position = from.position;
-            animationImage.rectTransform.sizeDelta = new Vector2(size, 500f);
+            animationImage.rectTransform.sizeDelta = new Vector2(size, size);
 
             Vector3 toPosition = to.position;
 

@@ -51,6 +51,8 @@ public class NotificationsTests
 		Assert.Contains("lives 125", collected);
 		Assert.Contains("labelDescription: 23:59:", collected);
 		Assert.Equal("none", Badge);
+		// The lives flew in as square icons of the size the gift asked for.
+		Assert.Equal(new Vector2(80, 80), UserInterface.GetInstance().displayAllLives.animationFlow.animationImages[0].rectTransform.sizeDelta);
 		// Once the count ends the top counter follows the economy again: a life spent shows.
 		Player.Do("key escape", "wait 1");
 		Player.Enter(1);
