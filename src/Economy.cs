@@ -934,6 +934,9 @@ public class Economy : MonoBehaviour
 
 	private void OnDestroy()
 	{
+		if (instance != this)
+			return;
+
 		SaveInfoToPlayerPrefs();
 
 		instance = null;

@@ -22,6 +22,14 @@ public class EconomyTests
 	}
 
 	[Fact]
+	public void ASecondEconomyLoadedLaterLeavesTheRunningOneAndItsSave()
+	{
+		Player.NewDevice();
+		UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Economy"));
+		Assert.Contains("lives 100, points 0", Player.Do("wait 1", "show"));
+	}
+
+	[Fact]
 	public void ANotificationAtItsDailyLimitIsReadyAgainOnANewDay()
 	{
 		World.Fresh();
