@@ -1337,6 +1337,10 @@ public class Economy : MonoBehaviour
 
 			UserPrefs.setString(arenasUnlockedAtLevelFinishPPKey, arenasUnlocked);
 		}
+		else
+		{
+			UserPrefs.DeleteKey(arenasUnlockedAtLevelFinishPPKey);
+		}
 
 		UserPrefs.setInt(recordAttemptsStartedPPKey, _recordAttemptsStarted);
 		UserPrefs.setInt(recordAttemptsAchievedPPKey, _recordAttemptsAchieved);
