@@ -192,9 +192,7 @@ public class TrackingManager : MonoBehaviour
         // non-empty currency; free or unpriced items send only quantity and content id.
         if (price > decimal.Zero && !string.IsNullOrEmpty(currency))
         {
-            // decimal.ToString uses the current culture, so the decimal separator depends on
-            // device settings.
-            eventData.Add("af_price", price.ToString());
+            eventData.Add("af_price", price.ToString(System.Globalization.CultureInfo.InvariantCulture));
             eventData.Add("af_currency", currency); // Revenue and Currency must BOTH be sent together in the data, AND must be sent as strings
         }
         eventData.Add("af_quantity", "1");
@@ -209,8 +207,8 @@ public class TrackingManager : MonoBehaviour
         
         if (price > decimal.Zero && !string.IsNullOrEmpty(currency))
         {
-            eventData.Add("af_price", price.ToString());
-            eventData.Add("af_revenue", price.ToString());
+            eventData.Add("af_price", price.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            eventData.Add("af_revenue", price.ToString(System.Globalization.CultureInfo.InvariantCulture));
             eventData.Add("af_currency", currency); // Revenue and Currency must BOTH be sent together in the data, AND must be sent as strings
         }
         eventData.Add("af_quantity", "1");
