@@ -350,7 +350,7 @@ public class AndroidModel  {
     /// </summary>
     public static void AdShowLog(string type)
     {
-        AndroidJavaObject jc = new AndroidJavaObject("android.util.Log");
+        AndroidJavaClass jc = new AndroidJavaClass("android.util.Log");
         jc.CallStatic<int>("e", "xxz", type);
 	}
 	public static void  InitAndroidCustomAPI()
