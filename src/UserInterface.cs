@@ -144,8 +144,12 @@ public class UserInterface : MonoBehaviour
     Game.GameStateChangedEvent -= OnGameStateChanged;
     Economy.FinishedWatchingAdEvent -= OnAdFinished;
     Economy.FinishedWatchingRewardedAdEvent -= OnRewardedAdFinished;
+    Economy.RestorePurchasesFinishedEvent -= OnRestorePurchaseFinished;
+    Economy.PurchaseFinishedEvent -= OnPurchaseFinished;
     Economy.LivesChangedEvent -= OnLivesChanged;
     Game.CheckpointActivatedEvent -= OnCheckpointActivated;
+    ScrollRectController.ScrollArrivedEvent -= OnScrollingFinish;
+    ScrollRectController.ScrollDragEndEvent -= OnScrollingFinish;
   }
 
   private void Update()
@@ -965,6 +969,7 @@ public class UserInterface : MonoBehaviour
   {
     if(duration == 0)
     {
+      StopFadeBlackScreen();
       Color finalColor = blackScreen.color;
       finalColor.a = alpha;
       blackScreen.color = finalColor;
