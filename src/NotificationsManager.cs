@@ -572,10 +572,10 @@ public class NotificationsManager {
                     if (Economy.isRewardedAdAvailable(AdManager.AdLocationName.Notifications))
                     {
                     activeNotifications.Add(kvp.Key);
-                    }
                     if(!oldActiveNotifications.Contains(kvp.Key))
                     {
                         notificationAdded = true;
+                    }
                     }
                 }
                 else
