@@ -814,9 +814,7 @@ public class EconomyVariableSettings
         {
             for (int t = 0; t < timesPerLevel; t++)
             {
-                // These keys use datePPKey as their base, while SaveLevelTimes writes per-time
-                // keys under levelTimesPPKey.
-                UserPrefs.DeleteKey(prefix + datePPKey + n.ToString() + '_' + t.ToString());
+                UserPrefs.DeleteKey(prefix + levelTimesPPKey + n.ToString() + '_' + t.ToString());
             }
         }
 
