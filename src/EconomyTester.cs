@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// This test component only subscribes to Economy.LivesChangedEvent.
+/// This test component only subscribes to Economy.LivesChangedEvent, until it is destroyed.
 /// </summary>
 public class EconomyTester : MonoBehaviour
 {
@@ -11,6 +11,11 @@ public class EconomyTester : MonoBehaviour
 	{
 		Economy.LivesChangedEvent += LivesChanged;
 
+	}
+
+	void OnDestroy ()
+	{
+		Economy.LivesChangedEvent -= LivesChanged;
 	}
 
 	private void LivesChanged(int deltaLives)
