@@ -44,17 +44,18 @@ public class ControllerCameraView : ControllerGeneric
 		ccv.cameraViewType = viewType;
 
 		// Removing the renderer and filter leaves only the trigger on the cube.
-		Destroy(cube.GetComponent<MeshRenderer>());
-		Destroy(cube.GetComponent<MeshFilter>());
-
 		if (Application.isPlaying)
 		{
+			Destroy(cube.GetComponent<MeshRenderer>());
+			Destroy(cube.GetComponent<MeshFilter>());
 			// The cube was moved to this object's parent in SetParenting, so it outlives this
 			// object. Any other children are destroyed with it.
 			Destroy(gameObject);
 		}
 		else
 		{
+			DestroyImmediate(cube.GetComponent<MeshRenderer>());
+			DestroyImmediate(cube.GetComponent<MeshFilter>());
 			DestroyImmediate(gameObject);
 		}
 	}

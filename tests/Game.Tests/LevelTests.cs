@@ -123,6 +123,15 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void InEditModeTheCameraViewBakesToABareTrigger()
+	{
+		Scene.Build(World.Fresh(), 5);
+		Player.Do("wait 0.1", "click \"Camera View\" PrepareForGame");
+		GameObject trigger = Commands.Find("CameraViewSwitch");
+		Assert.True(trigger.GetComponent<MeshRenderer>() == null && trigger.GetComponent<MeshFilter>() == null);
+	}
+
+	[Fact]
 	public void APropellerTurnsFromLevelReadyHoldsStillWhilePausedAndIsBackAtItsStartAfterARestart()
 	{
 		const string Where = "where \"Propeller Hub\"";

@@ -27,7 +27,7 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) => !(a == b);
 
 		public static void Destroy(Object o) => Destroy(o, 0f);
-		public static void Destroy(Object o, float t) { if (o) Host.doomed.Add((o, Time.t + t)); }
+		public static void Destroy(Object o, float t) { if (!Application.isPlaying) Debug.LogError("Destroy may not be called from edit mode! Use DestroyImmediate instead."); else if (o) Host.doomed.Add((o, Time.t + t)); }
 		public static void DestroyImmediate(Object o) => Host.Kill(o);
 		public static void DestroyImmediate(Object o, bool allowDestroyingAssets) => Host.Kill(o);
 		public static void DontDestroyOnLoad(Object o) { }
