@@ -69,7 +69,11 @@ public class PlatformBalance : MonoBehaviour
 			DestroyImmediate(hingeJoint);
 		}
 
-		transform.rotation = inititalRotation;
+		// Before the first Initialize there is no rotation taken yet, and nothing has turned.
+		if (!init)
+		{
+			transform.rotation = inititalRotation;
+		}
 
 		direction = 1; 
 		autoRunning = false;

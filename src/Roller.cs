@@ -38,7 +38,10 @@ public class Roller : MonoBehaviour {
   }
 
   void OnWorldReset() {
-    transform.rotation = inititalRotation;
+    // Before the first Initialize there is no rotation taken yet, and nothing has turned.
+    if (!init) {
+      transform.rotation = inititalRotation;
+    }
     currentAngle = 0;
     direction = 1;
     init = true;

@@ -123,6 +123,20 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void AWorldResetBeforeItsLevelIsReadyLeavesARollerAndAPropellerAsTheyWere()
+	{
+		Player.NewDevice();
+		GameObject other = Object.Instantiate(Resources.Load<GameObject>("LevelPrefabs/Level.02/Level.02"));
+		other.SetActive(true);
+		other.GetComponentInChildren<ControllerRoller>().PrepareForGame();
+		other.GetComponentInChildren<ControllerPropeller>().PrepareForGame();
+		Transform roller = other.GetComponentInChildren<Roller>().transform, hub = other.GetComponentInChildren<Propeller>().transform;
+		Quaternion rollerAt = roller.rotation, hubAt = hub.rotation;
+		Player.Enter(1);
+		Assert.Equal((rollerAt, hubAt), (roller.rotation, hub.rotation));
+	}
+
+	[Fact]
 	public void InEditModeTheCameraViewBakesToABareTrigger()
 	{
 		Scene.Build(World.Fresh(), 5);
