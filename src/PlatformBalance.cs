@@ -113,7 +113,9 @@ public class PlatformBalance : MonoBehaviour
 	
 	private void OnCollisionExit()
 	{
-		if (!autoMovement)
+		// A world reset clears the count while the ball may still touch, so its exit can come
+		// after.
+		if (!autoMovement && contacts > 0)
 		{
 			contacts --;
 		}

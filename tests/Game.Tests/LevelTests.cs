@@ -137,6 +137,19 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void ABalancePlatformLeftAfterARestartRecentresItself()
+	{
+		FinishTests.StartWithProgress(Player.NewDevice(), (1, 9f, 5), (2, 9f, 5), (3, 9f, 5), (4, 9f, 5), (5, 9f, 5));
+		Resources.Load<GameObject>("LevelPrefabs/Level.06/Level.06").GetComponentInChildren<PlatformBalance>(true).autoMovement = false;
+		Player.Enter(6);
+		Player.Do(Swipe, "wait 0.5", "contact \"Platform Balance\"", "click UI OnButtonPause", "wait 1", "click dialogPause OnButtonRestart", "wait 3", "leave \"Platform Balance\"");
+		HingeJoint hinge = Commands.Find("Platform Balance").GetComponent<HingeJoint>();
+		hinge.angle = 5f;
+		Player.Do("wait 0.5");
+		Assert.True(hinge.useMotor);
+	}
+
+	[Fact]
 	public void InEditModeTheCameraViewBakesToABareTrigger()
 	{
 		Scene.Build(World.Fresh(), 5);
