@@ -1667,7 +1667,9 @@ public class LevelController : MonoBehaviour
         {
             MeshFilter component = gameObjects[i].GetComponent<MeshFilter>();
 
-            array[i].mesh = component.mesh;
+            // The shared mesh is only read, so no copy is made; a piece without one gets an empty
+            // mesh, as MeshFilter.mesh gives it.
+            array[i].mesh = component.sharedMesh != null ? component.sharedMesh : component.mesh;
             array[i].subMeshIndex = subMeshIndexes[i];
             // The world matrix bakes each piece's position, rotation and scale into the vertices.
             // The result is only correct while the packed object sits at identity, which holds at
@@ -1714,16 +1716,17 @@ public class LevelController : MonoBehaviour
         {
             MeshFilter component = gameObjects[i].GetComponent<MeshFilter>();
 
-            if (component.mesh == null)
+            // MeshFilter.mesh is read only for a piece without a mesh, which it gives an empty one.
+            if (component.sharedMesh == null && component.mesh == null)
             {
                 GameObject gameObjectTemp = Instantiate(gameObjects[i]);
 
                 gameObjectTemp.transform.parent = null;
             }
 
-            // Reading MeshFilter.mesh rather than sharedMesh gives this object its own mesh
-            // instance, so the shared asset is never changed.
-            array[i].mesh = component.mesh;
+            // The shared mesh is only read by CombineMeshes, so no copy is made that would
+            // outlive the piece.
+            array[i].mesh = component.sharedMesh;
             array[i].subMeshIndex = subMeshIndex;
             array[i].transform = component.transform.localToWorldMatrix;
 

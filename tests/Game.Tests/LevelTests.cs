@@ -150,6 +150,19 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void TheLevelsMergeLeavesAPieceItsSharedMeshRatherThanACopy()
+	{
+		FinishTests.StartWithProgress(Player.NewDevice(), (1, 9f, 5));
+		MeshFilter ramp = null;
+		Mesh shared = null;
+		LevelController.LevelEventHandler inPlace = l => shared = (ramp = Object.FindObjectOfType<ControllerRamp>().ramp.GetComponent<MeshFilter>()).sharedMesh;
+		LevelController.LevelInPlaceEvent += inPlace;
+		Player.Enter(2);
+		LevelController.LevelInPlaceEvent -= inPlace;
+		Assert.Same(shared, ramp.sharedMesh);
+	}
+
+	[Fact]
 	public void InEditModeTheCameraViewBakesToABareTrigger()
 	{
 		Scene.Build(World.Fresh(), 5);
