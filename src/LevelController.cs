@@ -511,6 +511,7 @@ public class LevelController : MonoBehaviour
             }
 
             // This intermediate pack was copied into the final mesh, so it can be deleted.
+            UnityEngine.Object.DestroyImmediate(gameObject.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject);
         }
     }
@@ -670,9 +671,13 @@ public class LevelController : MonoBehaviour
                 }
             }
 
+            UnityEngine.Object.DestroyImmediate(gameObject.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject);
+            UnityEngine.Object.DestroyImmediate(gameObject2.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject2);
+            UnityEngine.Object.DestroyImmediate(gameObject3.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject3);
+            UnityEngine.Object.DestroyImmediate(gameObject4.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject4);
         }
 
@@ -837,8 +842,11 @@ public class LevelController : MonoBehaviour
                 allColliders.Add(item.GetComponent<BoxCollider>());
             }
 
+            UnityEngine.Object.DestroyImmediate(gameObject6.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject6);
+            UnityEngine.Object.DestroyImmediate(gameObject7.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject7);
+            UnityEngine.Object.DestroyImmediate(gameObject8.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject8);
 
         }
@@ -993,9 +1001,13 @@ public class LevelController : MonoBehaviour
                 }
             }
 
+            UnityEngine.Object.DestroyImmediate(gameObject.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject);
+            UnityEngine.Object.DestroyImmediate(gameObject2.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject2);
+            UnityEngine.Object.DestroyImmediate(gameObject3.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject3);
+            UnityEngine.Object.DestroyImmediate(gameObject4.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject4);
         }
 
@@ -1147,8 +1159,11 @@ public class LevelController : MonoBehaviour
                 allColliders.Add(item.GetComponent<BoxCollider>());
             }
 
+            UnityEngine.Object.DestroyImmediate(gameObject6.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject6);
+            UnityEngine.Object.DestroyImmediate(gameObject7.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject7);
+            UnityEngine.Object.DestroyImmediate(gameObject8.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject8);
         }
     }
@@ -1202,7 +1217,9 @@ public class LevelController : MonoBehaviour
                 UnityEngine.Object.DestroyImmediate(item);
             }
 
+            UnityEngine.Object.DestroyImmediate(gameObject.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject);
+            UnityEngine.Object.DestroyImmediate(gameObject2.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject2);
         }
     }
@@ -1255,7 +1272,9 @@ public class LevelController : MonoBehaviour
                 UnityEngine.Object.DestroyImmediate(item);
             }
 
+            UnityEngine.Object.DestroyImmediate(gameObject.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject);
+            UnityEngine.Object.DestroyImmediate(gameObject2.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject2);
         }
     }
@@ -1307,7 +1326,9 @@ public class LevelController : MonoBehaviour
                 UnityEngine.Object.DestroyImmediate(item);
             }
 
+            UnityEngine.Object.DestroyImmediate(gameObject.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject);
+            UnityEngine.Object.DestroyImmediate(gameObject2.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject2);
         }
     }
@@ -1556,7 +1577,9 @@ public class LevelController : MonoBehaviour
                 UnityEngine.Object.DestroyImmediate(item);
             }
 
+            UnityEngine.Object.DestroyImmediate(gameObject.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject);
+            UnityEngine.Object.DestroyImmediate(gameObject2.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(gameObject2);
         }
     }
@@ -1681,7 +1704,7 @@ public class LevelController : MonoBehaviour
 
         // Reading meshFilter.mesh on the new filter gives it a fresh mesh to combine into. The
         // source meshes are read, not referenced, so the temporary pack objects can be destroyed
-        // afterwards.
+        // afterwards, each with its mesh, which does not go with the object.
         meshFilter.mesh.CombineMeshes(array, mergeSubMeshes);
 
         if (mergeSubMeshes)
