@@ -642,6 +642,8 @@ public class OrbitCamera : MonoBehaviour
 	{
 		lateralView = false;
 		height = 0f;
+		// Only the lateral view eases the time scale back, so it is restored here.
+		Time.timeScale = 1f;
 	}
 
 	public void SwitchToAirView()

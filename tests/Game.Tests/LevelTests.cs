@@ -53,6 +53,15 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void EndingTheLateralViewBringsTimeBackToFullSpeed()
+	{
+		Player.NewDevice();
+		Player.Enter(1);
+		Player.Do(Swipe, "wait 0.3", "click \"Z Camera\" SwitchToLateralView", "wait 0.5", "click \"Z Camera\" EndLateralView", "wait 4");
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
 	public void ACheckpointTakesTheRespawnPointOnceUntilTheLevelRestarts()
 	{
 		Player.NewDevice();
