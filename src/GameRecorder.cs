@@ -78,7 +78,7 @@ public class GameRecorder : MonoBehaviour {
                         CreateAttribute(xmlDocument, xmlNodeTouchData, "f", tempTouchStartFrame.ToString());
                         CreateAttribute(xmlDocument, xmlNodeTouchData, "posS", Utils.Vector3ToString(relTouchStart, 5));
                         CreateAttribute(xmlDocument, xmlNodeTouchData, "posE", Utils.Vector3ToString(relTouchPos, 5));
-                        CreateAttribute(xmlDocument, xmlNodeTouchData, "dur", Utils.RoundFloat(duration, 5).ToString("F5"));
+                        CreateAttribute(xmlDocument, xmlNodeTouchData, "dur", Utils.RoundFloat(duration, 5).ToString("F5", System.Globalization.CultureInfo.InvariantCulture));
                         rootNodeTouchData.AppendChild(xmlNodeTouchData);
                     }
                     break;

@@ -170,9 +170,9 @@ public class GameRecorderPlayer : MonoBehaviour {
                         recordTouchFrames.Add(Int32.Parse(xmlTouchDataNode.Attributes["f"].Value));
                         recordTouchStarts.Add(Utils.StringToVector3(xmlTouchDataNode.Attributes["posS"].Value));
                         recordTouchEnds.Add(Utils.StringToVector3(xmlTouchDataNode.Attributes["posE"].Value));
-                        // Parsed using the current culture; "dur" was written with ToString("F5"),
-                        // which is also culture-dependent.
-                        recordTouchDurations.Add(Single.Parse(xmlTouchDataNode.Attributes["dur"].Value));
+                        // Parsed in the invariant culture, as "dur" is written, so a recording
+                        // reads the same under any language.
+                        recordTouchDurations.Add(Single.Parse(xmlTouchDataNode.Attributes["dur"].Value, System.Globalization.CultureInfo.InvariantCulture));
                     }
                 }
             }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Play;
@@ -108,6 +109,26 @@ public class LevelTests
 		Assert.True(handShown);
 		Assert.False(player.isPlaying);
 		Assert.True(Vector3.Distance(last, BallBehaviour.GetInstance().transform.position) < 0.2f);
+	}
+
+	[Fact]
+	public void UnderCommaDecimalsTheRecorderWritesAndThePlayerReadsTheSwipeDurationWithADot()
+	{
+		string folder = Player.NewDevice();
+		Player.Enter(1);
+		CultureInfo language = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Player.Do("click GameRecorder StartRecording", "wait 0.2", Swipe, "wait 1", "click GameRecorder StopRecording");
+			Assert.Contains("dur=\"0.10000\"", File.ReadAllText(Path.Combine(folder, "GameRecording_Level01.xml")));
+			Player.Do("click GameRecorderPlayer Play", "wait 2");
+			Assert.False(TutorialInterface.GetInstance().hand.gameObject.activeSelf);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = language;
+		}
 	}
 
 	[Fact]
