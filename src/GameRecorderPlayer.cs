@@ -70,13 +70,13 @@ public class GameRecorderPlayer : MonoBehaviour {
     
     void FixedUpdate () {
         if (isPlaying) {
-            // Requires at least one ball entry; an empty BallData section makes this index go out
-            // of range.
+            // Requires at least one ball entry; RefreshRecord leaves a record without one
+            // unavailable.
             BallBehaviour.GetInstance().SetManualData(recordPosition[recordFrame], recordRotation[recordFrame], recordVelocity[recordFrame], recordAngularVelocity[recordFrame]);
 
             recordFrame++;
             //5 frames AHEAD: to allow TutorialInterface Hand animation to REACH (by time) the location (resulted by the real touch ... near the end)
-            if (haveTouches && recordFrame + 4 == recordTouchFrames[currentStepTouches]) {
+            if (haveTouches && recordFrame + 4 >= recordTouchFrames[currentStepTouches]) {
                 Vector3 touchPosStart = recordTouchStarts[currentStepTouches];
                 Vector3 touchPosEnd = recordTouchEnds[currentStepTouches];
                 float duration = recordTouchDurations[currentStepTouches];
@@ -180,7 +180,7 @@ public class GameRecorderPlayer : MonoBehaviour {
             Debug.Log("GameRecorderPlayer -> RefreshRecord - record found : frames = " + recordPosition.Count + ", touches = " + recordTouchFrames.Count);
             xmlDocument.RemoveAll();
             xmlDocument = null;
-            isAvailable = true;
+            isAvailable = recordPosition.Count > 0;
         }
     }
 }
