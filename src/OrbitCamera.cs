@@ -418,7 +418,7 @@ public class OrbitCamera : MonoBehaviour
 
         currentTargetPosition = Vector3.Lerp(currentTargetPosition, targetPosition,
             t * lerpFactorTargetPosition*acceleration);
-		if (lerpFactorAngleHorizontal > 0f)
+		if (lerpFactorAngleHorizontal >= 0f)
 		{
 		    float lerpAngle = Mathf.Lerp(currentAngleHorizontal, angleHorizontal, 
                 t * lerpFactorAngleHorizontal*acceleration);
@@ -435,7 +435,7 @@ public class OrbitCamera : MonoBehaviour
 		}
 		else
 		{
-		    // A non-positive factor (lateral view sets -1) turns at a constant 30 degrees per
+		    // A negative factor (lateral view sets -1) turns at a constant 30 degrees per
 		    // second, then eases in proportion to the gap once within 30 degrees. A step that
 		    // would overshoot the target is skipped.
 		    float angleDiff = t * 30f * Mathf.Sign(angleHorizontal - currentAngleHorizontal);
