@@ -46,6 +46,7 @@ public class DisplayGameBestTime : GenericDialog
 	
 	public void Reset ()
 	{
+		displayTime = 0f;
 		UpdateTime (0f);
 		slider.fillAmount = 1f;
 	}
