@@ -357,15 +357,15 @@ public class RemoteControl : MonoBehaviour
 	{
 		if (placementParent!= null)
 		{
-			if (alignX != BoxAlignment.None)
+			if (alignX == BoxAlignment.None)
 			{
 				displacement.x = this.transform.position.x - placementParent.transform.position.x;
 			}
-			if (alignY != BoxAlignment.None)
+			if (alignY == BoxAlignment.None)
 			{
 				displacement.y = this.transform.position.y - placementParent.transform.position.y;
 			}
-			if (alignZ != BoxAlignment.None)
+			if (alignZ == BoxAlignment.None)
 			{
 				displacement.z = this.transform.position.z - placementParent.transform.position.z;
 			}
