@@ -106,7 +106,8 @@ public class ControllerPipeCorner : ControllerGeneric
         // c is the diagonal between the inner corners, one width in from each end; for example
         // length 10, height 6, width 1 give legs 9 and 5, c ≈ 10.30, and angle ≈ 29.1°.
         float c = Mathf.Sqrt((length - width) * (length - width) + (height - width) * (height - width));
-        float angle = Mathf.Acos((length - width) / c) * 57.29578f;
+        // With length and height both at the width there is no diagonal, and the angle is zero.
+        float angle = c > 0f ? Mathf.Acos((length - width) / c) * 57.29578f : 0f;
         // c1 adds the width to the diagonal; angle1 is the extra tilt of that line, and the box
         // centre sits half of c1 along angle + angle1, offset one width in z.
         float c1 = Mathf.Sqrt(c * c + width * width);
