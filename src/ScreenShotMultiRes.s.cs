@@ -159,6 +159,7 @@ public class ScreenShotMultiRes : MonoBehaviour {
 			sourceCamera.targetTexture = null;
 			RenderTexture.active = null;
 			Object.DestroyImmediate(renderTexture);
+			Object.DestroyImmediate(screenShot);
 		}
 	}
 
