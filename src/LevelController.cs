@@ -1920,7 +1920,7 @@ public class LevelController : MonoBehaviour
                                 checkPointsList[k - 1] = checkPointsList[k];
                                 checkPointsList[k] = tempChk;
                             }
-                            else
+                            else if (pos2.x == pos1.x)
                             {
                                 if (pos2.y < pos1.y)
                                 {
@@ -1934,7 +1934,7 @@ public class LevelController : MonoBehaviour
                                     checkPointsList[k - 1] = checkPointsList[k];
                                     checkPointsList[k] = tempChk;
                                 }
-                                else
+                                else if (pos2.y == pos1.y)
                                 {
                                     if (pos2.z < pos1.z)
                                     {
