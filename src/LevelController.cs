@@ -511,8 +511,7 @@ public class LevelController : MonoBehaviour
             }
 
             // This intermediate pack was copied into the final mesh, so it can be deleted.
-            UnityEngine.Object.DestroyImmediate(gameObject.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject);
+            DestroyPack(gameObject);
         }
     }
 
@@ -671,14 +670,10 @@ public class LevelController : MonoBehaviour
                 }
             }
 
-            UnityEngine.Object.DestroyImmediate(gameObject.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject);
-            UnityEngine.Object.DestroyImmediate(gameObject2.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject2);
-            UnityEngine.Object.DestroyImmediate(gameObject3.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject3);
-            UnityEngine.Object.DestroyImmediate(gameObject4.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject4);
+            DestroyPack(gameObject);
+            DestroyPack(gameObject2);
+            DestroyPack(gameObject3);
+            DestroyPack(gameObject4);
         }
 
         // All four prism lists must be non-empty; if any one is empty, no prism is touched and
@@ -842,12 +837,9 @@ public class LevelController : MonoBehaviour
                 allColliders.Add(item.GetComponent<BoxCollider>());
             }
 
-            UnityEngine.Object.DestroyImmediate(gameObject6.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject6);
-            UnityEngine.Object.DestroyImmediate(gameObject7.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject7);
-            UnityEngine.Object.DestroyImmediate(gameObject8.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject8);
+            DestroyPack(gameObject6);
+            DestroyPack(gameObject7);
+            DestroyPack(gameObject8);
 
         }
     }
@@ -1001,14 +993,10 @@ public class LevelController : MonoBehaviour
                 }
             }
 
-            UnityEngine.Object.DestroyImmediate(gameObject.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject);
-            UnityEngine.Object.DestroyImmediate(gameObject2.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject2);
-            UnityEngine.Object.DestroyImmediate(gameObject3.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject3);
-            UnityEngine.Object.DestroyImmediate(gameObject4.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject4);
+            DestroyPack(gameObject);
+            DestroyPack(gameObject2);
+            DestroyPack(gameObject3);
+            DestroyPack(gameObject4);
         }
 
         if (prisms1Floors.Count > 0 && prisms2Floors.Count > 0 && prisms3Floors.Count > 0 && prisms4Floors.Count > 0)
@@ -1159,12 +1147,9 @@ public class LevelController : MonoBehaviour
                 allColliders.Add(item.GetComponent<BoxCollider>());
             }
 
-            UnityEngine.Object.DestroyImmediate(gameObject6.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject6);
-            UnityEngine.Object.DestroyImmediate(gameObject7.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject7);
-            UnityEngine.Object.DestroyImmediate(gameObject8.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject8);
+            DestroyPack(gameObject6);
+            DestroyPack(gameObject7);
+            DestroyPack(gameObject8);
         }
     }
 
@@ -1217,10 +1202,8 @@ public class LevelController : MonoBehaviour
                 UnityEngine.Object.DestroyImmediate(item);
             }
 
-            UnityEngine.Object.DestroyImmediate(gameObject.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject);
-            UnityEngine.Object.DestroyImmediate(gameObject2.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject2);
+            DestroyPack(gameObject);
+            DestroyPack(gameObject2);
         }
     }
 
@@ -1272,10 +1255,8 @@ public class LevelController : MonoBehaviour
                 UnityEngine.Object.DestroyImmediate(item);
             }
 
-            UnityEngine.Object.DestroyImmediate(gameObject.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject);
-            UnityEngine.Object.DestroyImmediate(gameObject2.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject2);
+            DestroyPack(gameObject);
+            DestroyPack(gameObject2);
         }
     }
 
@@ -1326,10 +1307,8 @@ public class LevelController : MonoBehaviour
                 UnityEngine.Object.DestroyImmediate(item);
             }
 
-            UnityEngine.Object.DestroyImmediate(gameObject.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject);
-            UnityEngine.Object.DestroyImmediate(gameObject2.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject2);
+            DestroyPack(gameObject);
+            DestroyPack(gameObject2);
         }
     }
 
@@ -1577,10 +1556,8 @@ public class LevelController : MonoBehaviour
                 UnityEngine.Object.DestroyImmediate(item);
             }
 
-            UnityEngine.Object.DestroyImmediate(gameObject.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject);
-            UnityEngine.Object.DestroyImmediate(gameObject2.GetComponent<MeshFilter>().sharedMesh);
-            UnityEngine.Object.DestroyImmediate(gameObject2);
+            DestroyPack(gameObject);
+            DestroyPack(gameObject2);
         }
     }
 
@@ -1669,6 +1646,16 @@ public class LevelController : MonoBehaviour
     private int GetObjectCount()
     {
         return base.gameObject.GetComponentsInChildren<Transform>().Length;
+    }
+
+    /// <summary>
+    /// Destroys an intermediate pack made by PackGameObjects together with its mesh, which does
+    /// not go with the object.
+    /// </summary>
+    void DestroyPack(GameObject pack)
+    {
+        UnityEngine.Object.DestroyImmediate(pack.GetComponent<MeshFilter>().sharedMesh);
+        UnityEngine.Object.DestroyImmediate(pack);
     }
 
     /// <summary>
