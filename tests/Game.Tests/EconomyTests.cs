@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -70,22 +69,19 @@ public class EconomyTests
 	[Fact]
 	public void ALevelFinishedUnderOneLanguageKeepsItsPointsAndRecordWhenTheNextStartRunsUnderAnother()
 	{
-		CultureInfo language = CultureInfo.CurrentCulture;
-		try
+		string folder = null;
+		World.InLanguage("en-US", () =>
 		{
-			CultureInfo.CurrentCulture = new CultureInfo("en-US");
-			string folder = Player.NewDevice();
+			folder = Player.NewDevice();
 			FinishTests.Run(1, 2);
 			Player.Do("quit");
+		});
 
-			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		World.InLanguage("de-DE", () =>
+		{
 			ShopTests.Start(folder);
 			Assert.Contains("app menu, game NoGame, level -1, time 0.00, lives 99, points 5", Player.Show());
 			Assert.Contains("currentTimeMinSec: 00:02.", Player.Do("click \"button level 1\" OnButton", "wait 1", "show"));
-		}
-		finally
-		{
-			CultureInfo.CurrentCulture = language;
-		}
+		});
 	}
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using Play;
@@ -116,19 +115,13 @@ public class LevelTests
 	{
 		string folder = Player.NewDevice();
 		Player.Enter(1);
-		CultureInfo language = CultureInfo.CurrentCulture;
-		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-		try
+		World.InLanguage("de-DE", () =>
 		{
 			Player.Do("click GameRecorder StartRecording", "wait 0.2", Swipe, "wait 1", "click GameRecorder StopRecording");
 			Assert.Contains("dur=\"0.10000\"", File.ReadAllText(Path.Combine(folder, "GameRecording_Level01.xml")));
 			Player.Do("click GameRecorderPlayer Play", "wait 2");
 			Assert.False(TutorialInterface.GetInstance().hand.gameObject.activeSelf);
-		}
-		finally
-		{
-			CultureInfo.CurrentCulture = language;
-		}
+		});
 	}
 
 	[Fact]

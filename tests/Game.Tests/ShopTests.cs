@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -135,17 +134,11 @@ public class ShopTests
 	[Fact]
 	public void APurchasesPriceGoesToTrackingWithADecimalPointUnderACommaLanguage()
 	{
-		CultureInfo language = CultureInfo.CurrentCulture;
-		try
+		World.InLanguage("de-DE", () =>
 		{
-			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 			TrackingManager.SendPurchaseCompleted("Lives", "LivesPack1", 1.99m, "EUR");
 			Assert.Equal("trackRichEvent af_purchase {af_price=1.99, af_revenue=1.99, af_currency=EUR, af_quantity=1, af_content_id=LivesPack1}", AppsFlyer.sent.Last());
-		}
-		finally
-		{
-			CultureInfo.CurrentCulture = language;
-		}
+		});
 	}
 
 	// Level 1 saved with a 20-second record at 2 points, which 25 seconds or less would make 5.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -91,6 +92,21 @@ public static class World
 		}
 		Application.persistentDataPath = folder;
 		GameAnalyticsSDK.GameAnalytics.RegisterSettingsPrefab();
+	}
+
+	/// <summary>Runs steps with the device set to the named language, then sets the one before back.</summary>
+	public static void InLanguage(string name, Action steps)
+	{
+		CultureInfo language = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo(name);
+		try
+		{
+			steps();
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = language;
+		}
 	}
 
 	public static T Private<T>(object target, string name)
