@@ -158,11 +158,11 @@ namespace Gyro
             // Rounds up. 7 becomes 10, 300 stays 300, and 301 becomes 330.
             if (timeInSeconds <= 300)
             {
-                formattedTime = (Mathf.CeilToInt((float)timeInSeconds / 5) * 5).ToString();
+                formattedTime = (Mathf.CeilToInt(timeInSeconds / 5) * 5).ToString();
             }
             else
             {
-                formattedTime = (Mathf.CeilToInt((float)timeInSeconds / 30) * 30).ToString();
+                formattedTime = (Mathf.CeilToInt(timeInSeconds / 30) * 30).ToString();
             }
 
             return formattedTime;
@@ -175,15 +175,15 @@ namespace Gyro
             // Values of 60 s or less round up to whole seconds, so 42.1 becomes 43.
             if (timeInSeconds <= 60)
             {
-                formattedTime = Mathf.CeilToInt((float)timeInSeconds).ToString();
+                formattedTime = Mathf.CeilToInt(timeInSeconds).ToString();
             }
             else if (timeInSeconds <= 300)
             {
-                formattedTime = (Mathf.CeilToInt((float)timeInSeconds / 5) * 5).ToString();
+                formattedTime = (Mathf.CeilToInt(timeInSeconds / 5) * 5).ToString();
             }
             else
             {
-                formattedTime = (Mathf.CeilToInt((float)timeInSeconds / 30) * 30).ToString();
+                formattedTime = (Mathf.CeilToInt(timeInSeconds / 30) * 30).ToString();
             }
 
             return formattedTime;
@@ -235,11 +235,11 @@ namespace Gyro
             }
             else if (timeInSeconds <= 300)
             {
-                formattedTime = (Mathf.CeilToInt((float)timeInSeconds / 5) * 5).ToString();
+                formattedTime = (Mathf.CeilToInt(timeInSeconds / 5) * 5).ToString();
             }
             else
             {
-                formattedTime = (Mathf.CeilToInt((float)timeInSeconds / 30) * 30).ToString();
+                formattedTime = (Mathf.CeilToInt(timeInSeconds / 30) * 30).ToString();
             }
 
             return formattedTime;
