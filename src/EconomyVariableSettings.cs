@@ -662,7 +662,7 @@ public class EconomyVariableSettings
             for (int i = 0; i < kvp.Value.Count; i++)
             {
                 sb.Append(i.ToString());
-                UserPrefs.setFloat(sb.ToString(), (float)kvp.Value[i]);
+                UserPrefs.setFloat(sb.ToString(), kvp.Value[i]);
                 // This trims off the index that was just appended, so the next index attaches to
                 // the same level prefix.
                 sb.Length -= i.ToString().Length;
