@@ -25,7 +25,7 @@ public class GameAnalyticsController : MonoBehaviour {
 
                 // Loads the SDK settings prefab from Resources; a missing prefab makes Instantiate
                 // throw here.
-                gameAnalyticsGO = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("GameAnalytics/GameAnalytics"));
+                gameAnalyticsGO = GameObject.Instantiate(Resources.Load<GameObject>("GameAnalytics/GameAnalytics"));
                 gameAnalyticsGO.name = "GameAnalytics";
 
             }

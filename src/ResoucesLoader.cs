@@ -71,7 +71,7 @@ public class ResoucesLoader : MonoBehaviour {
     toLoad = "audio";
     GameObject loadAudio = Resources.Load<GameObject>("Audio");
     if (loadAudio != null) {
-      GameObject musicObject = (GameObject)Instantiate(loadAudio);
+      GameObject musicObject = Instantiate(loadAudio);
       musicObject.name = "Audio";
     }
     loadingTimes[toLoad] = Time.realtimeSinceStartup - startLoad;
@@ -83,7 +83,7 @@ public class ResoucesLoader : MonoBehaviour {
     toLoad = "Economy";
     GameObject loadEconomy = Resources.Load<GameObject>("Economy");
     if (loadEconomy != null) {
-      GameObject musicObject = (GameObject)Instantiate(loadEconomy);
+      GameObject musicObject = Instantiate(loadEconomy);
       musicObject.name = "Economy";
     }
     loadingTimes[toLoad] = Time.realtimeSinceStartup - startLoad;
@@ -96,7 +96,7 @@ public class ResoucesLoader : MonoBehaviour {
     toLoad = "sprite manager";
     GameObject loadSpriteManager = Resources.Load<GameObject>("SpriteManager");
     if (loadSpriteManager != null) {
-      GameObject userInterfaceObject = (GameObject)Instantiate(loadSpriteManager);
+      GameObject userInterfaceObject = Instantiate(loadSpriteManager);
       userInterfaceObject.name = "SpriteManager";
     }
     loadingTimes[toLoad] = Time.realtimeSinceStartup - startLoad;
@@ -110,7 +110,7 @@ public class ResoucesLoader : MonoBehaviour {
 
     GameObject loadUserInterface = Resources.Load<GameObject>("UI");
     if (loadUserInterface != null) {
-      GameObject userInterfaceObject = (GameObject)Instantiate(loadUserInterface);
+      GameObject userInterfaceObject = Instantiate(loadUserInterface);
       userInterfaceObject.name = "UI";
     }
 
@@ -133,7 +133,7 @@ public class ResoucesLoader : MonoBehaviour {
 
     GameObject loadGAME = Resources.Load<GameObject>("_GAME_");
     if (loadGAME != null) {
-      GameObject gameObject = (GameObject)Instantiate(loadGAME);
+      GameObject gameObject = Instantiate(loadGAME);
       gameObject.name = "_GAME_";
 
       // Two frames pass so the game prefab's objects start before the ball and camera are
@@ -157,7 +157,7 @@ public class ResoucesLoader : MonoBehaviour {
 
     GameObject loadScreenShotUI = Resources.Load<GameObject>("ScreenshotUI");
     if (loadScreenShotUI != null) {
-      GameObject sharebuttonsObject = (GameObject)Instantiate(loadScreenShotUI);
+      GameObject sharebuttonsObject = Instantiate(loadScreenShotUI);
       sharebuttonsObject.name = "ScreenshotUI";
     }
 
