@@ -83,8 +83,8 @@ public class ResoucesLoader : MonoBehaviour {
     toLoad = "Economy";
     GameObject loadEconomy = Resources.Load<GameObject>("Economy");
     if (loadEconomy != null) {
-      GameObject musicObject = Instantiate(loadEconomy);
-      musicObject.name = "Economy";
+      GameObject economyObject = Instantiate(loadEconomy);
+      economyObject.name = "Economy";
     }
     loadingTimes[toLoad] = Time.realtimeSinceStartup - startLoad;
 
@@ -96,8 +96,8 @@ public class ResoucesLoader : MonoBehaviour {
     toLoad = "sprite manager";
     GameObject loadSpriteManager = Resources.Load<GameObject>("SpriteManager");
     if (loadSpriteManager != null) {
-      GameObject userInterfaceObject = Instantiate(loadSpriteManager);
-      userInterfaceObject.name = "SpriteManager";
+      GameObject spriteManagerObject = Instantiate(loadSpriteManager);
+      spriteManagerObject.name = "SpriteManager";
     }
     loadingTimes[toLoad] = Time.realtimeSinceStartup - startLoad;
     yield return null;
@@ -133,8 +133,8 @@ public class ResoucesLoader : MonoBehaviour {
 
     GameObject loadGAME = Resources.Load<GameObject>("_GAME_");
     if (loadGAME != null) {
-      GameObject gameObject = Instantiate(loadGAME);
-      gameObject.name = "_GAME_";
+      GameObject gameRootObject = Instantiate(loadGAME);
+      gameRootObject.name = "_GAME_";
 
       // Two frames pass so the game prefab's objects start before the ball and camera are
       // accessed.
