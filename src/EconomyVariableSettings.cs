@@ -124,9 +124,9 @@ public class EconomyVariableSettings
             if (log) Debug.Log("Could not load " + levelTimesPPKey);
             return false;
         }
-        object levelTimesJsonData = jsonDict[levelTimesPPKey];
+        object sectionJsonData = jsonDict[levelTimesPPKey];
 
-        Dictionary<string, object> levelTimesDict = levelTimesJsonData as Dictionary<string, object>;
+        Dictionary<string, object> levelTimesDict = sectionJsonData as Dictionary<string, object>;
         if (levelTimesDict == null)
         {
             if (log) Debug.Log("Could not load " + levelTimesPPKey);
@@ -175,11 +175,11 @@ public class EconomyVariableSettings
             if (log) Debug.Log("Could not load " + adLocationsPPKey);
             return false;
         }
-        levelTimesJsonData = jsonDict[adLocationsPPKey];
+        sectionJsonData = jsonDict[adLocationsPPKey];
 
         // The ad locations and notifications parsers assign null to their out field on failure, so
         // a failed parse also clears that field.
-        if (!TryParseAdLocations(levelTimesJsonData, out adLocations, log))
+        if (!TryParseAdLocations(sectionJsonData, out adLocations, log))
         {
             if (log) Debug.Log("Could not parse " + adLocationsPPKey);
             return false;
@@ -191,9 +191,9 @@ public class EconomyVariableSettings
             if (log) Debug.Log("Could not load " + notificationsPPKey);
             return false;
         }
-        levelTimesJsonData = jsonDict[notificationsPPKey];
+        sectionJsonData = jsonDict[notificationsPPKey];
 
-        if (!TryParseNotifications (levelTimesJsonData, out notifications, log))
+        if (!TryParseNotifications (sectionJsonData, out notifications, log))
         {
             if (log) Debug.Log("Could not parse " + notificationsPPKey);
             return false;
@@ -207,11 +207,11 @@ public class EconomyVariableSettings
             if (log) Debug.Log("Could not load " + livesForRecordJSONKey);
             return false;
         }
-        levelTimesJsonData = jsonDict[livesForRecordJSONKey];
+        sectionJsonData = jsonDict[livesForRecordJSONKey];
 
         // Going through ToString lets the JSON number arrive as any boxed numeric type, for
         // example a double 3 becomes "3" and parses to 3.
-        if (!int.TryParse(levelTimesJsonData.ToString(), out livesForRecord))
+        if (!int.TryParse(sectionJsonData.ToString(), out livesForRecord))
         {
             if (log) Debug.Log("Could not parse " + livesForRecordJSONKey);
             return false;
