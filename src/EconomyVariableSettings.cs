@@ -373,9 +373,9 @@ public class EconomyVariableSettings
         }
 
         int levelNumber;
-        int timesCount;
+        int i;
         int levelsCount = Globals.levelsCount;
-        int _timesCount = EconomySettings.timesCountForEachLevel;
+        int timesPerLevel = EconomySettings.timesCountForEachLevel;
         List<float> timesList;
 
         if (encodedTimes == null || encodedTimes == String.Empty || encodedTimes == "")
@@ -386,9 +386,9 @@ public class EconomyVariableSettings
             for(levelNumber = 0; levelNumber < levelsCount; levelNumber++)
             {
                 timesList = new List<float>();
-                for(timesCount = 0; timesCount < _timesCount; timesCount++)
+                for(i = 0; i < timesPerLevel; i++)
                 {
-                    timesList.Add(EconomySettings.timesForLevel[levelNumber + 1][timesCount]); //load defaults
+                    timesList.Add(EconomySettings.timesForLevel[levelNumber + 1][i]); //load defaults
                 }
 
                 levelTimes.Add(levelNumber + 1, timesList);
@@ -406,9 +406,9 @@ public class EconomyVariableSettings
             List<float> levelTimeList;
             string[] timeStringList;
 
-            for(timesCount = 0; timesCount < levelTimesEncoded.Length; timesCount++)
+            for(i = 0; i < levelTimesEncoded.Length; i++)
             {
-                timesEncoded = levelTimesEncoded[timesCount].Split(valueSeperator);
+                timesEncoded = levelTimesEncoded[i].Split(valueSeperator);
                 // An entry with no ';' or with more than one ';' is skipped, so that level gets no
                 // times from this pass.
                 if(timesEncoded != null && timesEncoded.Length == 2){ //You can have more than one value
@@ -433,7 +433,7 @@ public class EconomyVariableSettings
             for(int n = levelTimesEncoded.Length; n < Globals.levelsCount; n++)
             {
                 levelTimeList = new List<float>();
-                for (int t = 0; t < _timesCount; t++)
+                for (int t = 0; t < timesPerLevel; t++)
                 {
                     levelTimeList.Add(EconomySettings.timesForLevel[n + 1][t]); //load defaults
                 }
