@@ -172,7 +172,6 @@ public class EconomyPlayTimeTimer : MonoBehaviour
 		{
 			int index = 0;
 			
-			index = 0;
 			while (index < playTimeTriggerValues.Length)
 			{
 				if (playTimeTriggerValues[index] == lastTimeTrigger)
