@@ -9,7 +9,7 @@ public class CustomAnalytics
 	/// <summary>
 	/// Maps a count to a bucketed, zero-padded string. Each Vector2 is (upper bound x, step y), and
 	/// the entries must be in ascending x. Values at or above the last x clamp to that x; values
-	/// below the first x round to multiples of the first step. Zero is formatted unpadded-free as
+	/// below the first x round to multiples of the first step. Zero is padded too, as
 	/// "000000" for the default length. Any exception yields an empty string.
 	/// </summary>
 	static public string GetRoundedValues(int value, Vector2[] roundingValues, int stringLength = 6)
