@@ -189,7 +189,7 @@ public class Arena : MonoBehaviour
                         this.levelsTitle[i].rectTransform.anchoredPosition = this.levelsTitleInitialPositions[i];
                         // Five points shows the free-play background with a wildcard in place of
                         // the points row.
-                        if (levelData.currentPoints == 5)
+                        if (levelData.currentPoints == EconomySettings.maxPointsForLevel)
                         {
                             this.levelsBg[i].sprite = SpriteManager.GetInstance().spriteLevelFreePlay;
                             this.levelsPoints[i].gameObject.SetActive(false);

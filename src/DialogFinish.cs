@@ -146,7 +146,7 @@ public class DialogFinish : GenericDialog
 		bool showFreePlay = false;
 		// Five stars is the maximum. Once a level has five, only beating the record matters, and
 		// the right side shows the best time.
-		if (oldPoints == 5)
+		if (oldPoints == EconomySettings.maxPointsForLevel)
 		{
 			showFreePlay = true;
 			showRightTime = true;
@@ -170,7 +170,7 @@ public class DialogFinish : GenericDialog
 				}
 			}
 		}
-		else if (newPoints == 5)
+		else if (newPoints == EconomySettings.maxPointsForLevel)
 		{
 			showFreePlay = true;
 			showRightTime = true;
@@ -303,7 +303,7 @@ public class DialogFinish : GenericDialog
 					}));
 				act.AppendInterval(pointDelay);
 			}
-			if (newPoints == 5)
+			if (newPoints == EconomySettings.maxPointsForLevel)
 			{
 				// The five-star dialog opens only after the last star has animated, because it is
 				// appended to the same sequence.
@@ -386,7 +386,7 @@ public class DialogFinish : GenericDialog
 			bool isNewFiveStarsRecord = false;
 			// A new five-star record means the level already had five stars and this run beat the
 			// stored record.
-			if (UserInterface.GetInstance().levelDataOnLevelStart.currentPoints == 5 && UserInterface.GetInstance().levelDataOnLevelStart.record > Game.levelTime)
+			if (UserInterface.GetInstance().levelDataOnLevelStart.currentPoints == EconomySettings.maxPointsForLevel && UserInterface.GetInstance().levelDataOnLevelStart.record > Game.levelTime)
 			{
 				isNewFiveStarsRecord = true;
 			}
@@ -405,7 +405,7 @@ public class DialogFinish : GenericDialog
 		FadeOut(true, 0.05f);
 		UserInterface.GetInstance().dialogsTouchCatcher.gameObject.SetActive(false);
 		// After reaching five stars, a replay starts in NormalWildcard mode.
-		if (newPoints == 5)
+		if (newPoints == EconomySettings.maxPointsForLevel)
 		{
 			Game.currentGameMode = GameMode.NormalWildcard;
 		}

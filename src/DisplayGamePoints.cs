@@ -12,7 +12,7 @@ public class DisplayGamePoints : GenericDialog
 	public Image sliderBg;
 
 	private float[] timesForLevel;
-	private int currentPoints = 5;
+	private int currentPoints = EconomySettings.maxPointsForLevel;
 	private float pointStartTime;
 
 
@@ -55,7 +55,7 @@ public class DisplayGamePoints : GenericDialog
 	
 	public void Reset ()
 	{
-		currentPoints = 5;
+		currentPoints = EconomySettings.maxPointsForLevel;
 		pointStartTime = 0f;
 
 

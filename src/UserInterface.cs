@@ -778,7 +778,7 @@ public class UserInterface : MonoBehaviour
       } 
       else
       {
-        if(Economy.GetLevelData(levelNumber).currentPoints == 5)
+        if(Economy.GetLevelData(levelNumber).currentPoints == EconomySettings.maxPointsForLevel)
         {
           dialogPlayRecord.levelNumber = levelNumber;
           OpenModalDialog(dialogPlayRecord);
@@ -1132,7 +1132,7 @@ public class UserInterface : MonoBehaviour
       displayGamePoints.Reset();
       displayGameBestTime.Reset();
       // A level with 5 points shows the best time in place of the points counter.
-      if(currentData.currentPoints == 5)
+      if(currentData.currentPoints == EconomySettings.maxPointsForLevel)
       {
         displayGamePoints.Hide();      
         displayGameBestTime.Show();
@@ -1402,7 +1402,7 @@ public class UserInterface : MonoBehaviour
     {
       Economy.LevelData levelData = Economy.GetLevelData(levelNumber);
       displayGameTime.Show();
-      if(levelData.currentPoints == 5)
+      if(levelData.currentPoints == EconomySettings.maxPointsForLevel)
       {
         displayGameBestTime.Show();
         displayGameBestTime.SetTime(levelData.record);
