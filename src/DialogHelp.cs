@@ -23,7 +23,7 @@ public class DialogHelp : GenericDialog
 
 	public static bool WasViewed()
 	{
-		return UserPrefs.getBool("HelpDialogWasViewed", false);
+		return UserPrefs.getBool(wasViewedPPKey, false);
 	}
 
 	public override void Start()
@@ -57,7 +57,7 @@ public class DialogHelp : GenericDialog
 			{
 				TrackingManager.sendTutorialComplete();
 			}
-			UserPrefs.setBool("HelpDialogWasViewed", true);
+			UserPrefs.setBool(wasViewedPPKey, true);
 		}
 	}
 
