@@ -79,8 +79,7 @@ public class DialogHelp : GenericDialog
 			Vector2 pivotDelta = rectTransform.pivot - newPivot;
 			Vector3 positionDelta = new Vector3(pivotDelta.x * size.x, pivotDelta.y * size.y);
 			rectTransform.pivot = newPivot;
-			RectTransform ownRect = this.rectTransform;
-			ownRect.localPosition -= positionDelta;
+			rectTransform.localPosition -= positionDelta;
 		}
 	}
 
