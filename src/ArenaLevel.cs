@@ -37,17 +37,17 @@ public class ArenaLevel : Arena
 
         this.buttonArena.name = this.buttonArena.name + " " + this.arenaNumber.ToString();
 
-        int unlockLevel = EconomySettings.GetUnlockPointsForArena(arenaNumber);
-        this.centerLockedLabel.text = unlockLevel.ToString();
+        int unlockPoints = EconomySettings.GetUnlockPointsForArena(arenaNumber);
+        this.centerLockedLabel.text = unlockPoints.ToString();
 
         // Shifts the label and point icon left as the unlock number gains digits, so the pair
         // stays centred: 1, 2 or 3+ digits.
-        if (unlockLevel < 10)
+        if (unlockPoints < 10)
         {
             this.centerLockedLabel.rectTransform.anchoredPosition = new Vector2(15, this.centerLockedLabel.rectTransform.anchoredPosition.y);
             this.centerLockedPoint.rectTransform.anchoredPosition = new Vector2(59, this.centerLockedPoint.rectTransform.anchoredPosition.y);
         }
-        else if (unlockLevel < 100)
+        else if (unlockPoints < 100)
         {
             this.centerLockedLabel.rectTransform.anchoredPosition = new Vector2(-7, this.centerLockedLabel.rectTransform.anchoredPosition.y);
             this.centerLockedPoint.rectTransform.anchoredPosition = new Vector2(37, this.centerLockedPoint.rectTransform.anchoredPosition.y);
