@@ -195,13 +195,13 @@ public class DisplayAllLives : GenericDialog
 			animationFlow.animationMoveDuration = animationMoveDuration;
 			animationFlow.animationInterval = animationInterval;
 
-			AudioClip s = null;
+			AudioClip clip = null;
 			if (Audio.GetInstance ())
 			{
-				s = Audio.GetInstance ().soundLife;
+				clip = Audio.GetInstance ().soundLife;
 			}
 
-			animationFlow.Show (SpriteManager.GetInstance ().spriteIconLife, from, icon.rectTransform, howMany, flowSize, s, 0.5f);
+			animationFlow.Show (SpriteManager.GetInstance ().spriteIconLife, from, icon.rectTransform, howMany, flowSize, clip, 0.5f);
 		}
 
 

@@ -105,13 +105,13 @@ public class DisplayAllPoints : GenericDialog
 			animationFlow.animationMoveDuration = animationMoveDuration;
 			animationFlow.animationInterval = animationInterval;
 
-			AudioClip s = null;
+			AudioClip clip = null;
 			if (Audio.GetInstance ())
 			{
-				s = Audio.GetInstance ().soundPoint;
+				clip = Audio.GetInstance ().soundPoint;
 			}
 
-			animationFlow.Show (SpriteManager.GetInstance ().spriteIconPoint, from, icon.rectTransform, howMany, flowSize, s, 1f);
+			animationFlow.Show (SpriteManager.GetInstance ().spriteIconPoint, from, icon.rectTransform, howMany, flowSize, clip, 1f);
 		}
 
 

@@ -162,13 +162,13 @@ public class DisplayAllWildcards : GenericDialog
 			animationFlow.animationMoveDuration = animationMoveDuration;
 			animationFlow.animationInterval = animationInterval;
 
-			AudioClip s = null;
+			AudioClip clip = null;
 			if (Audio.GetInstance ())
 			{
-				s = Audio.GetInstance ().soundWildcard;
+				clip = Audio.GetInstance ().soundWildcard;
 			}
 
-			animationFlow.Show (SpriteManager.GetInstance ().spriteIconWildcard, from, icon.rectTransform, howMany, flowSize, s, 1f);
+			animationFlow.Show (SpriteManager.GetInstance ().spriteIconWildcard, from, icon.rectTransform, howMany, flowSize, clip, 1f);
 		}
 
 
