@@ -1562,9 +1562,9 @@ public class UserInterface : MonoBehaviour
     }
     scrollLevels.UpdateAspect();
     SyncDisplays(true);
-    float temp = Time.realtimeSinceStartup;
+    float saveStartTime = Time.realtimeSinceStartup;
     Economy.Save();
-    Debug.Log("Economy.Save took:" + (Time.realtimeSinceStartup - temp).ToString("f5"));
+    Debug.Log("Economy.Save took:" + (Time.realtimeSinceStartup - saveStartTime).ToString("f5"));
     scrollLevels.StartHighlightNextLevel();
     Economy.RefreshActiveNotifications();
     buttonNotifications.HideBadge();
