@@ -535,7 +535,7 @@ public class Game : MonoBehaviour {
         Time.timeScale = 0.0f;
         // Uses the default 0.02 s physics step scaled by timeScale: 0 while paused, 0.02 when
         // running.
-        Time.fixedDeltaTime = Time.timeScale * 0.02f;
+        Time.fixedDeltaTime = Time.timeScale * Globals.fixedFrameTime;
 
         //PAUSE TIMER
         if (gameStarted & !gameFinished)
@@ -550,7 +550,7 @@ public class Game : MonoBehaviour {
     void DoUnpause ( bool restorePreviousState = true ) {
         //RESUME TIME ( Time.timeScale must be set BEFORE Time.fixedDeltaTime )
         Time.timeScale = 1.0f;
-        Time.fixedDeltaTime = Time.timeScale * 0.02f;
+        Time.fixedDeltaTime = Time.timeScale * Globals.fixedFrameTime;
 
         //RESUME TIMER
         if ( gameStarted & !gameFinished )
