@@ -498,7 +498,7 @@ public class RemoteControl : MonoBehaviour
 		if (placementChildren != null)
 		{
 			
-			int num = (int)placementChildren.Count;
+			int num = placementChildren.Count;
 			
 			while (num > 0)
 			{
@@ -511,7 +511,7 @@ public class RemoteControl : MonoBehaviour
 				{
 					placementChildren.Remove(child);
 				}
-				num = (int)placementChildren.Count;
+				num = placementChildren.Count;
 			}
 		}
 	}
