@@ -450,8 +450,8 @@ public class RemoteControl : MonoBehaviour
 		Stack<RemoteControl> children = new Stack<RemoteControl>();
 		children.Push(this);
 		
-		int num = 1;
-		while (num > 0)
+		int pending = 1;
+		while (pending > 0)
 		{
 			RemoteControl child = children.Pop();
 			if (child!= null)
@@ -474,7 +474,7 @@ public class RemoteControl : MonoBehaviour
 				}
 				
 			}
-			num = children.Count;
+			pending = children.Count;
 		}
 		
 		return false;
@@ -498,9 +498,9 @@ public class RemoteControl : MonoBehaviour
 		if (placementChildren != null)
 		{
 			
-			int num = placementChildren.Count;
+			int childCount = placementChildren.Count;
 			
-			while (num > 0)
+			while (childCount > 0)
 			{
 				RemoteControl child = placementChildren[0];
 				if (child!= null)
@@ -511,7 +511,7 @@ public class RemoteControl : MonoBehaviour
 				{
 					placementChildren.Remove(child);
 				}
-				num = placementChildren.Count;
+				childCount = placementChildren.Count;
 			}
 		}
 	}
