@@ -178,14 +178,14 @@ public class TouchHandler : MonoBehaviour {
 				}
 				
 				//Last 2 touches
-				Touch TouchZero = Input.touches[0];
-				Touch lastTouch = Input.touches[1];
+				Touch touchZero = Input.touches[0];
+				Touch touchOne = Input.touches[1];
 				
 				//Middle of the TouchS
-				Vector3 middlePosition = (TouchZero.position + lastTouch.position)/2;
+				Vector3 middlePosition = (touchZero.position + touchOne.position)/2;
 				
 				//Distance difference beween the touch for the zoom in pixel
-				float touchDistance = Vector2.Distance(TouchZero.position, lastTouch.position);
+				float touchDistance = Vector2.Distance(touchZero.position, touchOne.position);
 				
 				// Begin fires only on the first frame with two fingers; each later two-finger
 				// frame reports a move.
