@@ -1807,19 +1807,19 @@ public class LevelController : MonoBehaviour
 
             // Depth is the number of placementParent links above this checkpoint's remote. A
             // remote with no placement parent has depth 0.
-            int distance = 0;
+            int depth = 0;
 
             RemoteControl parent = remote.placementParent;
 
             while (parent != null)
             {
-                distance++;
+                depth++;
 
                 parent = parent.placementParent;
             }
 
             checkPointsList.Add(checkPoint);
-            checkPointSpaceList.Add(distance);
+            checkPointSpaceList.Add(depth);
         }
 
         // First pass: a bubble sort by placement depth that moves the depth list and the
