@@ -1779,7 +1779,7 @@ public class LevelController : MonoBehaviour
         Debug.Log("Found " + checkPoints.Length + " checkpoints");
 
         List<ControllerCheckpointInstant> checkPointsList = new List<ControllerCheckpointInstant>();
-        List<int> checkPointSpaceList = new List<int>();
+        List<int> checkPointDepthList = new List<int>();
 
         ControllerLevelStart levelStart = gameObject.GetComponentInChildren<ControllerLevelStart>();
 
@@ -1819,7 +1819,7 @@ public class LevelController : MonoBehaviour
             }
 
             checkPointsList.Add(checkPoint);
-            checkPointSpaceList.Add(depth);
+            checkPointDepthList.Add(depth);
         }
 
         // First pass: a bubble sort by placement depth that moves the depth list and the
@@ -1830,12 +1830,12 @@ public class LevelController : MonoBehaviour
         {
             for (int j = 1; j < checkPointsList.Count; j++)
             {
-                if (checkPointSpaceList[j] < checkPointSpaceList[j - 1])
+                if (checkPointDepthList[j] < checkPointDepthList[j - 1])
                 {
-                    int temp = checkPointSpaceList[j - 1];
+                    int temp = checkPointDepthList[j - 1];
 
-                    checkPointSpaceList[j - 1] = checkPointSpaceList[j];
-                    checkPointSpaceList[j] = temp;
+                    checkPointDepthList[j - 1] = checkPointDepthList[j];
+                    checkPointDepthList[j] = temp;
 
                     ControllerCheckpointInstant tempChk = checkPointsList[j - 1];
 
@@ -1855,7 +1855,7 @@ public class LevelController : MonoBehaviour
             // stops the scan at 4.
             int firstIndex = i + 1;
 
-            while (firstIndex < checkPointsList.Count && checkPointSpaceList[firstIndex] == checkPointSpaceList[i])
+            while (firstIndex < checkPointsList.Count && checkPointDepthList[firstIndex] == checkPointDepthList[i])
             {
                 firstIndex++;
             }
@@ -1880,10 +1880,10 @@ public class LevelController : MonoBehaviour
 
                         if (currentDistance < prevDistance)
                         {
-                            int temp = checkPointSpaceList[k - 1];
+                            int temp = checkPointDepthList[k - 1];
 
-                            checkPointSpaceList[k - 1] = checkPointSpaceList[k];
-                            checkPointSpaceList[k] = temp;
+                            checkPointDepthList[k - 1] = checkPointDepthList[k];
+                            checkPointDepthList[k] = temp;
 
                             ControllerCheckpointInstant tempChk = checkPointsList[k - 1];
 
@@ -1897,10 +1897,10 @@ public class LevelController : MonoBehaviour
 
                             if (pos2.x < pos1.x)
                             {
-                                int temp = checkPointSpaceList[k - 1];
+                                int temp = checkPointDepthList[k - 1];
 
-                                checkPointSpaceList[k - 1] = checkPointSpaceList[k];
-                                checkPointSpaceList[k] = temp;
+                                checkPointDepthList[k - 1] = checkPointDepthList[k];
+                                checkPointDepthList[k] = temp;
 
                                 ControllerCheckpointInstant tempChk = checkPointsList[k - 1];
 
@@ -1911,10 +1911,10 @@ public class LevelController : MonoBehaviour
                             {
                                 if (pos2.y < pos1.y)
                                 {
-                                    int temp = checkPointSpaceList[k - 1];
+                                    int temp = checkPointDepthList[k - 1];
 
-                                    checkPointSpaceList[k - 1] = checkPointSpaceList[k];
-                                    checkPointSpaceList[k] = temp;
+                                    checkPointDepthList[k - 1] = checkPointDepthList[k];
+                                    checkPointDepthList[k] = temp;
 
                                     ControllerCheckpointInstant tempChk = checkPointsList[k - 1];
 
@@ -1925,10 +1925,10 @@ public class LevelController : MonoBehaviour
                                 {
                                     if (pos2.z < pos1.z)
                                     {
-                                        int temp = checkPointSpaceList[k - 1];
+                                        int temp = checkPointDepthList[k - 1];
 
-                                        checkPointSpaceList[k - 1] = checkPointSpaceList[k];
-                                        checkPointSpaceList[k] = temp;
+                                        checkPointDepthList[k - 1] = checkPointDepthList[k];
+                                        checkPointDepthList[k] = temp;
 
                                         ControllerCheckpointInstant tempChk = checkPointsList[k - 1];
 
