@@ -1853,24 +1853,24 @@ public class LevelController : MonoBehaviour
         {
             // Scans forward while depth equals depth[i]. Example: depths [0,1,1,1,2] with i = 1
             // stops the scan at 4.
-            int firstIndex = i + 1;
+            int lastIndex = i + 1;
 
-            while (firstIndex < checkPointsList.Count && checkPointDepthList[firstIndex] == checkPointDepthList[i])
+            while (lastIndex < checkPointsList.Count && checkPointDepthList[lastIndex] == checkPointDepthList[i])
             {
-                firstIndex++;
+                lastIndex++;
             }
 
-            // Steps back onto the last index of the run. In the example, firstIndex becomes 3, so
+            // Steps back onto the last index of the run. In the example, lastIndex becomes 3, so
             // the run covers indices 1..3.
-            firstIndex--;
+            lastIndex--;
 
-            if (firstIndex != i)
+            if (lastIndex != i)
             {
-                // Repeated bubble passes over indices i..firstIndex only, so checkpoints of other
+                // Repeated bubble passes over indices i..lastIndex only, so checkpoints of other
                 // depths never move. One pass per element is enough to fully order the run.
-                for (int j = i; j <= firstIndex; j++)
+                for (int j = i; j <= lastIndex; j++)
                 {
-                    for (int k = i + 1; k <= firstIndex; k++)
+                    for (int k = i + 1; k <= lastIndex; k++)
                     {
                         // Distances are measured again on every comparison instead of being
                         // cached, so they always follow the swapped list.
@@ -1943,8 +1943,8 @@ public class LevelController : MonoBehaviour
 
                 // The next run is ordered by distance from the farthest checkpoint of this run,
                 // not from the level start. This chains the numbering along the path.
-                startPos = checkPointsList[firstIndex].transform.position;
-                i = firstIndex;
+                startPos = checkPointsList[lastIndex].transform.position;
+                i = lastIndex;
             }
         }
 
