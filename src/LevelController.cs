@@ -431,15 +431,15 @@ public class LevelController : MonoBehaviour
 
         foreach (Transform transform in array)
         {
-            bool flag = false;
+            bool collected = false;
 
             if (transform.name == "Wall")
             {
                 objToCombine.Add(transform.gameObject);
-                flag = true;
+                collected = true;
             }
 
-            if (flag)
+            if (collected)
             {
                 transform.gameObject.isStatic = false;
             }
@@ -527,47 +527,47 @@ public class LevelController : MonoBehaviour
 
         foreach (Transform transform in array)
         {
-            bool flag = false;
+            bool collected = false;
 
             if (transform.name == "FloorBlock" || transform.name == "FloorSlope")
             {
                 blockFloors.Add(transform.gameObject);
-                flag = true;
+                collected = true;
             }
             else
             {
                 if (transform.name == "FloorSlopePrism1")
                 {
                     prisms1Floors.Add(transform.gameObject);
-                    flag = true;
+                    collected = true;
                 }
                 else
                 {
                     if (transform.name == "FloorSlopePrism2")
                     {
                         prisms2Floors.Add(transform.gameObject);
-                        flag = true;
+                        collected = true;
                     }
                     else
                     {
                         if (transform.name == "FloorSlopePrism3")
                         {
                             prisms3Floors.Add(transform.gameObject);
-                            flag = true;
+                            collected = true;
                         }
                         else
                         {
                             if (transform.name == "FloorSlopePrism4")
                             {
                                 prisms4Floors.Add(transform.gameObject);
-                                flag = true;
+                                collected = true;
                             }
                         }
                     }
                 }
             }
 
-            if (flag)
+            if (collected)
             {
                 transform.gameObject.isStatic = false;
             }
@@ -856,47 +856,47 @@ public class LevelController : MonoBehaviour
 
         foreach (Transform transform in array)
         {
-            bool flag = false;
+            bool collected = false;
 
             if (transform.name == "FloorBlockSlippery" || transform.name == "FloorSlopeSlippery")
             {
                 blockFloorsSlippery.Add(transform.gameObject);
-                flag = true;
+                collected = true;
             }
             else
             {
                 if (transform.name == "FloorSlopePrism1Slippery")
                 {
                     prisms1Floors.Add(transform.gameObject);
-                    flag = true;
+                    collected = true;
                 }
                 else
                 {
                     if (transform.name == "FloorSlopePrism2Slippery")
                     {
                         prisms2Floors.Add(transform.gameObject);
-                        flag = true;
+                        collected = true;
                     }
                     else
                     {
                         if (transform.name == "FloorSlopePrism3Slippery")
                         {
                             prisms3Floors.Add(transform.gameObject);
-                            flag = true;
+                            collected = true;
                         }
                         else
                         {
                             if (transform.name == "FloorSlopePrism4Slippery")
                             {
                                 prisms4Floors.Add(transform.gameObject);
-                                flag = true;
+                                collected = true;
                             }
                         }
                     }
                 }
             }
 
-            if (flag)
+            if (collected)
             {
                 transform.gameObject.isStatic = false;
             }
@@ -1161,15 +1161,15 @@ public class LevelController : MonoBehaviour
 
         foreach (Transform transform in array)
         {
-            bool flag = false;
+            bool collected = false;
 
             if (transform.name == "RampFlat")
             {
                 objToCombine.Add(transform.gameObject);
-                flag = true;
+                collected = true;
             }
 
-            if (flag)
+            if (collected)
             {
                 transform.gameObject.isStatic = false;
             }
@@ -1215,15 +1215,15 @@ public class LevelController : MonoBehaviour
 
         foreach (Transform transform in array)
         {
-            bool flag = false;
+            bool collected = false;
 
             if (transform.name == "RampCurved")
             {
                 objToCombine.Add(transform.gameObject);
-                flag = true;
+                collected = true;
             }
 
-            if (flag)
+            if (collected)
             {
                 transform.gameObject.isStatic = false;
             }
@@ -1268,15 +1268,15 @@ public class LevelController : MonoBehaviour
 
         foreach (Transform transform in array)
         {
-            bool flag = false;
+            bool collected = false;
 
             if (transform.name == "RampCircular")
             {
                 objToCombine.Add(transform.gameObject);
-                flag = true;
+                collected = true;
             }
 
-            if (flag)
+            if (collected)
             {
                 transform.gameObject.isStatic = false;
             }
@@ -1320,7 +1320,7 @@ public class LevelController : MonoBehaviour
 
         foreach (Transform transform in array)
         {
-            bool flag = false;
+            bool collected = false;
 
             // Any name starting with "Pipe" is taken, including names that merely share the
             // prefix. Pipes keep their own colliders, which are only reparented; the capsule
@@ -1328,10 +1328,10 @@ public class LevelController : MonoBehaviour
             if (transform.name.StartsWith("Pipe"))
             {
                 objToCombine.Add(transform.gameObject);
-                flag = true;
+                collected = true;
             }
 
-            if (flag)
+            if (collected)
             {
                 transform.gameObject.isStatic = false;
             }
@@ -1375,15 +1375,15 @@ public class LevelController : MonoBehaviour
 
         foreach (Transform transform in array)
         {
-            bool flag = false;
+            bool collected = false;
 
             if (transform.name == "bump")
             {
                 objToCombine.Add(transform.gameObject);
-                flag = true;
+                collected = true;
             }
 
-            if (flag)
+            if (collected)
             {
                 transform.gameObject.isStatic = false;
             }
@@ -1433,15 +1433,15 @@ public class LevelController : MonoBehaviour
 
         foreach (Transform transform in array)
         {
-            bool flag = false;
+            bool collected = false;
 
             if (transform.name == "Platform Hinge Base")
             {
                 objToCombine.Add(transform.gameObject);
-                flag = true;
+                collected = true;
             }
 
-            if (flag)
+            if (collected)
             {
                 transform.gameObject.isStatic = false;
             }
@@ -1475,15 +1475,15 @@ public class LevelController : MonoBehaviour
 
         foreach (Transform transform in array)
         {
-            bool flag = false;
+            bool collected = false;
 
             if (transform.name == "TrampolineOutside")
             {
                 objToCombine.Add(transform.gameObject);
-                flag = true;
+                collected = true;
             }
 
-            if (flag)
+            if (collected)
             {
                 transform.gameObject.isStatic = false;
             }
@@ -1517,15 +1517,15 @@ public class LevelController : MonoBehaviour
 
         foreach (Transform transform in array)
         {
-            bool flag = false;
+            bool collected = false;
 
             if (transform.name.StartsWith("Platform Balance Nut"))
             {
                 objToCombine.Add(transform.gameObject);
-                flag = true;
+                collected = true;
             }
 
-            if (flag)
+            if (collected)
             {
                 transform.gameObject.isStatic = false;
             }
@@ -1569,15 +1569,15 @@ public class LevelController : MonoBehaviour
 
         foreach (Transform transform in array)
         {
-            bool flag = false;
+            bool collected = false;
 
             if (transform.name.StartsWith("Roller Nut"))
             {
                 objToCombine.Add(transform.gameObject);
-                flag = true;
+                collected = true;
             }
 
-            if (flag)
+            if (collected)
             {
                 transform.gameObject.isStatic = false;
             }
