@@ -90,12 +90,12 @@ public class LevelController : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        Transform transform = base.transform.Find("CameraFly");
+        Transform cameraFly = base.transform.Find("CameraFly");
 
-        if (transform != null)
+        if (cameraFly != null)
         {
             Debug.Log("TEMPORARY: destroy cameraFly object ... de acolo vin warnigurile de missing reference");
-            UnityEngine.Object.Destroy(transform.gameObject);
+            UnityEngine.Object.Destroy(cameraFly.gameObject);
         }
     }
 
@@ -174,16 +174,16 @@ public class LevelController : MonoBehaviour
     {
         // Transform.Find without a path looks only at direct children. An older start name is used
         // as a fallback.
-        Transform transform = base.transform.Find("Level Start");
+        Transform start = base.transform.Find("Level Start");
 
-        if (transform == null)
+        if (start == null)
         {
-            transform = base.transform.Find("Level Start Old");
+            start = base.transform.Find("Level Start Old");
         }
 
-        if (transform != null)
+        if (start != null)
         {
-            return transform.gameObject;
+            return start.gameObject;
         }
 
         return null;
@@ -191,11 +191,11 @@ public class LevelController : MonoBehaviour
 
     public GameObject GetFinishObject()
     {
-        Transform transform = base.transform.Find("Level Finish");
+        Transform finish = base.transform.Find("Level Finish");
 
-        if (transform != null)
+        if (finish != null)
         {
-            return transform.gameObject;
+            return finish.gameObject;
         }
 
         return null;
@@ -226,11 +226,11 @@ public class LevelController : MonoBehaviour
     {
         // GameObject.Find searches the whole scene, not just this level, and finds only active
         // objects.
-        GameObject gameObject = GameObject.Find("CameraFly");
+        GameObject cameraFly = GameObject.Find("CameraFly");
 
-        if (gameObject != null)
+        if (cameraFly != null)
         {
-            UnityEngine.Object.DestroyImmediate(gameObject);
+            UnityEngine.Object.DestroyImmediate(cameraFly);
         }
 
         // New lists on every run, so a second Optimize does not keep references to objects
