@@ -128,11 +128,11 @@ public class GameRecorder : MonoBehaviour {
             isRecording = false;
             xmlDocument.PreserveWhitespace = true;
 
-            float tt = Time.realtimeSinceStartup;
+            float saveStart = Time.realtimeSinceStartup;
             // Save errors are not caught here; isRecording is already false, so a failed save
             // loses the recording.
             xmlDocument.Save(filePath + fileName);
-            Debug.Log("GameRecorder -> StopRecording - saving xml took: " + (Time.realtimeSinceStartup - tt).ToString("f9") + " path:" + filePath + fileName);
+            Debug.Log("GameRecorder -> StopRecording - saving xml took: " + (Time.realtimeSinceStartup - saveStart).ToString("f9") + " path:" + filePath + fileName);
             xmlDocument.RemoveAll();
             xmlDocument = null;
         }
