@@ -486,15 +486,15 @@ public class LevelController : MonoBehaviour
                     // original object is then destroyed.
                     if (item.transform.eulerAngles == Vector3.zero)
                     {
-                        BoxCollider boxCollider2 = boxCollidersParent.AddComponent<BoxCollider>();
+                        BoxCollider parentBoxCollider = boxCollidersParent.AddComponent<BoxCollider>();
 
                         // A collider's center is in its owner's local space. Because every rebuilt
                         // box lives on one parent, it is written in world coordinates. This
                         // assumes the collider parent sits at the level root with identity local
                         // transform.
-                        boxCollider2.center = item.transform.TransformPoint(boxCollider.center);
-                        boxCollider2.size = new Vector3(boxCollider.size.x * item.transform.localScale.x, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.z * item.transform.localScale.z);
-                        allColliders.Add(boxCollider2);
+                        parentBoxCollider.center = item.transform.TransformPoint(boxCollider.center);
+                        parentBoxCollider.size = new Vector3(boxCollider.size.x * item.transform.localScale.x, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.z * item.transform.localScale.z);
+                        allColliders.Add(parentBoxCollider);
 
                         UnityEngine.Object.DestroyImmediate(item);
                     }
@@ -616,11 +616,11 @@ public class LevelController : MonoBehaviour
                 {
                     if (item.transform.eulerAngles == Vector3.zero)
                     {
-                        BoxCollider boxCollider2 = boxCollidersParent.AddComponent<BoxCollider>();
+                        BoxCollider parentBoxCollider = boxCollidersParent.AddComponent<BoxCollider>();
 
-                        boxCollider2.center = item.transform.TransformPoint(boxCollider.center);
-                        boxCollider2.size = new Vector3(boxCollider.size.x * item.transform.localScale.x, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.z * item.transform.localScale.z);
-                        allColliders.Add(boxCollider2);
+                        parentBoxCollider.center = item.transform.TransformPoint(boxCollider.center);
+                        parentBoxCollider.size = new Vector3(boxCollider.size.x * item.transform.localScale.x, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.z * item.transform.localScale.z);
+                        allColliders.Add(parentBoxCollider);
 
                         UnityEngine.Object.DestroyImmediate(item);
                     }
@@ -635,22 +635,22 @@ public class LevelController : MonoBehaviour
                             // 270°, x and z trade places.
                             if (Mathf.Abs(item.transform.eulerAngles.y) < 45 || (Mathf.Abs(item.transform.eulerAngles.y) > 135 && (Mathf.Abs(item.transform.eulerAngles.y) < 215)))
                             {
-                                BoxCollider boxCollider2 = boxCollidersParent.AddComponent<BoxCollider>();
+                                BoxCollider parentBoxCollider = boxCollidersParent.AddComponent<BoxCollider>();
 
-                                boxCollider2.center = item.transform.TransformPoint(boxCollider.center);
-                                boxCollider2.size = new Vector3(boxCollider.size.x * item.transform.localScale.x, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.z * item.transform.localScale.z);
-                                allColliders.Add(boxCollider2);
+                                parentBoxCollider.center = item.transform.TransformPoint(boxCollider.center);
+                                parentBoxCollider.size = new Vector3(boxCollider.size.x * item.transform.localScale.x, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.z * item.transform.localScale.z);
+                                allColliders.Add(parentBoxCollider);
                             }
                             else
                             {
-                                BoxCollider boxCollider2 = boxCollidersParent.AddComponent<BoxCollider>();
+                                BoxCollider parentBoxCollider = boxCollidersParent.AddComponent<BoxCollider>();
 
-                                boxCollider2.center = item.transform.TransformPoint(boxCollider.center);
+                                parentBoxCollider.center = item.transform.TransformPoint(boxCollider.center);
                                 // Quarter turn: world x extent comes from local z, and world z
                                 // extent comes from local x. Example: size (2,1,4) at scale 1
                                 // rotated 90° becomes (4,1,2).
-                                boxCollider2.size = new Vector3(boxCollider.size.z * item.transform.localScale.z, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.x * item.transform.localScale.x);
-                                allColliders.Add(boxCollider2);
+                                parentBoxCollider.size = new Vector3(boxCollider.size.z * item.transform.localScale.z, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.x * item.transform.localScale.x);
+                                allColliders.Add(parentBoxCollider);
                             }
 
                             // Both quarter-turn cases have been rebuilt on the parent, so the
@@ -944,14 +944,14 @@ public class LevelController : MonoBehaviour
                 {
                     if (item.transform.eulerAngles == Vector3.zero)
                     {
-                        BoxCollider boxCollider2 = boxCollidersSlipperyParent.AddComponent<BoxCollider>();
+                        BoxCollider parentBoxCollider = boxCollidersSlipperyParent.AddComponent<BoxCollider>();
 
-                        boxCollider2.center = item.transform.TransformPoint(boxCollider.center);
-                        boxCollider2.size = new Vector3(boxCollider.size.x * item.transform.localScale.x, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.z * item.transform.localScale.z);
+                        parentBoxCollider.center = item.transform.TransformPoint(boxCollider.center);
+                        parentBoxCollider.size = new Vector3(boxCollider.size.x * item.transform.localScale.x, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.z * item.transform.localScale.z);
                         // The slippery parent carries the "slippery" tag. The physic material is
                         // copied from each source box, so friction survives the merge.
-                        boxCollider2.sharedMaterial = boxCollider.sharedMaterial;
-                        allColliders.Add(boxCollider2);
+                        parentBoxCollider.sharedMaterial = boxCollider.sharedMaterial;
+                        allColliders.Add(parentBoxCollider);
 
                         UnityEngine.Object.DestroyImmediate(item);
                     }
@@ -961,21 +961,21 @@ public class LevelController : MonoBehaviour
                         {
                             if (Mathf.Abs(item.transform.eulerAngles.y) < 45 || (Mathf.Abs(item.transform.eulerAngles.y) > 135 && (Mathf.Abs(item.transform.eulerAngles.y) < 215)))
                             {
-                                BoxCollider boxCollider2 = boxCollidersSlipperyParent.AddComponent<BoxCollider>();
+                                BoxCollider parentBoxCollider = boxCollidersSlipperyParent.AddComponent<BoxCollider>();
 
-                                boxCollider2.center = item.transform.TransformPoint(boxCollider.center);
-                                boxCollider2.size = new Vector3(boxCollider.size.x * item.transform.localScale.x, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.z * item.transform.localScale.z);
-                                boxCollider2.sharedMaterial = boxCollider.sharedMaterial;
-                                allColliders.Add(boxCollider2);
+                                parentBoxCollider.center = item.transform.TransformPoint(boxCollider.center);
+                                parentBoxCollider.size = new Vector3(boxCollider.size.x * item.transform.localScale.x, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.z * item.transform.localScale.z);
+                                parentBoxCollider.sharedMaterial = boxCollider.sharedMaterial;
+                                allColliders.Add(parentBoxCollider);
                             }
                             else
                             {
-                                BoxCollider boxCollider2 = boxCollidersSlipperyParent.AddComponent<BoxCollider>();
+                                BoxCollider parentBoxCollider = boxCollidersSlipperyParent.AddComponent<BoxCollider>();
 
-                                boxCollider2.center = item.transform.TransformPoint(boxCollider.center);
-                                boxCollider2.size = new Vector3(boxCollider.size.z * item.transform.localScale.z, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.x * item.transform.localScale.x);
-                                boxCollider2.sharedMaterial = boxCollider.sharedMaterial;
-                                allColliders.Add(boxCollider2);
+                                parentBoxCollider.center = item.transform.TransformPoint(boxCollider.center);
+                                parentBoxCollider.size = new Vector3(boxCollider.size.z * item.transform.localScale.z, boxCollider.size.y * item.transform.localScale.y, boxCollider.size.x * item.transform.localScale.x);
+                                parentBoxCollider.sharedMaterial = boxCollider.sharedMaterial;
+                                allColliders.Add(parentBoxCollider);
                             }
 
                             UnityEngine.Object.DestroyImmediate(item);
@@ -1413,14 +1413,14 @@ public class LevelController : MonoBehaviour
                 // destroyed. Radius scales by localScale.x only, so it assumes uniform scale.
                 SphereCollider sphereCollider = item.GetComponent<SphereCollider>();
 
-                SphereCollider sphereCollider2 = sphereCollidersParent.AddComponent<SphereCollider>();
+                SphereCollider parentSphereCollider = sphereCollidersParent.AddComponent<SphereCollider>();
 
-                sphereCollider2.center = item.transform.TransformPoint(sphereCollider.center);
-                sphereCollider2.radius = sphereCollider.radius * item.transform.localScale.x;
+                parentSphereCollider.center = item.transform.TransformPoint(sphereCollider.center);
+                parentSphereCollider.radius = sphereCollider.radius * item.transform.localScale.x;
 
                 UnityEngine.Object.DestroyImmediate(item);
 
-                allColliders.Add(sphereCollider2);
+                allColliders.Add(parentSphereCollider);
             }
         }
     }
@@ -1606,15 +1606,15 @@ public class LevelController : MonoBehaviour
             {
                 SphereCollider sphereCollider = item.GetComponent<SphereCollider>();
 
-                SphereCollider sphereCollider2 = sphereCollidersParent.AddComponent<SphereCollider>();
+                SphereCollider parentSphereCollider = sphereCollidersParent.AddComponent<SphereCollider>();
 
-                sphereCollider2.center = item.transform.TransformPoint(sphereCollider.center);
+                parentSphereCollider.center = item.transform.TransformPoint(sphereCollider.center);
                 // Roller nuts scale the radius by localScale.y, not x.
-                sphereCollider2.radius = sphereCollider.radius * item.transform.localScale.y;
+                parentSphereCollider.radius = sphereCollider.radius * item.transform.localScale.y;
 
                 UnityEngine.Object.DestroyImmediate(item);
 
-                allColliders.Add(sphereCollider2);
+                allColliders.Add(parentSphereCollider);
             }
         }
     }
