@@ -461,18 +461,18 @@ public class LevelController : MonoBehaviour
             // Two stages: first, every wall's submesh 0 is merged into one mesh. Then that result
             // is wrapped as a single unmerged submesh, so the final object has exactly one submesh
             // per source slot.
-            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
-            List<GameObject> objToCombine2 = new List<GameObject>
+            GameObject slotPack0 = this.PackGameObjects(objToCombine, 0);
+            List<GameObject> slotPacks = new List<GameObject>
             {
-                gameObject
+                slotPack0
             };
             // The pack is unmerged so the single submesh keeps its own material.
-            GameObject gameObject2 = this.PackGameObjects(objToCombine2, 0, false);
-            gameObject2.name = "Walls Combined";
-            gameObject2.transform.parent = base.transform;
-            gameObject2.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
-            gameObject2.isStatic = true;
-            this.allCombinedObjects.Add(gameObject2);
+            GameObject combined = this.PackGameObjects(slotPacks, 0, false);
+            combined.name = "Walls Combined";
+            combined.transform.parent = base.transform;
+            combined.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            combined.isStatic = true;
+            this.allCombinedObjects.Add(combined);
 
             foreach (GameObject item in objToCombine)
             {
@@ -511,7 +511,7 @@ public class LevelController : MonoBehaviour
             }
 
             // This intermediate pack was copied into the final mesh, so it can be deleted.
-            DestroyPack(gameObject);
+            DestroyPack(slotPack0);
         }
     }
 
@@ -588,25 +588,25 @@ public class LevelController : MonoBehaviour
             // floors, and the four results are combined unmerged. Example: 30 floors give 4 packs,
             // then one "Floors Combined" mesh with 4 submeshes and 4 materials, in slot order
             // 0..3.
-            GameObject gameObject = this.PackGameObjects(blockFloors, 0);
-            GameObject gameObject2 = this.PackGameObjects(blockFloors, 1);
-            GameObject gameObject3 = this.PackGameObjects(blockFloors, 2);
-            GameObject gameObject4 = this.PackGameObjects(blockFloors, 3);
+            GameObject slotPack0 = this.PackGameObjects(blockFloors, 0);
+            GameObject slotPack1 = this.PackGameObjects(blockFloors, 1);
+            GameObject slotPack2 = this.PackGameObjects(blockFloors, 2);
+            GameObject slotPack3 = this.PackGameObjects(blockFloors, 3);
             List<GameObject> objToCombine = new List<GameObject>
             {
-                gameObject,
-                gameObject2,
-                gameObject3,
-                gameObject4
+                slotPack0,
+                slotPack1,
+                slotPack2,
+                slotPack3
             };
-            GameObject gameObject5 = this.PackGameObjects(objToCombine, 0, false);
-            gameObject5.name = "Floors Combined";
-            gameObject5.transform.parent = base.transform;
-            gameObject5.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            GameObject combined = this.PackGameObjects(objToCombine, 0, false);
+            combined.name = "Floors Combined";
+            combined.transform.parent = base.transform;
+            combined.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
 
-            gameObject5.isStatic = true;
+            combined.isStatic = true;
 
-            this.allCombinedObjects.Add(gameObject5);
+            this.allCombinedObjects.Add(combined);
 
             foreach (GameObject item in blockFloors)
             {
@@ -670,10 +670,10 @@ public class LevelController : MonoBehaviour
                 }
             }
 
-            DestroyPack(gameObject);
-            DestroyPack(gameObject2);
-            DestroyPack(gameObject3);
-            DestroyPack(gameObject4);
+            DestroyPack(slotPack0);
+            DestroyPack(slotPack1);
+            DestroyPack(slotPack2);
+            DestroyPack(slotPack3);
         }
 
         // All four prism lists must be non-empty; if any one is empty, no prism is touched and
@@ -694,103 +694,103 @@ public class LevelController : MonoBehaviour
             // material is taken from its first entry: slot 0 of the first prism1 for the first
             // pack, slot 1 of the first prism1 for the second, and slot 0 of the first prism3 for
             // the third.
-            List<GameObject> objToCombine2 = new List<GameObject>();
-            List<int> indices2 = new List<int>();
+            List<GameObject> packParts = new List<GameObject>();
+            List<int> packSlots = new List<int>();
 
-            objToCombine2.Clear();
-            indices2.Clear();
+            packParts.Clear();
+            packSlots.Clear();
 
             // Type 1 gives slots 0 and 2, type 2 and type 3 give slot 2, and type 4 gives slots 0
             // and 2. Listing an object twice adds two CombineInstances for it.
             foreach (GameObject item in prisms1Floors)
             {
-                objToCombine2.Add(item);
-                indices2.Add(0);
+                packParts.Add(item);
+                packSlots.Add(0);
 
-                objToCombine2.Add(item);
-                indices2.Add(2);
+                packParts.Add(item);
+                packSlots.Add(2);
             }
 
             foreach (GameObject item in prisms2Floors)
             {
-                objToCombine2.Add(item);
-                indices2.Add(2);
+                packParts.Add(item);
+                packSlots.Add(2);
             }
 
             foreach (GameObject item in prisms3Floors)
             {
-                objToCombine2.Add(item);
-                indices2.Add(2);
+                packParts.Add(item);
+                packSlots.Add(2);
             }
 
             foreach (GameObject item in prisms4Floors)
             {
-                objToCombine2.Add(item);
-                indices2.Add(0);
+                packParts.Add(item);
+                packSlots.Add(0);
 
-                objToCombine2.Add(item);
-                indices2.Add(2);
+                packParts.Add(item);
+                packSlots.Add(2);
             }
 
-            GameObject gameObject6 = this.PackGameObjects(objToCombine2, indices2);
+            GameObject materialPack0 = this.PackGameObjects(packParts, packSlots);
 
-            objToCombine2.Clear();
-            indices2.Clear();
+            packParts.Clear();
+            packSlots.Clear();
 
             // Type 1 gives slot 1, and type 2 gives slots 0 and 1.
             foreach (GameObject item in prisms1Floors)
             {
-                objToCombine2.Add(item);
-                indices2.Add(1);
+                packParts.Add(item);
+                packSlots.Add(1);
             }
 
             foreach (GameObject item in prisms2Floors)
             {
-                objToCombine2.Add(item);
-                indices2.Add(0);
+                packParts.Add(item);
+                packSlots.Add(0);
 
-                objToCombine2.Add(item);
-                indices2.Add(1);
+                packParts.Add(item);
+                packSlots.Add(1);
             }
 
-            GameObject gameObject7 = this.PackGameObjects(objToCombine2, indices2);
+            GameObject materialPack1 = this.PackGameObjects(packParts, packSlots);
 
-            objToCombine2.Clear();
-            indices2.Clear();
+            packParts.Clear();
+            packSlots.Clear();
 
             // Type 3 gives slots 0 and 1, and type 4 gives slot 1.
             foreach (GameObject item in prisms3Floors)
             {
-                objToCombine2.Add(item);
-                indices2.Add(0);
+                packParts.Add(item);
+                packSlots.Add(0);
 
-                objToCombine2.Add(item);
-                indices2.Add(1);
+                packParts.Add(item);
+                packSlots.Add(1);
             }
 
             foreach (GameObject item in prisms4Floors)
             {
-                objToCombine2.Add(item);
-                indices2.Add(1);
+                packParts.Add(item);
+                packSlots.Add(1);
             }
 
-            GameObject gameObject8 = this.PackGameObjects(objToCombine2, indices2);
+            GameObject materialPack2 = this.PackGameObjects(packParts, packSlots);
 
             List<GameObject> objToCombine = new List<GameObject>
             {
-                gameObject6,
-                gameObject7,
-                gameObject8
+                materialPack0,
+                materialPack1,
+                materialPack2
             };
 
-            GameObject gameObject5 = this.PackGameObjects(objToCombine, 0, false);
-            gameObject5.name = "Prisms Combined";
-            gameObject5.transform.parent = base.transform;
-            gameObject5.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            GameObject combined = this.PackGameObjects(objToCombine, 0, false);
+            combined.name = "Prisms Combined";
+            combined.transform.parent = base.transform;
+            combined.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
 
-            gameObject5.isStatic = true;
+            combined.isStatic = true;
 
-            this.allCombinedObjects.Add(gameObject5);
+            this.allCombinedObjects.Add(combined);
 
             // Prisms keep their own rotated BoxCollider. Only their renderer is removed, and the
             // object moves under the shared collider parent.
@@ -837,9 +837,9 @@ public class LevelController : MonoBehaviour
                 allColliders.Add(item.GetComponent<BoxCollider>());
             }
 
-            DestroyPack(gameObject6);
-            DestroyPack(gameObject7);
-            DestroyPack(gameObject8);
+            DestroyPack(materialPack0);
+            DestroyPack(materialPack1);
+            DestroyPack(materialPack2);
 
         }
     }
@@ -916,25 +916,25 @@ public class LevelController : MonoBehaviour
                 boxCollidersSlipperyParent.layer = 11;
             }
 
-            GameObject gameObject = this.PackGameObjects(blockFloorsSlippery, 0);
-            GameObject gameObject2 = this.PackGameObjects(blockFloorsSlippery, 1);
-            GameObject gameObject3 = this.PackGameObjects(blockFloorsSlippery, 2);
-            GameObject gameObject4 = this.PackGameObjects(blockFloorsSlippery, 3);
+            GameObject slotPack0 = this.PackGameObjects(blockFloorsSlippery, 0);
+            GameObject slotPack1 = this.PackGameObjects(blockFloorsSlippery, 1);
+            GameObject slotPack2 = this.PackGameObjects(blockFloorsSlippery, 2);
+            GameObject slotPack3 = this.PackGameObjects(blockFloorsSlippery, 3);
             List<GameObject> objToCombine = new List<GameObject>
             {
-                gameObject,
-                gameObject2,
-                gameObject3,
-                gameObject4
+                slotPack0,
+                slotPack1,
+                slotPack2,
+                slotPack3
             };
-            GameObject gameObject5 = this.PackGameObjects(objToCombine, 0, false);
-            gameObject5.name = "Floors Slippery Combined";
-            gameObject5.transform.parent = base.transform;
-            gameObject5.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            GameObject combined = this.PackGameObjects(objToCombine, 0, false);
+            combined.name = "Floors Slippery Combined";
+            combined.transform.parent = base.transform;
+            combined.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
 
-            gameObject5.isStatic = true;
+            combined.isStatic = true;
 
-            this.allCombinedObjects.Add(gameObject5);
+            this.allCombinedObjects.Add(combined);
 
             foreach (GameObject item in blockFloorsSlippery)
             {
@@ -993,10 +993,10 @@ public class LevelController : MonoBehaviour
                 }
             }
 
-            DestroyPack(gameObject);
-            DestroyPack(gameObject2);
-            DestroyPack(gameObject3);
-            DestroyPack(gameObject4);
+            DestroyPack(slotPack0);
+            DestroyPack(slotPack1);
+            DestroyPack(slotPack2);
+            DestroyPack(slotPack3);
         }
 
         if (prisms1Floors.Count > 0 && prisms2Floors.Count > 0 && prisms3Floors.Count > 0 && prisms4Floors.Count > 0)
@@ -1011,98 +1011,98 @@ public class LevelController : MonoBehaviour
                 boxCollidersSlipperyParent.layer = 11;
             }
 
-            List<GameObject> objToCombine2 = new List<GameObject>();
-            List<int> indices2 = new List<int>();
+            List<GameObject> packParts = new List<GameObject>();
+            List<int> packSlots = new List<int>();
 
-            objToCombine2.Clear();
-            indices2.Clear();
+            packParts.Clear();
+            packSlots.Clear();
 
             foreach (GameObject item in prisms1Floors)
             {
-                objToCombine2.Add(item);
-                indices2.Add(0);
+                packParts.Add(item);
+                packSlots.Add(0);
 
-                objToCombine2.Add(item);
-                indices2.Add(2);
+                packParts.Add(item);
+                packSlots.Add(2);
             }
 
             foreach (GameObject item in prisms2Floors)
             {
-                objToCombine2.Add(item);
-                indices2.Add(2);
+                packParts.Add(item);
+                packSlots.Add(2);
             }
 
             foreach (GameObject item in prisms3Floors)
             {
-                objToCombine2.Add(item);
-                indices2.Add(2);
+                packParts.Add(item);
+                packSlots.Add(2);
             }
 
             foreach (GameObject item in prisms4Floors)
             {
-                objToCombine2.Add(item);
-                indices2.Add(0);
+                packParts.Add(item);
+                packSlots.Add(0);
 
-                objToCombine2.Add(item);
-                indices2.Add(2);
+                packParts.Add(item);
+                packSlots.Add(2);
             }
 
-            GameObject gameObject6 = this.PackGameObjects(objToCombine2, indices2);
+            GameObject materialPack0 = this.PackGameObjects(packParts, packSlots);
 
-            objToCombine2.Clear();
-            indices2.Clear();
+            packParts.Clear();
+            packSlots.Clear();
 
             foreach (GameObject item in prisms1Floors)
             {
-                objToCombine2.Add(item);
-                indices2.Add(1);
+                packParts.Add(item);
+                packSlots.Add(1);
             }
 
             foreach (GameObject item in prisms2Floors)
             {
-                objToCombine2.Add(item);
-                indices2.Add(0);
+                packParts.Add(item);
+                packSlots.Add(0);
 
-                objToCombine2.Add(item);
-                indices2.Add(1);
+                packParts.Add(item);
+                packSlots.Add(1);
             }
 
-            GameObject gameObject7 = this.PackGameObjects(objToCombine2, indices2);
+            GameObject materialPack1 = this.PackGameObjects(packParts, packSlots);
 
-            objToCombine2.Clear();
-            indices2.Clear();
+            packParts.Clear();
+            packSlots.Clear();
 
             foreach (GameObject item in prisms3Floors)
             {
-                objToCombine2.Add(item);
-                indices2.Add(0);
+                packParts.Add(item);
+                packSlots.Add(0);
 
-                objToCombine2.Add(item);
-                indices2.Add(1);
+                packParts.Add(item);
+                packSlots.Add(1);
             }
 
             foreach (GameObject item in prisms4Floors)
             {
-                objToCombine2.Add(item);
-                indices2.Add(1);
+                packParts.Add(item);
+                packSlots.Add(1);
             }
 
-            GameObject gameObject8 = this.PackGameObjects(objToCombine2, indices2);
+            GameObject materialPack2 = this.PackGameObjects(packParts, packSlots);
 
             List<GameObject> objToCombine = new List<GameObject>
             {
-                gameObject6,
-                gameObject7,
-                gameObject8
+                materialPack0,
+                materialPack1,
+                materialPack2
             };
 
-            GameObject gameObject5 = this.PackGameObjects(objToCombine, 0, false);
-            gameObject5.name = "Prisms Slippery Combined";
-            gameObject5.transform.parent = base.transform;
-            gameObject5.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
-            gameObject5.isStatic = true;
+            GameObject combined = this.PackGameObjects(objToCombine, 0, false);
+            combined.name = "Prisms Slippery Combined";
+            combined.transform.parent = base.transform;
+            combined.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            combined.isStatic = true;
 
-            this.allCombinedObjects.Add(gameObject5);
+            this.allCombinedObjects.Add(combined);
 
             foreach (GameObject item in prisms1Floors)
             {
@@ -1147,9 +1147,9 @@ public class LevelController : MonoBehaviour
                 allColliders.Add(item.GetComponent<BoxCollider>());
             }
 
-            DestroyPack(gameObject6);
-            DestroyPack(gameObject7);
-            DestroyPack(gameObject8);
+            DestroyPack(materialPack0);
+            DestroyPack(materialPack1);
+            DestroyPack(materialPack2);
         }
     }
 
@@ -1179,31 +1179,31 @@ public class LevelController : MonoBehaviour
         {
             Debug.Log("Combine " + objToCombine.Count + " rampsFlat ...");
 
-            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
-            GameObject gameObject2 = this.PackGameObjects(objToCombine, 1);
-            List<GameObject> objToCombine2 = new List<GameObject>
+            GameObject slotPack0 = this.PackGameObjects(objToCombine, 0);
+            GameObject slotPack1 = this.PackGameObjects(objToCombine, 1);
+            List<GameObject> slotPacks = new List<GameObject>
             {
-                gameObject,
-                gameObject2
+                slotPack0,
+                slotPack1
             };
-            GameObject gameObject3 = this.PackGameObjects(objToCombine2, 0, false);
-            gameObject3.name = "Ramps Flat Combined";
-            gameObject3.transform.parent = base.transform;
-            gameObject3.layer = 11;
-            gameObject3.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
-            gameObject3.isStatic = true;
-            this.allCombinedObjects.Add(gameObject3);
+            GameObject combined = this.PackGameObjects(slotPacks, 0, false);
+            combined.name = "Ramps Flat Combined";
+            combined.transform.parent = base.transform;
+            combined.layer = 11;
+            combined.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            combined.isStatic = true;
+            this.allCombinedObjects.Add(combined);
             // The MeshCollider is added after the combined mesh exists, so it takes that mesh from
             // the MeshFilter. The ramp originals, including their colliders, are all destroyed.
-            allColliders.Add(gameObject3.AddComponent<MeshCollider>());
+            allColliders.Add(combined.AddComponent<MeshCollider>());
 
             foreach (GameObject item in objToCombine)
             {
                 UnityEngine.Object.DestroyImmediate(item);
             }
 
-            DestroyPack(gameObject);
-            DestroyPack(gameObject2);
+            DestroyPack(slotPack0);
+            DestroyPack(slotPack1);
         }
     }
 
@@ -1233,30 +1233,30 @@ public class LevelController : MonoBehaviour
         {
             Debug.Log("Combine " + objToCombine.Count + " rampsCurved ...");
 
-            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
-            GameObject gameObject2 = this.PackGameObjects(objToCombine, 1);
-            List<GameObject> objToCombine2 = new List<GameObject>
+            GameObject slotPack0 = this.PackGameObjects(objToCombine, 0);
+            GameObject slotPack1 = this.PackGameObjects(objToCombine, 1);
+            List<GameObject> slotPacks = new List<GameObject>
             {
-                gameObject,
-                gameObject2
+                slotPack0,
+                slotPack1
             };
-            GameObject gameObject3 = this.PackGameObjects(objToCombine2, 0, false);
-            gameObject3.name = "Ramps Curved Combined";
-            gameObject3.transform.parent = base.transform;
+            GameObject combined = this.PackGameObjects(slotPacks, 0, false);
+            combined.name = "Ramps Curved Combined";
+            combined.transform.parent = base.transform;
             // Collider is added after packing, for the same reason as the flat ramps.
-            allColliders.Add(gameObject3.AddComponent<MeshCollider>());
-            gameObject3.layer = 11;
-            gameObject3.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
-            gameObject3.isStatic = true;
-            this.allCombinedObjects.Add(gameObject3);
+            allColliders.Add(combined.AddComponent<MeshCollider>());
+            combined.layer = 11;
+            combined.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            combined.isStatic = true;
+            this.allCombinedObjects.Add(combined);
 
             foreach (GameObject item in objToCombine)
             {
                 UnityEngine.Object.DestroyImmediate(item);
             }
 
-            DestroyPack(gameObject);
-            DestroyPack(gameObject2);
+            DestroyPack(slotPack0);
+            DestroyPack(slotPack1);
         }
     }
 
@@ -1286,29 +1286,29 @@ public class LevelController : MonoBehaviour
         {
             Debug.Log("Combine " + objToCombine.Count + " rampsCircular ...");
 
-            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
-            GameObject gameObject2 = this.PackGameObjects(objToCombine, 1);
-            List<GameObject> objToCombine2 = new List<GameObject>
+            GameObject slotPack0 = this.PackGameObjects(objToCombine, 0);
+            GameObject slotPack1 = this.PackGameObjects(objToCombine, 1);
+            List<GameObject> slotPacks = new List<GameObject>
             {
-                gameObject,
-                gameObject2
+                slotPack0,
+                slotPack1
             };
-            GameObject gameObject3 = this.PackGameObjects(objToCombine2, 0, false);
-            gameObject3.name = "Ramps Circular Combined";
-            gameObject3.transform.parent = base.transform;
-            allColliders.Add(gameObject3.AddComponent<MeshCollider>());
-            gameObject3.layer = 11;
-            gameObject3.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
-            gameObject3.isStatic = true;
-            this.allCombinedObjects.Add(gameObject3);
+            GameObject combined = this.PackGameObjects(slotPacks, 0, false);
+            combined.name = "Ramps Circular Combined";
+            combined.transform.parent = base.transform;
+            allColliders.Add(combined.AddComponent<MeshCollider>());
+            combined.layer = 11;
+            combined.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            combined.isStatic = true;
+            this.allCombinedObjects.Add(combined);
 
             foreach (GameObject item in objToCombine)
             {
                 UnityEngine.Object.DestroyImmediate(item);
             }
 
-            DestroyPack(gameObject);
-            DestroyPack(gameObject2);
+            DestroyPack(slotPack0);
+            DestroyPack(slotPack1);
         }
     }
 
@@ -1348,13 +1348,13 @@ public class LevelController : MonoBehaviour
                 capsuleCollidersParent.layer = 13;
             }
 
-            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
+            GameObject combined = this.PackGameObjects(objToCombine, 0);
 
-            gameObject.name = "Pipes Combined";
-            gameObject.transform.parent = base.transform;
-            gameObject.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
-            gameObject.isStatic = true;
-            this.allCombinedObjects.Add(gameObject);
+            combined.name = "Pipes Combined";
+            combined.transform.parent = base.transform;
+            combined.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            combined.isStatic = true;
+            this.allCombinedObjects.Add(combined);
 
             foreach (GameObject item in objToCombine)
             {
@@ -1400,12 +1400,12 @@ public class LevelController : MonoBehaviour
                 sphereCollidersParent.layer = 11;
             }
 
-            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
-            gameObject.name = "Bumps Combined";
-            gameObject.transform.parent = base.transform;
-            gameObject.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
-            gameObject.isStatic = true;
-            this.allCombinedObjects.Add(gameObject);
+            GameObject combined = this.PackGameObjects(objToCombine, 0);
+            combined.name = "Bumps Combined";
+            combined.transform.parent = base.transform;
+            combined.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            combined.isStatic = true;
+            this.allCombinedObjects.Add(combined);
 
             foreach (GameObject item in objToCombine)
             {
@@ -1451,12 +1451,12 @@ public class LevelController : MonoBehaviour
         {
             Debug.Log("Combine " + objToCombine.Count + " Platform Hinge Bases ...");
 
-            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
-            gameObject.name = "Platform Hinge Base Combined";
-            gameObject.transform.parent = base.transform;
-            gameObject.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
-            gameObject.isStatic = true;
-            this.allCombinedObjects.Add(gameObject);
+            GameObject combined = this.PackGameObjects(objToCombine, 0);
+            combined.name = "Platform Hinge Base Combined";
+            combined.transform.parent = base.transform;
+            combined.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            combined.isStatic = true;
+            this.allCombinedObjects.Add(combined);
 
             // Hinge bases are merged for drawing only. Destroying the originals removes any
             // collider they had, and none is rebuilt.
@@ -1493,12 +1493,12 @@ public class LevelController : MonoBehaviour
         {
             Debug.Log("Combine " + objToCombine.Count + " TrampolineOutside ...");
 
-            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
-            gameObject.name = "TrampolineOutside Combined";
-            gameObject.transform.parent = base.transform;
-            gameObject.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
-            gameObject.isStatic = true;
-            this.allCombinedObjects.Add(gameObject);
+            GameObject combined = this.PackGameObjects(objToCombine, 0);
+            combined.name = "TrampolineOutside Combined";
+            combined.transform.parent = base.transform;
+            combined.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            combined.isStatic = true;
+            this.allCombinedObjects.Add(combined);
 
             // Trampoline outsides are merged for drawing only. The originals' colliders go with
             // them.
@@ -1535,20 +1535,20 @@ public class LevelController : MonoBehaviour
         {
             Debug.Log("Combine " + objToCombine.Count + " Balance Nuts ...");
 
-            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
-            GameObject gameObject2 = this.PackGameObjects(objToCombine, 1);
-            List<GameObject> objToCombine2 = new List<GameObject>
+            GameObject slotPack0 = this.PackGameObjects(objToCombine, 0);
+            GameObject slotPack1 = this.PackGameObjects(objToCombine, 1);
+            List<GameObject> slotPacks = new List<GameObject>
             {
-                gameObject,
-                gameObject2
+                slotPack0,
+                slotPack1
             };
-            GameObject gameObject3 = this.PackGameObjects(objToCombine2, 0, false);
-            gameObject3.name = "Balance Nuts Combined";
-            gameObject3.transform.parent = base.transform;
-            gameObject3.layer = 11;
-            gameObject3.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
-            gameObject3.isStatic = true;
-            this.allCombinedObjects.Add(gameObject3);
+            GameObject combined = this.PackGameObjects(slotPacks, 0, false);
+            combined.name = "Balance Nuts Combined";
+            combined.transform.parent = base.transform;
+            combined.layer = 11;
+            combined.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            combined.isStatic = true;
+            this.allCombinedObjects.Add(combined);
 
             // Balance nuts are merged with two slots each. No collider is rebuilt for them.
             foreach (GameObject item in objToCombine)
@@ -1556,8 +1556,8 @@ public class LevelController : MonoBehaviour
                 UnityEngine.Object.DestroyImmediate(item);
             }
 
-            DestroyPack(gameObject);
-            DestroyPack(gameObject2);
+            DestroyPack(slotPack0);
+            DestroyPack(slotPack1);
         }
     }
 
@@ -1594,13 +1594,13 @@ public class LevelController : MonoBehaviour
                 sphereCollidersParent.layer = 11;
             }
 
-            GameObject gameObject = this.PackGameObjects(objToCombine, 0);
-            gameObject.name = "Roller Nuts Combined";
-            gameObject.transform.parent = base.transform;
-            gameObject.layer = 11;
-            gameObject.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
-            gameObject.isStatic = true;
-            this.allCombinedObjects.Add(gameObject);
+            GameObject combined = this.PackGameObjects(objToCombine, 0);
+            combined.name = "Roller Nuts Combined";
+            combined.transform.parent = base.transform;
+            combined.layer = 11;
+            combined.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            combined.isStatic = true;
+            this.allCombinedObjects.Add(combined);
 
             foreach (GameObject item in objToCombine)
             {
@@ -1666,10 +1666,10 @@ public class LevelController : MonoBehaviour
     /// </summary>
     public GameObject PackGameObjects(List<GameObject> gameObjects, List<int> subMeshIndexes, bool mergeSubMeshes = true)
     {
-        GameObject gameObject = new GameObject("Packed Multiple");
+        GameObject pack = new GameObject("Packed Multiple");
         CombineInstance[] array = new CombineInstance[gameObjects.Count];
-        MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>();
-        MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
+        MeshFilter meshFilter = pack.AddComponent<MeshFilter>();
+        MeshRenderer meshRenderer = pack.AddComponent<MeshRenderer>();
 
         Material[] materials = new Material[gameObjects.Count];
 
@@ -1703,7 +1703,7 @@ public class LevelController : MonoBehaviour
             meshRenderer.sharedMaterials = materials;
         }
 
-        return gameObject;
+        return pack;
     }
 
     /// <summary>
@@ -1715,10 +1715,10 @@ public class LevelController : MonoBehaviour
     /// </summary>
     public GameObject PackGameObjects(List<GameObject> gameObjects, int subMeshIndex = 0, bool mergeSubMeshes = true)
     {
-        GameObject gameObject = new GameObject("Packed " + subMeshIndex);
+        GameObject pack = new GameObject("Packed " + subMeshIndex);
         CombineInstance[] array = new CombineInstance[gameObjects.Count];
-        MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>();
-        MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
+        MeshFilter meshFilter = pack.AddComponent<MeshFilter>();
+        MeshRenderer meshRenderer = pack.AddComponent<MeshRenderer>();
 
         Material[] materials = new Material[gameObjects.Count];
 
@@ -1757,7 +1757,7 @@ public class LevelController : MonoBehaviour
             meshRenderer.sharedMaterials = materials;
         }
 
-        return gameObject;
+        return pack;
     }
 
     /// <summary>
