@@ -113,8 +113,8 @@ public class ControllerPipeCorner : ControllerGeneric
         float c1 = Mathf.Sqrt(c * c + width * width);
         float angle1 = (Mathf.Acos(c / c1) * 57.29578f);
 
-        boxPos.z = width + Mathf.Cos((angle + angle1) * 0.017453292f) * (c1 * 0.5f);
-        boxPos.y = Mathf.Sin((angle + angle1) * 0.017453292f) * (c1 * 0.5f);
+        boxPos.z = width + Mathf.Cos((angle + angle1) * Mathf.Deg2Rad) * (c1 * 0.5f);
+        boxPos.y = Mathf.Sin((angle + angle1) * Mathf.Deg2Rad) * (c1 * 0.5f);
 
         // The middle box is c long and one width thick; unit is 1, so the scales are in world
         // units.
@@ -127,14 +127,14 @@ public class ControllerPipeCorner : ControllerGeneric
         // x1 is half the angle left to 90°, and c2 is the prism length that fills the bend at the
         // lower end; x2 and c3 do the same for the upper end using half the slope angle.
         float x1 = (90 - angle) / 2;
-        float c2 = width * Mathf.Tan(x1 * 0.017453292f);
-        float c2x = width * Mathf.Sin(x1 * 2 * 0.017453292f);
-        float c2y = c2 * Mathf.Sin((180 - (90 - x1) * 2) * 0.017453292f);
+        float c2 = width * Mathf.Tan(x1 * Mathf.Deg2Rad);
+        float c2x = width * Mathf.Sin(x1 * 2 * Mathf.Deg2Rad);
+        float c2y = c2 * Mathf.Sin((180 - (90 - x1) * 2) * Mathf.Deg2Rad);
 
         float x2 = (angle) / 2;
-        float c3 = width * Mathf.Tan(x2 * 0.017453292f);
-        float c3y = c3 * Mathf.Sin((180 - (90 - x2) * 2) * 0.017453292f);
-        float c3z = c3 + c3 * Mathf.Cos((180 - (90 - x2) * 2) * 0.017453292f); ;
+        float c3 = width * Mathf.Tan(x2 * Mathf.Deg2Rad);
+        float c3y = c3 * Mathf.Sin((180 - (90 - x2) * 2) * Mathf.Deg2Rad);
+        float c3z = c3 + c3 * Mathf.Cos((180 - (90 - x2) * 2) * Mathf.Deg2Rad); ;
 
         if (cub != null)
         {

@@ -118,9 +118,9 @@ public class ControllerPipeSlope : ControllerGeneric
 
         // All four prisms share this size: the part of the sloped run, measured along it, that the
         // middle box does not cover.
-        float prismScaleY = (height - width) / Mathf.Sin(angle * 0.017453292f) - opuss;
-        float prismOpuss = prismScaleY * Mathf.Sin(angle * 0.017453292f);
-        float prismLatAlat = width * Mathf.Cos((90f - angle) * 0.017453292f);
+        float prismScaleY = (height - width) / Mathf.Sin(angle * Mathf.Deg2Rad) - opuss;
+        float prismOpuss = prismScaleY * Mathf.Sin(angle * Mathf.Deg2Rad);
+        float prismLatAlat = width * Mathf.Cos((90f - angle) * Mathf.Deg2Rad);
         Vector3 prismScale = Vector3.one;
         prismScale.z = prismScaleY / unit;
         prismScale.y = width / unit;
