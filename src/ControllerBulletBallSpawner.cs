@@ -110,7 +110,7 @@ public class ControllerBulletBallSpawner : ControllerGeneric
         if(startClipPlane != null)
         {
             float a = startClipPlane.transform.up.x;
-            float b = startClipPlane.transform.up.y; ;
+            float b = startClipPlane.transform.up.y;
             float c = startClipPlane.transform.up.z;
             // Plane coefficients: the normal is the plane's up, and d makes a·x + b·y + c·z + d
             // zero for points on the plane.

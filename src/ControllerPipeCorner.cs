@@ -134,7 +134,7 @@ public class ControllerPipeCorner : ControllerGeneric
         float x2 = (angle) / 2;
         float c3 = width * Mathf.Tan(x2 * Mathf.Deg2Rad);
         float c3y = c3 * Mathf.Sin((180 - (90 - x2) * 2) * Mathf.Deg2Rad);
-        float c3z = c3 + c3 * Mathf.Cos((180 - (90 - x2) * 2) * Mathf.Deg2Rad); ;
+        float c3z = c3 + c3 * Mathf.Cos((180 - (90 - x2) * 2) * Mathf.Deg2Rad);
 
         if (cub != null)
         {
