@@ -140,7 +140,7 @@ public class SoundEmitter : MonoBehaviour {
 		if (playOnAngularVelocityChange) {
 			// A spin change above 0.8 rad/s in one step also counts as an impact.
 			if ((rigidbody.angularVelocity - prevAngularVelocity).magnitude > 0.8F) {
-				float scale = (rigidbody.velocity - prevVelocity).magnitude * 0.02F * 3.1415927F;
+				float scale = (rigidbody.velocity - prevVelocity).magnitude * 0.02F * Mathf.PI;
 				scale *= soundScale;
 				
 				Audio.PlayShotSound(sound, scale, soundSource);
