@@ -80,10 +80,10 @@ public class SoundEmitter : MonoBehaviour {
 
 				// Volume eases quickly (rate 10 per second) and pitch slowly (1 per second) toward
 				// their targets.
-				float t1 = Mathf.Lerp(soundSourceRoll.volume, soundRollVolume, Time.deltaTime * 10F);
-				float t2 = Mathf.Lerp(soundSourceRoll.pitch, soundRollPitch, Time.deltaTime * 1F);
+				float volume = Mathf.Lerp(soundSourceRoll.volume, soundRollVolume, Time.deltaTime * 10F);
+				float pitch = Mathf.Lerp(soundSourceRoll.pitch, soundRollPitch, Time.deltaTime * 1F);
 
-				Audio.SetRollingSoundValues(t1, t2, soundSourceRoll);
+				Audio.SetRollingSoundValues(volume, pitch, soundSourceRoll);
 
 			} else {
 				if (soundSourceRoll.isPlaying) {
