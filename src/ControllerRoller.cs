@@ -182,15 +182,15 @@ public class ControllerRoller : ControllerGeneric
         CopyParentingFromRemoteControl(rc);
 
         PresetsRoller copyFrom = rc.gameObject.GetComponent<PresetsRoller>();
-        PresetsRoller presetsTrampoline = remoteControl.gameObject.GetComponent<PresetsRoller>();
+        PresetsRoller presets = remoteControl.gameObject.GetComponent<PresetsRoller>();
 
-        presetsTrampoline.Init();
-        presetsTrampoline.includeNuts = copyFrom.includeNuts;
-        presetsTrampoline.maxAngle = copyFrom.maxAngle;
-        presetsTrampoline.yoyoLoop = copyFrom.yoyoLoop;
-        presetsTrampoline.rotationSpeed = copyFrom.rotationSpeed;
-        presetsTrampoline.startDelay = copyFrom.startDelay;
-        presetsTrampoline.isElliptical = copyFrom.isElliptical;
+        presets.Init();
+        presets.includeNuts = copyFrom.includeNuts;
+        presets.maxAngle = copyFrom.maxAngle;
+        presets.yoyoLoop = copyFrom.yoyoLoop;
+        presets.rotationSpeed = copyFrom.rotationSpeed;
+        presets.startDelay = copyFrom.startDelay;
+        presets.isElliptical = copyFrom.isElliptical;
     }
 
     void SetParenting()
