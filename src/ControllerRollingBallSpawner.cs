@@ -103,14 +103,14 @@ public class ControllerRollingBallSpawner : ControllerGeneric
 
         // Values are read from the source handle's controller, not from its presets; fallDistance
         // is not copied.
-        ControllerRollingBallSpawner controllerPoppingBallSpawner = rc.controller.GetComponent<ControllerRollingBallSpawner>();
-        delay = controllerPoppingBallSpawner.delay;
-        interval = controllerPoppingBallSpawner.interval;
-        intervalVariation = controllerPoppingBallSpawner.intervalVariation;
+        ControllerRollingBallSpawner controller = rc.controller.GetComponent<ControllerRollingBallSpawner>();
+        delay = controller.delay;
+        interval = controller.interval;
+        intervalVariation = controller.intervalVariation;
 
-        PresetsRollingBallSpawner presetsBallBallSpawner = remoteControl.gameObject.GetComponent<PresetsRollingBallSpawner>();
-        presetsBallBallSpawner.delay = controllerPoppingBallSpawner.delay;
-        presetsBallBallSpawner.interval = controllerPoppingBallSpawner.interval;
-        presetsBallBallSpawner.intervalVariation = controllerPoppingBallSpawner.intervalVariation;
+        PresetsRollingBallSpawner presets = remoteControl.gameObject.GetComponent<PresetsRollingBallSpawner>();
+        presets.delay = controller.delay;
+        presets.interval = controller.interval;
+        presets.intervalVariation = controller.intervalVariation;
     }
 }
