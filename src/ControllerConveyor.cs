@@ -116,7 +116,7 @@ public class ControllerConveyor : ControllerGeneric
 		base.CopyFromRemoteControl(rc);
 		CopyParentingFromRemoteControl(rc);
 
-		PresetsConveyor ppb = ((Component)rc).gameObject.GetComponent<PresetsConveyor>();
+		PresetsConveyor ppb = rc.gameObject.GetComponent<PresetsConveyor>();
 
 		PresetsConveyor presets = remoteControl.gameObject.GetComponent<PresetsConveyor>();
 		// Init runs before speed is assigned, so it cannot overwrite the copied value.
