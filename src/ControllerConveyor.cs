@@ -116,13 +116,13 @@ public class ControllerConveyor : ControllerGeneric
 		base.CopyFromRemoteControl(rc);
 		CopyParentingFromRemoteControl(rc);
 
-		PresetsConveyor ppb = rc.gameObject.GetComponent<PresetsConveyor>();
+		PresetsConveyor fromPresets = rc.gameObject.GetComponent<PresetsConveyor>();
 
 		PresetsConveyor presets = remoteControl.gameObject.GetComponent<PresetsConveyor>();
 		// Init runs before speed is assigned, so it cannot overwrite the copied value.
 		presets.Init();
 
-		presets.speed = ppb.speed;
+		presets.speed = fromPresets.speed;
 	}
 
 	private void SetParenting() {
