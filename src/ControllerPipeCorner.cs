@@ -265,15 +265,15 @@ public class ControllerPipeCorner : ControllerGeneric
 
         // Takes the ramp angle from the copied piece's controller and copies the preset locks and
         // angle, so a copy keeps the same constraints.
-        ControllerPipeCorner hc = rc.controller.GetComponent<ControllerPipeCorner>();
-        unghiRampa = hc.unghiRampa;
+        ControllerPipeCorner from = rc.controller.GetComponent<ControllerPipeCorner>();
+        unghiRampa = from.unghiRampa;
 
         //copiere valori preset
-        PresetsPipeCorner hpRC = rc.gameObject.GetComponent<PresetsPipeCorner>();
-        PresetsPipeCorner hpH = remoteControl.GetComponent<PresetsPipeCorner>();
-        hpH.lockHeight = hpRC.lockHeight;
-        hpH.lockLenght = hpRC.lockLenght;
-        hpH.angle = hpRC.angle;
+        PresetsPipeCorner fromPresets = rc.gameObject.GetComponent<PresetsPipeCorner>();
+        PresetsPipeCorner presets = remoteControl.GetComponent<PresetsPipeCorner>();
+        presets.lockHeight = fromPresets.lockHeight;
+        presets.lockLenght = fromPresets.lockLenght;
+        presets.angle = fromPresets.angle;
     }
 
     /// <summary>

@@ -220,14 +220,14 @@ public class ControllerPipeSlope : ControllerGeneric
 
         // Takes the ramp angle from the copied piece's controller and copies the preset locks and
         // angle, so a copy keeps the same constraints.
-        ControllerPipeSlope hc = rc.controller.GetComponent<ControllerPipeSlope>();
-        unghiRampa = hc.unghiRampa;
+        ControllerPipeSlope from = rc.controller.GetComponent<ControllerPipeSlope>();
+        unghiRampa = from.unghiRampa;
         //copiere valori preset
-        PresetsPipeSlope hpRC = rc.gameObject.GetComponent<PresetsPipeSlope>();
-        PresetsPipeSlope hpH = remoteControl.GetComponent<PresetsPipeSlope>();
-        hpH.lockHeight = hpRC.lockHeight;
-        hpH.lockLenght = hpRC.lockLenght;
-        hpH.angle = hpRC.angle;
+        PresetsPipeSlope fromPresets = rc.gameObject.GetComponent<PresetsPipeSlope>();
+        PresetsPipeSlope presets = remoteControl.GetComponent<PresetsPipeSlope>();
+        presets.lockHeight = fromPresets.lockHeight;
+        presets.lockLenght = fromPresets.lockLenght;
+        presets.angle = fromPresets.angle;
     }
 
     /// <summary>
