@@ -131,16 +131,16 @@ public class ControllerBulletBallSpawner2 : ControllerGeneric
 		CopyParentingFromRemoteControl(rc);
 
 		// Range is not copied because it follows the handle's z scale.
-		ControllerBulletBallSpawner2 rcCbbs = rc.controller.GetComponent<ControllerBulletBallSpawner2>();
-		bulletSpeed = rcCbbs.bulletSpeed;
-		delay = rcCbbs.delay;
-		interval = rcCbbs.interval;
-		intervalVariation = rcCbbs.intervalVariation;
+		ControllerBulletBallSpawner2 controller = rc.controller.GetComponent<ControllerBulletBallSpawner2>();
+		bulletSpeed = controller.bulletSpeed;
+		delay = controller.delay;
+		interval = controller.interval;
+		intervalVariation = controller.intervalVariation;
 
-		PresetsBulletBallSpawner2 presetsCbbs = remoteControl.gameObject.GetComponent<PresetsBulletBallSpawner2>();
-		presetsCbbs.bulletSpeed = rcCbbs.bulletSpeed;
-		presetsCbbs.delay = rcCbbs.delay;
-		presetsCbbs.interval = rcCbbs.interval;
-		presetsCbbs.intervalVariation = rcCbbs.intervalVariation;
+		PresetsBulletBallSpawner2 presets = remoteControl.gameObject.GetComponent<PresetsBulletBallSpawner2>();
+		presets.bulletSpeed = controller.bulletSpeed;
+		presets.delay = controller.delay;
+		presets.interval = controller.interval;
+		presets.intervalVariation = controller.intervalVariation;
 	}
 }
