@@ -155,7 +155,7 @@ public class ControllerPropeller : ControllerGeneric
 
 			for(int i=1; i<bladesCount; i++)
 			{
-				newArray[i] = (GameObject)GameObject.Instantiate(newArray[0]);
+				newArray[i] = GameObject.Instantiate(newArray[0]);
 				newArray[i].GetComponent<MeshFilter>().sharedMesh = m;
 				newArray[i].layer = newArray[0].layer;
 				newArray[i].transform.SetParent(newArray[0].transform.parent);

@@ -80,7 +80,7 @@ public class RollingBallSpawner : MonoBehaviour {
 	
 	private void Shot() {
 		Vector3 startPosition = transform.position;
-		GameObject ballObj = GameObject.Instantiate(rollingBall) as GameObject;
+		GameObject ballObj = GameObject.Instantiate(rollingBall);
 		ballObj.transform.parent = this.transform;
 		RollingBall ball = ballObj.GetComponent<RollingBall>();
 		ball.destroyYLimit = -fallDistance;
