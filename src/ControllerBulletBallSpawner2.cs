@@ -10,12 +10,12 @@ using System;
 [ExecuteInEditMode]
 public class ControllerBulletBallSpawner2 : ControllerGeneric
 {
-	public Single bulletSpeed = 1;
-	public Single bulletRange = 10;
+	public float bulletSpeed = 1;
+	public float bulletRange = 10;
 	public GameObject bulletBall;
-	public Single delay;
-	public Single interval = 1;
-	public Single intervalVariation;
+	public float delay;
+	public float interval = 1;
+	public float intervalVariation;
 	private Vector3 bulletStart = new Vector3(0, 0, 0);
 	private Vector3 bulletEnd = new Vector3(0, 0, 0);
 

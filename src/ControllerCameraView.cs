@@ -13,9 +13,9 @@ public class ControllerCameraView : ControllerGeneric
 	public GameObject cube;
 	public CameraHorizontalFollowMode viewType;
 
-	public Single width = 1;
-	public Single lenght = 1;
-	public Single height = 1;
+	public float width = 1;
+	public float lenght = 1;
+	public float height = 1;
 
 	private bool staticState;
 

@@ -12,10 +12,10 @@ public class ControllerCheckPoint : ControllerGeneric
 {
 	public GameObject triggerBox;
 
-	public Single length = 1;
-	public Single width = 1;
-	public Single height = 1;
-	public Int32 checkPointNumber = -1;
+	public float length = 1;
+	public float width = 1;
+	public float height = 1;
+	public int checkPointNumber = -1;
 
 	public UnityEngine.Object controllerSpawnPrefab;
 	public GameObject spawnPoint;

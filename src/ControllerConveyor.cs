@@ -13,9 +13,9 @@ public class ControllerConveyor : ControllerGeneric
 	public GameObject conveyor;
 	public GameObject marginEnd;
 
-	public Single length = 10;
-	public Single width = 3;
-	public Single speed = 1;
+	public float length = 10;
+	public float width = 3;
+	public float speed = 1;
 	public bool haveEndBump = true;
 
 	public override void OnLevelInPlace(Transform levelTransform) {
