@@ -55,7 +55,7 @@ public class RollingBall : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Ignored while isAlive is true; the shown code never sets it true, so only OnWorldReset
+	/// Ignored while isAlive is true; nothing sets it true, so only OnWorldReset
 	/// changes it.
 	/// </summary>
 	public void Shot(Vector3 startPos) {
