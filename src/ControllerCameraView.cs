@@ -36,12 +36,12 @@ public class ControllerCameraView : ControllerGeneric
 		SetParenting();
 
 		// Reuses an existing trigger so repeated preparation never adds a second one.
-		CameraViewTrigger ccv = cube.GetComponent<CameraViewTrigger>();
-		if (ccv == null)
-			ccv = cube.AddComponent<CameraViewTrigger>();
+		CameraViewTrigger trigger = cube.GetComponent<CameraViewTrigger>();
+		if (trigger == null)
+			trigger = cube.AddComponent<CameraViewTrigger>();
 
 		//set properties
-		ccv.cameraViewType = viewType;
+		trigger.cameraViewType = viewType;
 
 		// Removing the renderer and filter leaves only the trigger on the cube.
 		if (Application.isPlaying)
