@@ -267,111 +267,111 @@ public class LevelController : MonoBehaviour
         this.CombineTrampoline();
 
         // Records the named moving pieces that survived combining. Names must match exactly.
-        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+        Transform[] children = base.gameObject.GetComponentsInChildren<Transform>();
 
-        foreach (Transform transform in array)
+        foreach (Transform child in children)
         {
-            if (transform != null)
+            if (child != null)
             {
-                if (transform.gameObject.name == "FloorGateBack")
+                if (child.gameObject.name == "FloorGateBack")
                 {
-                    allModifiedObjects.Add(transform.gameObject);
+                    allModifiedObjects.Add(child.gameObject);
                 }
                 else
                 {
-                    if (transform.gameObject.name == "FloorGateForward")
+                    if (child.gameObject.name == "FloorGateForward")
                     {
-                        allModifiedObjects.Add(transform.gameObject);
+                        allModifiedObjects.Add(child.gameObject);
                     }
                     else
                     {
-                        if (transform.gameObject.name == "Platform Balance")
+                        if (child.gameObject.name == "Platform Balance")
                         {
-                            allModifiedObjects.Add(transform.gameObject);
+                            allModifiedObjects.Add(child.gameObject);
                         }
                         else
                         {
-                            if (transform.gameObject.name == "Platform Hinge")
+                            if (child.gameObject.name == "Platform Hinge")
                             {
-                                allModifiedObjects.Add(transform.gameObject);
+                                allModifiedObjects.Add(child.gameObject);
                             }
                             else
                             {
-                                if (transform.gameObject.name == "Platform Mobile")
+                                if (child.gameObject.name == "Platform Mobile")
                                 {
-                                    allModifiedObjects.Add(transform.gameObject);
+                                    allModifiedObjects.Add(child.gameObject);
                                 }
                                 else
                                 {
-                                    if (transform.gameObject.name == "Platform Mobile Slope")
+                                    if (child.gameObject.name == "Platform Mobile Slope")
                                     {
-                                        allModifiedObjects.Add(transform.gameObject);
+                                        allModifiedObjects.Add(child.gameObject);
                                     }
                                     else
                                     {
-                                        if (transform.gameObject.name == "Platform Mobile Slope Prisma 1")
+                                        if (child.gameObject.name == "Platform Mobile Slope Prisma 1")
                                         {
-                                            allModifiedObjects.Add(transform.gameObject);
+                                            allModifiedObjects.Add(child.gameObject);
                                         }
                                         else
                                         {
-                                            if (transform.gameObject.name == "Platform Mobile Slope Prisma 2")
+                                            if (child.gameObject.name == "Platform Mobile Slope Prisma 2")
                                             {
-                                                allModifiedObjects.Add(transform.gameObject);
+                                                allModifiedObjects.Add(child.gameObject);
                                             }
                                             else
                                             {
-                                                if (transform.gameObject.name == "Platform Mobile Slope Prisma 3")
+                                                if (child.gameObject.name == "Platform Mobile Slope Prisma 3")
                                                 {
-                                                    allModifiedObjects.Add(transform.gameObject);
+                                                    allModifiedObjects.Add(child.gameObject);
                                                 }
                                                 else
                                                 {
-                                                    if (transform.gameObject.name == "Platform Mobile Slope Prisma 4")
+                                                    if (child.gameObject.name == "Platform Mobile Slope Prisma 4")
                                                     {
-                                                        allModifiedObjects.Add(transform.gameObject);
+                                                        allModifiedObjects.Add(child.gameObject);
                                                     }
                                                     else
                                                     {
-                                                        if (transform.gameObject.name == "Platform Temporary")
+                                                        if (child.gameObject.name == "Platform Temporary")
                                                         {
-                                                            allModifiedObjects.Add(transform.gameObject);
+                                                            allModifiedObjects.Add(child.gameObject);
                                                         }
                                                         else
                                                         {
-                                                            if (transform.gameObject.name == "Crate push")
+                                                            if (child.gameObject.name == "Crate push")
                                                             {
-                                                                allModifiedObjects.Add(transform.gameObject);
+                                                                allModifiedObjects.Add(child.gameObject);
                                                             }
                                                             else
                                                             {
-                                                                if (transform.gameObject.name == "Roller")
+                                                                if (child.gameObject.name == "Roller")
                                                                 {
-                                                                    allModifiedObjects.Add(transform.gameObject);
+                                                                    allModifiedObjects.Add(child.gameObject);
                                                                 }
                                                                 else
                                                                 {
-                                                                    if (transform.gameObject.name == "Conveyor")
+                                                                    if (child.gameObject.name == "Conveyor")
                                                                     {
-                                                                        allModifiedObjects.Add(transform.gameObject);
+                                                                        allModifiedObjects.Add(child.gameObject);
                                                                     }
                                                                     else
                                                                     {
-                                                                        if (transform.gameObject.name == "ConveyorSlope")
+                                                                        if (child.gameObject.name == "ConveyorSlope")
                                                                         {
-                                                                            allModifiedObjects.Add(transform.gameObject);
+                                                                            allModifiedObjects.Add(child.gameObject);
                                                                         }
                                                                         else
                                                                         {
-                                                                            if (transform.gameObject.name == "Propeller Hub Renderer")
+                                                                            if (child.gameObject.name == "Propeller Hub Renderer")
                                                                             {
-                                                                                allModifiedObjects.Add(transform.gameObject);
+                                                                                allModifiedObjects.Add(child.gameObject);
                                                                             }
                                                                             else
                                                                             {
-                                                                                if (transform.gameObject.name == "Propeller Blade 0")
+                                                                                if (child.gameObject.name == "Propeller Blade 0")
                                                                                 {
-                                                                                    allModifiedObjects.Add(transform.gameObject);
+                                                                                    allModifiedObjects.Add(child.gameObject);
                                                                                 }
                                                                             }
                                                                         }
@@ -427,21 +427,21 @@ public class LevelController : MonoBehaviour
     {
         List<GameObject> objToCombine = new List<GameObject>();
 
-        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+        Transform[] children = base.gameObject.GetComponentsInChildren<Transform>();
 
-        foreach (Transform transform in array)
+        foreach (Transform child in children)
         {
             bool collected = false;
 
-            if (transform.name == "Wall")
+            if (child.name == "Wall")
             {
-                objToCombine.Add(transform.gameObject);
+                objToCombine.Add(child.gameObject);
                 collected = true;
             }
 
             if (collected)
             {
-                transform.gameObject.isStatic = false;
+                child.gameObject.isStatic = false;
             }
         }
 
@@ -523,43 +523,43 @@ public class LevelController : MonoBehaviour
         List<GameObject> prisms3Floors = new List<GameObject>();
         List<GameObject> prisms4Floors = new List<GameObject>();
 
-        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+        Transform[] children = base.gameObject.GetComponentsInChildren<Transform>();
 
-        foreach (Transform transform in array)
+        foreach (Transform child in children)
         {
             bool collected = false;
 
-            if (transform.name == "FloorBlock" || transform.name == "FloorSlope")
+            if (child.name == "FloorBlock" || child.name == "FloorSlope")
             {
-                blockFloors.Add(transform.gameObject);
+                blockFloors.Add(child.gameObject);
                 collected = true;
             }
             else
             {
-                if (transform.name == "FloorSlopePrism1")
+                if (child.name == "FloorSlopePrism1")
                 {
-                    prisms1Floors.Add(transform.gameObject);
+                    prisms1Floors.Add(child.gameObject);
                     collected = true;
                 }
                 else
                 {
-                    if (transform.name == "FloorSlopePrism2")
+                    if (child.name == "FloorSlopePrism2")
                     {
-                        prisms2Floors.Add(transform.gameObject);
+                        prisms2Floors.Add(child.gameObject);
                         collected = true;
                     }
                     else
                     {
-                        if (transform.name == "FloorSlopePrism3")
+                        if (child.name == "FloorSlopePrism3")
                         {
-                            prisms3Floors.Add(transform.gameObject);
+                            prisms3Floors.Add(child.gameObject);
                             collected = true;
                         }
                         else
                         {
-                            if (transform.name == "FloorSlopePrism4")
+                            if (child.name == "FloorSlopePrism4")
                             {
-                                prisms4Floors.Add(transform.gameObject);
+                                prisms4Floors.Add(child.gameObject);
                                 collected = true;
                             }
                         }
@@ -569,7 +569,7 @@ public class LevelController : MonoBehaviour
 
             if (collected)
             {
-                transform.gameObject.isStatic = false;
+                child.gameObject.isStatic = false;
             }
         }
 
@@ -852,43 +852,43 @@ public class LevelController : MonoBehaviour
         List<GameObject> prisms3Floors = new List<GameObject>();
         List<GameObject> prisms4Floors = new List<GameObject>();
 
-        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+        Transform[] children = base.gameObject.GetComponentsInChildren<Transform>();
 
-        foreach (Transform transform in array)
+        foreach (Transform child in children)
         {
             bool collected = false;
 
-            if (transform.name == "FloorBlockSlippery" || transform.name == "FloorSlopeSlippery")
+            if (child.name == "FloorBlockSlippery" || child.name == "FloorSlopeSlippery")
             {
-                blockFloorsSlippery.Add(transform.gameObject);
+                blockFloorsSlippery.Add(child.gameObject);
                 collected = true;
             }
             else
             {
-                if (transform.name == "FloorSlopePrism1Slippery")
+                if (child.name == "FloorSlopePrism1Slippery")
                 {
-                    prisms1Floors.Add(transform.gameObject);
+                    prisms1Floors.Add(child.gameObject);
                     collected = true;
                 }
                 else
                 {
-                    if (transform.name == "FloorSlopePrism2Slippery")
+                    if (child.name == "FloorSlopePrism2Slippery")
                     {
-                        prisms2Floors.Add(transform.gameObject);
+                        prisms2Floors.Add(child.gameObject);
                         collected = true;
                     }
                     else
                     {
-                        if (transform.name == "FloorSlopePrism3Slippery")
+                        if (child.name == "FloorSlopePrism3Slippery")
                         {
-                            prisms3Floors.Add(transform.gameObject);
+                            prisms3Floors.Add(child.gameObject);
                             collected = true;
                         }
                         else
                         {
-                            if (transform.name == "FloorSlopePrism4Slippery")
+                            if (child.name == "FloorSlopePrism4Slippery")
                             {
-                                prisms4Floors.Add(transform.gameObject);
+                                prisms4Floors.Add(child.gameObject);
                                 collected = true;
                             }
                         }
@@ -898,7 +898,7 @@ public class LevelController : MonoBehaviour
 
             if (collected)
             {
-                transform.gameObject.isStatic = false;
+                child.gameObject.isStatic = false;
             }
         }
 
@@ -1157,21 +1157,21 @@ public class LevelController : MonoBehaviour
     {
         List<GameObject> objToCombine = new List<GameObject>();
 
-        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+        Transform[] children = base.gameObject.GetComponentsInChildren<Transform>();
 
-        foreach (Transform transform in array)
+        foreach (Transform child in children)
         {
             bool collected = false;
 
-            if (transform.name == "RampFlat")
+            if (child.name == "RampFlat")
             {
-                objToCombine.Add(transform.gameObject);
+                objToCombine.Add(child.gameObject);
                 collected = true;
             }
 
             if (collected)
             {
-                transform.gameObject.isStatic = false;
+                child.gameObject.isStatic = false;
             }
         }
 
@@ -1211,21 +1211,21 @@ public class LevelController : MonoBehaviour
     {
         List<GameObject> objToCombine = new List<GameObject>();
 
-        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+        Transform[] children = base.gameObject.GetComponentsInChildren<Transform>();
 
-        foreach (Transform transform in array)
+        foreach (Transform child in children)
         {
             bool collected = false;
 
-            if (transform.name == "RampCurved")
+            if (child.name == "RampCurved")
             {
-                objToCombine.Add(transform.gameObject);
+                objToCombine.Add(child.gameObject);
                 collected = true;
             }
 
             if (collected)
             {
-                transform.gameObject.isStatic = false;
+                child.gameObject.isStatic = false;
             }
         }
 
@@ -1264,21 +1264,21 @@ public class LevelController : MonoBehaviour
     {
         List<GameObject> objToCombine = new List<GameObject>();
 
-        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+        Transform[] children = base.gameObject.GetComponentsInChildren<Transform>();
 
-        foreach (Transform transform in array)
+        foreach (Transform child in children)
         {
             bool collected = false;
 
-            if (transform.name == "RampCircular")
+            if (child.name == "RampCircular")
             {
-                objToCombine.Add(transform.gameObject);
+                objToCombine.Add(child.gameObject);
                 collected = true;
             }
 
             if (collected)
             {
-                transform.gameObject.isStatic = false;
+                child.gameObject.isStatic = false;
             }
         }
 
@@ -1316,24 +1316,24 @@ public class LevelController : MonoBehaviour
     {
         List<GameObject> objToCombine = new List<GameObject>();
 
-        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+        Transform[] children = base.gameObject.GetComponentsInChildren<Transform>();
 
-        foreach (Transform transform in array)
+        foreach (Transform child in children)
         {
             bool collected = false;
 
             // Any name starting with "Pipe" is taken, including names that merely share the
             // prefix. Pipes keep their own colliders, which are only reparented; the capsule
             // parent uses layer 13.
-            if (transform.name.StartsWith("Pipe"))
+            if (child.name.StartsWith("Pipe"))
             {
-                objToCombine.Add(transform.gameObject);
+                objToCombine.Add(child.gameObject);
                 collected = true;
             }
 
             if (collected)
             {
-                transform.gameObject.isStatic = false;
+                child.gameObject.isStatic = false;
             }
         }
 
@@ -1371,21 +1371,21 @@ public class LevelController : MonoBehaviour
     {
         List<GameObject> objToCombine = new List<GameObject>();
 
-        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+        Transform[] children = base.gameObject.GetComponentsInChildren<Transform>();
 
-        foreach (Transform transform in array)
+        foreach (Transform child in children)
         {
             bool collected = false;
 
-            if (transform.name == "bump")
+            if (child.name == "bump")
             {
-                objToCombine.Add(transform.gameObject);
+                objToCombine.Add(child.gameObject);
                 collected = true;
             }
 
             if (collected)
             {
-                transform.gameObject.isStatic = false;
+                child.gameObject.isStatic = false;
             }
         }
 
@@ -1429,21 +1429,21 @@ public class LevelController : MonoBehaviour
     {
         List<GameObject> objToCombine = new List<GameObject>();
 
-        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+        Transform[] children = base.gameObject.GetComponentsInChildren<Transform>();
 
-        foreach (Transform transform in array)
+        foreach (Transform child in children)
         {
             bool collected = false;
 
-            if (transform.name == "Platform Hinge Base")
+            if (child.name == "Platform Hinge Base")
             {
-                objToCombine.Add(transform.gameObject);
+                objToCombine.Add(child.gameObject);
                 collected = true;
             }
 
             if (collected)
             {
-                transform.gameObject.isStatic = false;
+                child.gameObject.isStatic = false;
             }
         }
 
@@ -1471,21 +1471,21 @@ public class LevelController : MonoBehaviour
     {
         List<GameObject> objToCombine = new List<GameObject>();
 
-        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+        Transform[] children = base.gameObject.GetComponentsInChildren<Transform>();
 
-        foreach (Transform transform in array)
+        foreach (Transform child in children)
         {
             bool collected = false;
 
-            if (transform.name == "TrampolineOutside")
+            if (child.name == "TrampolineOutside")
             {
-                objToCombine.Add(transform.gameObject);
+                objToCombine.Add(child.gameObject);
                 collected = true;
             }
 
             if (collected)
             {
-                transform.gameObject.isStatic = false;
+                child.gameObject.isStatic = false;
             }
         }
 
@@ -1513,21 +1513,21 @@ public class LevelController : MonoBehaviour
     {
         List<GameObject> objToCombine = new List<GameObject>();
 
-        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+        Transform[] children = base.gameObject.GetComponentsInChildren<Transform>();
 
-        foreach (Transform transform in array)
+        foreach (Transform child in children)
         {
             bool collected = false;
 
-            if (transform.name.StartsWith("Platform Balance Nut"))
+            if (child.name.StartsWith("Platform Balance Nut"))
             {
-                objToCombine.Add(transform.gameObject);
+                objToCombine.Add(child.gameObject);
                 collected = true;
             }
 
             if (collected)
             {
-                transform.gameObject.isStatic = false;
+                child.gameObject.isStatic = false;
             }
         }
 
@@ -1565,21 +1565,21 @@ public class LevelController : MonoBehaviour
     {
         List<GameObject> objToCombine = new List<GameObject>();
 
-        Transform[] array = base.gameObject.GetComponentsInChildren<Transform>();
+        Transform[] children = base.gameObject.GetComponentsInChildren<Transform>();
 
-        foreach (Transform transform in array)
+        foreach (Transform child in children)
         {
             bool collected = false;
 
-            if (transform.name.StartsWith("Roller Nut"))
+            if (child.name.StartsWith("Roller Nut"))
             {
-                objToCombine.Add(transform.gameObject);
+                objToCombine.Add(child.gameObject);
                 collected = true;
             }
 
             if (collected)
             {
-                transform.gameObject.isStatic = false;
+                child.gameObject.isStatic = false;
             }
         }
 
@@ -1667,7 +1667,7 @@ public class LevelController : MonoBehaviour
     public GameObject PackGameObjects(List<GameObject> gameObjects, List<int> subMeshIndexes, bool mergeSubMeshes = true)
     {
         GameObject pack = new GameObject("Packed Multiple");
-        CombineInstance[] array = new CombineInstance[gameObjects.Count];
+        CombineInstance[] combineInstances = new CombineInstance[gameObjects.Count];
         MeshFilter meshFilter = pack.AddComponent<MeshFilter>();
         MeshRenderer meshRenderer = pack.AddComponent<MeshRenderer>();
 
@@ -1679,12 +1679,12 @@ public class LevelController : MonoBehaviour
 
             // The shared mesh is only read, so no copy is made; a piece without one gets an empty
             // mesh, as MeshFilter.mesh gives it.
-            array[i].mesh = component.sharedMesh != null ? component.sharedMesh : component.mesh;
-            array[i].subMeshIndex = subMeshIndexes[i];
+            combineInstances[i].mesh = component.sharedMesh != null ? component.sharedMesh : component.mesh;
+            combineInstances[i].subMeshIndex = subMeshIndexes[i];
             // The world matrix bakes each piece's position, rotation and scale into the vertices.
             // The result is only correct while the packed object sits at identity, which holds at
             // the moment of combining because it is new and unparented.
-            array[i].transform = component.transform.localToWorldMatrix;
+            combineInstances[i].transform = component.transform.localToWorldMatrix;
 
             materials[i] = gameObjects[i].GetComponent<MeshRenderer>().sharedMaterial;
         }
@@ -1692,7 +1692,7 @@ public class LevelController : MonoBehaviour
         // Reading meshFilter.mesh on the new filter gives it a fresh mesh to combine into. The
         // source meshes are read, not referenced, so the temporary pack objects can be destroyed
         // afterwards, each with its mesh, which does not go with the object.
-        meshFilter.mesh.CombineMeshes(array, mergeSubMeshes);
+        meshFilter.mesh.CombineMeshes(combineInstances, mergeSubMeshes);
 
         if (mergeSubMeshes)
         {
@@ -1716,7 +1716,7 @@ public class LevelController : MonoBehaviour
     public GameObject PackGameObjects(List<GameObject> gameObjects, int subMeshIndex = 0, bool mergeSubMeshes = true)
     {
         GameObject pack = new GameObject("Packed " + subMeshIndex);
-        CombineInstance[] array = new CombineInstance[gameObjects.Count];
+        CombineInstance[] combineInstances = new CombineInstance[gameObjects.Count];
         MeshFilter meshFilter = pack.AddComponent<MeshFilter>();
         MeshRenderer meshRenderer = pack.AddComponent<MeshRenderer>();
 
@@ -1736,14 +1736,14 @@ public class LevelController : MonoBehaviour
 
             // The shared mesh is only read by CombineMeshes, so no copy is made that would
             // outlive the piece.
-            array[i].mesh = component.sharedMesh;
-            array[i].subMeshIndex = subMeshIndex;
-            array[i].transform = component.transform.localToWorldMatrix;
+            combineInstances[i].mesh = component.sharedMesh;
+            combineInstances[i].subMeshIndex = subMeshIndex;
+            combineInstances[i].transform = component.transform.localToWorldMatrix;
 
             materials[i] = gameObjects[i].GetComponent<MeshRenderer>().sharedMaterial;
         }
 
-        meshFilter.mesh.CombineMeshes(array, mergeSubMeshes);
+        meshFilter.mesh.CombineMeshes(combineInstances, mergeSubMeshes);
 
         if (mergeSubMeshes)
         {
