@@ -1,5 +1,3 @@
-using static UnityEngine.Object;
-using static UnityEngine.GameObject;
 using UnityEngine;
 using System;
 

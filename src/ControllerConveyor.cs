@@ -1,6 +1,4 @@
 using System;
-using static UnityEngine.Object;
-using static UnityEngine.GameObject;
 using UnityEngine;
 
 /// <summary>
